@@ -52,7 +52,7 @@ public class ballisticMissileScript : transparencyControl
     AudioSource towerAudio;
 
 
-    public override void InitializeMissile()
+    public virtual void InitializeMissile()
     {
         thisTransform = transform;
     }
@@ -61,7 +61,7 @@ public class ballisticMissileScript : transparencyControl
     {
     }
 
-    public override IEnumerator Start()
+    public virtual IEnumerator Start()
     {
         alive = true;
         launchIndex = 0;
@@ -103,7 +103,7 @@ public class ballisticMissileScript : transparencyControl
         launchComplete = true;
     }
 
-    public override void OnTriggerEnter(Collider other)
+    public virtual void OnTriggerEnter(Collider other)
     {
         // Before the missile clears the silo, contacts such as its own tower are ignored.
         if (launchComplete)
@@ -113,7 +113,7 @@ public class ballisticMissileScript : transparencyControl
                 DestroyMissile(false);
     }
 
-    public override IEnumerator Launch(bool inOrOut)
+    public virtual IEnumerator Launch(bool inOrOut)
     {
         float timer, start, end;
         float intens;
@@ -145,7 +145,7 @@ public class ballisticMissileScript : transparencyControl
         }
     }
 
-    public override IEnumerator SeekTarget()
+    public virtual IEnumerator SeekTarget()
     {
         while (alive)
         {
@@ -186,12 +186,12 @@ public class ballisticMissileScript : transparencyControl
         }
     }
 
-    public override void SelfDestruct()
+    public virtual void SelfDestruct()
     {
         DestroyMissile(false);
     }
 
-    public override void DestroyMissile(bool targetHit)
+    public virtual void DestroyMissile(bool targetHit)
     {
         // alive makes destruction run once, even when a trigger hit and a pending SelfDestruct
         // coincide. Setting it false also ends the SeekTarget loop.
@@ -204,7 +204,7 @@ public class ballisticMissileScript : transparencyControl
         }
     }
 
-    public override IEnumerator DestroyMissileRoutine(bool targetHit)
+    public virtual IEnumerator DestroyMissileRoutine(bool targetHit)
     {
         ballisticSiloScript.RemoveMissile(this);
         if (!gameControllerScript.gamePaused)
@@ -268,7 +268,7 @@ public class ballisticMissileScript : transparencyControl
         Destroy(gameObject);
     }
 
-    public override IEnumerator GoBackToSilo(int callIndex)
+    public virtual IEnumerator GoBackToSilo(int callIndex)
     {
         goingBackToSilo = true;
         yield return new WaitForSeconds(relReturnDelay * sceneControllerScript.transitionTime);
@@ -283,7 +283,7 @@ public class ballisticMissileScript : transparencyControl
         goingBackToSilo = false;
     }
 
-    public override void RotateWithPrediction(float rotationSpeed)
+    public virtual void RotateWithPrediction(float rotationSpeed)
     {
         Vector3 aimVector = theTarget.thisTransform.position - thisTransform.position;
         float angle, v_t, p_t;
@@ -314,7 +314,7 @@ public class ballisticMissileScript : transparencyControl
         thisTransform.rotation = Quaternion.Lerp(thisTransform.rotation, Quaternion.LookRotation(aimDirection), rotationSpeed * Time.deltaTime);
     }
 
-    public override void AssignNewTarget()
+    public virtual void AssignNewTarget()
     {
         // Targets are only taken from the round in which the missile was launched. Otherwise it
         // slows and self-destructs.
@@ -337,7 +337,7 @@ public class ballisticMissileScript : transparencyControl
             InvokeDestroyMissile();
     }
 
-    public override void InvokeDestroyMissile()
+    public virtual void InvokeDestroyMissile()
     {
         dir = -1.0f; //change direction of acceleration to a negative number
         theTarget = null;
@@ -351,7 +351,7 @@ public class ballisticMissileScript : transparencyControl
         }
     }
 
-    public override IEnumerator FadeCharge(bool state)
+    public virtual IEnumerator FadeCharge(bool state)
     {
         // fadeChargeIndex is static, so a newer fade from any missile ends this one.
         fadeChargeIndex += 1;
@@ -387,12 +387,12 @@ public class ballisticMissileScript : transparencyControl
         fpsView = true;
     }
 
-    public override void ExitFirstPersonView()
+    public virtual void ExitFirstPersonView()
     {
         fpsView = false;
     }
 
-    public override void Main()
+    public virtual void Main()
     {
     }
 }

@@ -49,7 +49,7 @@ Transform thisTransform;
 // This routine initializes the tower and starts the routine
 // for launching the missile.
 ////////////////////////////////////////////////////////////
-public override void Start()
+public virtual void Start()
 {
 	// Set the local variables from the global values.
 	thisTransform = transform;
@@ -88,7 +88,7 @@ public override void Start()
 ////////////////////////////////////////////////////////////
 // This is the routine that controls the animation.
 ////////////////////////////////////////////////////////////
-public override IEnumerator AnimationControl(float animSpeed, float animLength)
+public virtual IEnumerator AnimationControl(float animSpeed, float animLength)
 {
 	// Declare the local variables.
 	float endNormalizedTime;
@@ -124,7 +124,7 @@ public override IEnumerator AnimationControl(float animSpeed, float animLength)
 ////////////////////////////////////////////////////////////
 // This routine launches the missile on a continual basis.
 ////////////////////////////////////////////////////////////
-public override IEnumerator LaunchMissiles()
+public virtual IEnumerator LaunchMissiles()
 {
 	// Declare the local variables.
 	GameObject currentMis;
@@ -272,7 +272,7 @@ public override void ReEnteringFPV()
 ////////////////////////////////////////////////////////////
 // This function enters the first person view.
 ////////////////////////////////////////////////////////////
-public override IEnumerator EnterFirstPersonViewRoutine(int callIndex)
+public virtual IEnumerator EnterFirstPersonViewRoutine(int callIndex)
 {
 	// If there is a missile.
 	if( currFpsMisControl != null )
@@ -305,7 +305,7 @@ public override IEnumerator EnterFirstPersonViewRoutine(int callIndex)
 ////////////////////////////////////////////////////////////
 // This routine controls the FPS tracking.
 ////////////////////////////////////////////////////////////
-public override IEnumerator FpsTrackMissile(int callIndex)
+public virtual IEnumerator FpsTrackMissile(int callIndex)
 {
 	// Declare the local variables.
 	bool missileBelowMarker = true;
@@ -378,7 +378,7 @@ public override void MouseLook(bool enterOrExit)
 ////////////////////////////////////////////////////////////
 // This routine moves the fps assembly back along an arc.
 ////////////////////////////////////////////////////////////
-public override IEnumerator ResetFPSAssembly()
+public virtual IEnumerator ResetFPSAssembly()
 {
 	// Declare the local variables.
 	float t;
@@ -419,7 +419,7 @@ public override IEnumerator ResetFPSAssembly()
 ////////////////////////////////////////////////////////////
 // This routine calculates the slerp transition to the plane.
 ////////////////////////////////////////////////////////////
-public override Vector3 SlerpAssemblyPosition(
+public virtual Vector3 SlerpAssemblyPosition(
 	Vector3 sunrise, Vector3 sunset, float dia, float t)
 {
 	// Calculate the vector relative to the center.
@@ -437,7 +437,7 @@ public override Vector3 SlerpAssemblyPosition(
 ////////////////////////////////////////////////////////////
 // This routine allows the user to exit the fps mode for mortal targeting.
 ////////////////////////////////////////////////////////////
-public override IEnumerator ClickToExit(int callIndex)
+public virtual IEnumerator ClickToExit(int callIndex)
 {
 	// This loop ends when first-person view is left or MouseLook is called again.
 	while( sceneControllerScript.fpsView && callIndex == manualControlIndex )

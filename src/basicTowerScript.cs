@@ -35,7 +35,7 @@ public class basicTowerScript : transparencyControl {
 		yield break;
 	}
 
-	public override void OnTriggerEnter(Collider other)
+	public virtual void OnTriggerEnter(Collider other)
 	{
 		if (other.CompareTag("enemy")) {
 			var basicTowerPathwalk = other.GetComponent<Pathwalk>();
@@ -51,7 +51,7 @@ public class basicTowerScript : transparencyControl {
 		}
 	}
 
-	public override void OnTriggerExit(Collider other)
+	public virtual void OnTriggerExit(Collider other)
 	{
 		if (other.CompareTag("enemy")) {
 			var basicTowerPathwalk = other.GetComponent<Pathwalk>();
@@ -59,7 +59,7 @@ public class basicTowerScript : transparencyControl {
 		}
 	}
 
-	public override void RemoveTarget(Pathwalk target)
+	public virtual void RemoveTarget(Pathwalk target)
 	{
 		int index = 0;
 		foreach (Pathwalk p in enemyList) {
@@ -74,7 +74,7 @@ public class basicTowerScript : transparencyControl {
 		}
 	}
 
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 }

@@ -42,7 +42,7 @@ public class elecTowerScript : transparencyControl {
 	float manualInterval;
 	GameObject towerSourceObject;
 
-	public override void Start()
+	public virtual void Start()
 	{
 		thisTransform = transform;
 		towerSourceObject = fpsTransform.gameObject;
@@ -87,7 +87,7 @@ public class elecTowerScript : transparencyControl {
 		return UnityScript.Lang.UnityRuntimeServices.EmptyEnumerator;
 	}
 
-	public override void RemoveElectricity(electricity removedElec)
+	public virtual void RemoveElectricity(electricity removedElec)
 	{
 		int index = 0;
 		foreach (electricity thisElectricity in electricityList) {
@@ -99,7 +99,7 @@ public class elecTowerScript : transparencyControl {
 		}
 	}
 
-	public override IEnumerator ManualControl(int callIndex)
+	public virtual IEnumerator ManualControl(int callIndex)
 	{
 		angleIndicatorScript.ai.StartOscillateCharge();
 
@@ -122,7 +122,7 @@ public class elecTowerScript : transparencyControl {
 		}
 	}
 
-	public override IEnumerator ManualAttack()
+	public virtual IEnumerator ManualAttack()
 	{
 		// Cleared only after manualInterval has elapsed.
 		attacking = true; // blocks multiple manualAttack coroutine instances
@@ -181,7 +181,7 @@ public class elecTowerScript : transparencyControl {
 	/// target and displays that in the angle indicator. If there is no enemy, no enemy is displayed. If the player
 	/// clicks, the game exits first person view.
 	/// </summary>
-	public override IEnumerator ClickToExit(int callIndex)
+	public virtual IEnumerator ClickToExit(int callIndex)
 	{
 		GameObject go = null;
 		// Only the first collider's layer is saved, and every collider is restored to it
@@ -247,7 +247,7 @@ public class elecTowerScript : transparencyControl {
 			fpsTransform.LookAt(sceneControllerScript.mazeInfo.startMarkerTransform);
 	}
 
-	public override void Main()
+	public virtual void Main()
 	{
 	}
 }

@@ -53,7 +53,7 @@ public class electricity : basicTowerScript
 	
 	private float audioPitch;
 	
-	public override void Initialize(float towerSourcePitch)
+	public virtual void Initialize(float towerSourcePitch)
 	{
 		enemyList = new Array();
 		thisTransform = transform;
@@ -84,7 +84,7 @@ public class electricity : basicTowerScript
 		UpdateTargets();
 	}
 	
-	public override void SetUpgradeLevel(int startNum, int endNum)
+	public virtual void SetUpgradeLevel(int startNum, int endNum)
 	{
 		attackNumStart = startNum;
 		attackNumEnd = endNum;
@@ -179,7 +179,7 @@ public class electricity : basicTowerScript
 		sparksAnimator.colorAnimation = colors;
 	}
 	
-	public override void Activate(bool state)
+	public virtual void Activate(bool state)
 	{		
 		elecActive = state;
 		
@@ -189,7 +189,7 @@ public class electricity : basicTowerScript
 			StopAction(0.0f);
 	}
 	
-	public override IEnumerator Cycleframes()
+	public virtual IEnumerator Cycleframes()
 	{
 		while(true)
 		{
@@ -204,7 +204,7 @@ public class electricity : basicTowerScript
 		}
 	}
 	
-	public override IEnumerator AdjustAlpha(float targetAlpha)
+	public virtual IEnumerator AdjustAlpha(float targetAlpha)
 	{
 		adjustingAlpha = true;		
 		adjustAlphaIndex++;
@@ -238,7 +238,7 @@ public class electricity : basicTowerScript
 			adjustingAlpha = false;
 	}
 	
-	public override void LateUpdate()
+	public virtual void LateUpdate()
 	{
 		//set attack color
 		Color cStart = Color.Lerp(minTintStart, maxTintStart, sceneControllerScript.colorLerpParameter);
@@ -251,7 +251,7 @@ public class electricity : basicTowerScript
 	}
 	
 	//Coroutine for firing options
-	public override IEnumerator FireWhenReady(int callIndex)
+	public virtual IEnumerator FireWhenReady(int callIndex)
 	{
 		Vector3 targetLocalPos, targetPos;
 		float avePositionZ;
@@ -312,7 +312,7 @@ public class electricity : basicTowerScript
 	/// <summary>
 	/// Shares fireWhenReadyIndex with FireWhenReady, so both stop together.
 	/// </summary>
-	public override IEnumerator FlickerLight(int callIndex)
+	public virtual IEnumerator FlickerLight(int callIndex)
 	{
 		while(callIndex == fireWhenReadyIndex)
 		{
@@ -321,7 +321,7 @@ public class electricity : basicTowerScript
 		}
 	}
 	
-	public override void StopAction(float alpha)
+	public virtual void StopAction(float alpha)
 	{
 		fireWhenReadyIndex++;
 		// Leaves the light at half its flicker maximum while idle.
@@ -356,7 +356,7 @@ public class electricity : basicTowerScript
 		}
 	}
 	
-	public override IEnumerator RemoveTower(elecTowerScript soldTower)
+	public virtual IEnumerator RemoveTower(elecTowerScript soldTower)
 	{
 		foreach(elecTowerScript elecTower in elecTowerList) if(elecTower != soldTower)
 		{

@@ -18,5 +18,5 @@ mat.SetColor("_TintColor",c);
 }
 private Color renBaseColor;
 
-public override void Main () {}
+public virtual void Main () {}
 }

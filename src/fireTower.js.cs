@@ -129,7 +129,7 @@ public class fireTowerScript : basicTowerScript
 
 	public static float aimerOffset = 0.2f;
 
-	public override IEnumerator Start()
+	public virtual IEnumerator Start()
 	{
 		enemyList = new UnityScript.Lang.Array();
 		lightIntensity = fireLight.intensity;
@@ -185,7 +185,7 @@ public class fireTowerScript : basicTowerScript
 		currentRestDelay = restDelay;
 	}
 
-	public override IEnumerator LockOnTarget(bool attackOrLook, int callIndex)
+	public virtual IEnumerator LockOnTarget(bool attackOrLook, int callIndex)
 	{
 		float rotationTime = default(float);
 		float curMinAngVel = default(float);
@@ -333,7 +333,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator FireWhenReady(float rotTime, int callIndex)
+	public virtual IEnumerator FireWhenReady(float rotTime, int callIndex)
 	{
 		// Fade-in starts 1/fireFadeRate seconds before the turn finishes, so full intensity is
 		// reached on arrival.
@@ -391,7 +391,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator ReturnTiltAngle(float startAngle, int callIndex)
+	public virtual IEnumerator ReturnTiltAngle(float startAngle, int callIndex)
 	{
 		// Euler x values above 270 are stored wrapped, so they are shifted to negative degrees
 		// before interpolating.
@@ -417,7 +417,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator ManualControl(int callIndex)
+	public virtual IEnumerator ManualControl(int callIndex)
 	{
 		angleIndicatorScript.ai.StartOscillateCharge();
 		while (fpsControls && callIndex == manualControlIndex)
@@ -439,7 +439,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator ManualShot()
+	public virtual IEnumerator ManualShot()
 	{
 		attacking = true;
 		angleIndicatorScript.ai.StartCoroutine_Auto(angleIndicatorScript.ai.UpdateCharge(manualInterval));
@@ -452,7 +452,7 @@ public class fireTowerScript : basicTowerScript
 		attacking = false;
 	}
 
-	public override IEnumerator WaitForShotTime(float duration)
+	public virtual IEnumerator WaitForShotTime(float duration)
 	{
 		float timer = 0f;
 		while (timer < duration)
@@ -462,7 +462,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator ClickToExit(int callIndex)
+	public virtual IEnumerator ClickToExit(int callIndex)
 	{
 		aimCollider.active = true;
 		while (fpsControls && callIndex == manualControlIndex)
@@ -476,7 +476,7 @@ public class fireTowerScript : basicTowerScript
 		aimCollider.active = false;
 	}
 
-	public override IEnumerator AimerPosition()
+	public virtual IEnumerator AimerPosition()
 	{
 		aimerPositionIndex++;
 		int callIndex = aimerPositionIndex;
@@ -578,7 +578,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator FireEffects(bool state)
+	public virtual IEnumerator FireEffects(bool state)
 	{
 		float t = default(float);
 		// A request for the current state returns at once, which keeps the index and fade in
@@ -625,7 +625,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator Idle(bool delay, int callIndex)
+	public virtual IEnumerator Idle(bool delay, int callIndex)
 	{
 		if (delay)
 		{
@@ -669,7 +669,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator Shot()
+	public virtual IEnumerator Shot()
 	{
 		Pathwalk[] targets = targetsInRange;
 		int targetCount = targets.Length;
@@ -761,7 +761,7 @@ public class fireTowerScript : basicTowerScript
 		}
 	}
 
-	public override void AutoControl(bool delay)
+	public virtual void AutoControl(bool delay)
 	{
 		if (lastEnemy == null)
 		{

@@ -24,7 +24,7 @@ public class iceTowerScript : basicTowerScript
     private Pathwalk manualTarget;
     private UnityEngine.AudioSource towerAudio;
 
-    public override void Start()
+    public virtual void Start()
     {
         enemyList = new UnityScript.Lang.Array();
         attacking = false;
@@ -63,7 +63,7 @@ public class iceTowerScript : basicTowerScript
         }
     }
 
-    public override System.Collections.IEnumerator ManualControl(int callIndex)
+    public virtual System.Collections.IEnumerator ManualControl(int callIndex)
     {
         angleIndicatorScript.ai.StartOscillateCharge();
         // Runs until the player leaves first-person view or a newer MouseLook call supersedes this
@@ -110,7 +110,7 @@ public class iceTowerScript : basicTowerScript
         }
     }
 
-    public override System.Collections.IEnumerator ClickToExit(int callIndex)
+    public virtual System.Collections.IEnumerator ClickToExit(int callIndex)
     {
         UnityEngine.RaycastHit hit = new UnityEngine.RaycastHit();
         int originalLayer = towerCollider.layer;
@@ -241,7 +241,7 @@ public class iceTowerScript : basicTowerScript
     }
 
 
-    public override System.Collections.IEnumerator AutoControl(int callIndex)
+    public virtual System.Collections.IEnumerator AutoControl(int callIndex)
     {
         while (!(fpsControls) && callIndex == autoControlIndex)
         {
@@ -272,7 +272,7 @@ public class iceTowerScript : basicTowerScript
     }
 
 
-    public override System.Collections.IEnumerator HomingAttack()
+    public virtual System.Collections.IEnumerator HomingAttack()
     {
         attacking = true;
 
@@ -314,6 +314,7 @@ public class iceTowerScript : basicTowerScript
                 break;
             default:
                 shotAngle = UnityEngine.Vector3.Angle(UnityEngine.Vector3.forward, localDir);
+                shotAngle = UnityEngine.Mathf.Round(shotAngle / angleDelta);
                 shotAngle *= UnityEngine.Mathf.Sign(localDir.x) * angleDelta;
                 break;
         }
@@ -363,7 +364,7 @@ public class iceTowerScript : basicTowerScript
         attacking = false;
     }
 
-    public override System.Collections.IEnumerator WaitForShotTime(float duration)
+    public virtual System.Collections.IEnumerator WaitForShotTime(float duration)
     {
         float timer = 0;
         while (timer < duration)
@@ -373,7 +374,7 @@ public class iceTowerScript : basicTowerScript
         }
     }
 
-    public override System.Collections.IEnumerator ManualAttack()
+    public virtual System.Collections.IEnumerator ManualAttack()
     {
         attacking = true;
         // Aim comes from the first-person camera's forward direction, not from the target's

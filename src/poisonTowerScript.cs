@@ -38,7 +38,7 @@ public class poisonTowerScript : basicTowerScript
 
 	private int aiIndex;
 	
-	public override void Start()
+	public virtual void Start()
 	{
 		enemyList = new UnityScript.Lang.Array();
 
@@ -92,7 +92,7 @@ public class poisonTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator AutoControl(int callIndex)
+	public virtual IEnumerator AutoControl(int callIndex)
 	{
 		yield return new WaitForFixedUpdate();
 
@@ -112,7 +112,7 @@ public class poisonTowerScript : basicTowerScript
 		}	
 	}
 
-	public override IEnumerator AttackInterval()
+	public virtual IEnumerator AttackInterval()
 	{
 		// Bumping aiIndex stops any earlier interval, so only the newest one clears attacking.
 		aiIndex++;
@@ -135,7 +135,7 @@ public class poisonTowerScript : basicTowerScript
 		}
 	}
 	
-	public override IEnumerator ManualControl(int callIndex)
+	public virtual IEnumerator ManualControl(int callIndex)
 	{
 		angleIndicatorScript.ai.StartOscillateCharge();
 		
@@ -162,7 +162,7 @@ public class poisonTowerScript : basicTowerScript
 		}
 	}
 	
-	public override IEnumerator ClickToExit(int callIndex)
+	public virtual IEnumerator ClickToExit(int callIndex)
 	{
 		while (fpsControls && callIndex == manualControlIndex)
 		{
@@ -174,7 +174,7 @@ public class poisonTowerScript : basicTowerScript
 		}
 	}
 
-	public override IEnumerator Attack()
+	public virtual IEnumerator Attack()
 	{
 		attacking = true;
 		puffing = true;
@@ -263,7 +263,7 @@ public class poisonTowerScript : basicTowerScript
 		Destroy(gameObject);
 	}
 
-	public override IEnumerator AxesTrackAnimation()
+	public virtual IEnumerator AxesTrackAnimation()
 	{
 		// Keeps the axis and camera on the animated marker through the view transition and for as
 		// long as the first-person view lasts.

@@ -7,7 +7,7 @@ public class sellBox : MonoBehaviour
 	public virtual void Start()
 	{
 		//for viewing and animation
-		if(sceneControllerScript.gridTower[sceneControllerScript.indexG])
+		if(Boo.Lang.Runtime.RuntimeServices.ToBool(sceneControllerScript.gridTower[sceneControllerScript.indexG]))
 		{
 			// Sale ratio as a whole percentage, e.g. 0.75 gives 75.
 			int ratioP = Mathf.RoundToInt(sceneControllerScript.mazeInfo.towerSaleRatio * 100);	//100.0f percentage

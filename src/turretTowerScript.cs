@@ -47,7 +47,7 @@ public class turretTowerScript : basicTowerScript
     public static float maxAngVel = 4.5F;
     public static float relAngVel = 1.5F;
     public turretTowerScript() { explosionForce = 10.0F; restDelay = 5.0F; shakeVelocity = 0.5F; shakeTime = 0.2F; recoilPos = new Vector3((float) 0, (float) 0, -0.05F); recoilScale = new Vector3(0.85F, 1F, 1F); recoilRelTime = 0.5F; towerSourcePitch = 1.0F; }
-    public override IEnumerator Start()
+    public virtual IEnumerator Start()
     {
         {
             enemyList = new Array();
@@ -79,7 +79,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator LockOnTarget(bool attackOrLook, int callIndex)
+    public virtual IEnumerator LockOnTarget(bool attackOrLook, int callIndex)
     {
         {
             float rotationTime = default(float);
@@ -244,7 +244,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator FireWhenReady(int callIndex)
+    public virtual IEnumerator FireWhenReady(int callIndex)
     {
         {
             yield return (object) new WaitForFixedUpdate();
@@ -310,7 +310,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator ManualControl(int callIndex)
+    public virtual IEnumerator ManualControl(int callIndex)
     {
         angleIndicatorScript.ai.StartOscillateCharge();
         while (true)
@@ -336,7 +336,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator ClickToExit(int callIndex)
+    public virtual IEnumerator ClickToExit(int callIndex)
     {
         int originalLayer = topCollider.layer;
         // Layer 2 is Unity's Ignore Raycast layer; this keeps the camera ray from hitting the
@@ -387,7 +387,7 @@ public class turretTowerScript : basicTowerScript
         topCollider.layer = originalLayer;
     }
 
-    public override IEnumerator ManualAttack()
+    public virtual IEnumerator ManualAttack()
     {
         attacking = true;
         // The charge indicator is refilled over the same interval the shot waits, so its display
@@ -416,7 +416,7 @@ public class turretTowerScript : basicTowerScript
         attacking = false;
     }
 
-    public override IEnumerator WaitForShotTime(float duration)
+    public virtual IEnumerator WaitForShotTime(float duration)
     {
         float timer = 0;
         while (true)
@@ -434,7 +434,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator AnimateGunGraphics(float duration)
+    public virtual IEnumerator AnimateGunGraphics(float duration)
     {
         // Each new recoil bumps the index, so an older recoil animation stops instead of fighting
         // over the gun transforms.
@@ -464,7 +464,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator Attack()
+    public virtual IEnumerator Attack()
     {
         RaycastHit hit = default(RaycastHit);
         Vector3 avePosition = Vector3.zero;
@@ -509,7 +509,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override IEnumerator Idle(bool delay, int callIndex)
+    public virtual IEnumerator Idle(bool delay, int callIndex)
     {
         if (delay)
         {
@@ -650,7 +650,7 @@ public class turretTowerScript : basicTowerScript
         }
     }
 
-    public override void AutoControl(bool delay)
+    public virtual void AutoControl(bool delay)
     {
         if ((UnityEngine.Object) lastEnemy == (UnityEngine.Object) null)
         {

@@ -1,0 +1,162 @@
+// Stand-in for Unity's player loop (not the real engine): fixed steps with physics and FixedUpdate,
+// Start/Update/LateUpdate/OnGUI, Invoke timers, coroutines, end-of-frame destroys and level loads.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    internal static class Engine
+    {
+        internal class Invocation { internal MonoBehaviour owner; internal string method; internal float at; }
+
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Object> pendingDestroy = new List<Object>();
+        internal static readonly List<Object> timedDestroy = new List<Object>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static int levelToLoad = -1;
+        static float fixedTime;
+
+        internal static void Report(Exception e)
+        {
+            EngineHost.exceptions.Add(e);
+            Debug.Log("Exception: " + e);
+        }
+
+        static IEnumerable<MonoBehaviour> Scripts()
+        {
+            foreach (GameObject go in objects.ToArray())
+                if (go.active)
+                    foreach (Component c in go.components.ToArray())
+                    {
+                        MonoBehaviour mb = c as MonoBehaviour;
+                        if (mb && mb.enabled && go.active) yield return mb;
+                    }
+        }
+
+        static void Send(string message)
+        {
+            foreach (MonoBehaviour mb in Scripts()) mb.Call(message);
+        }
+
+        internal static void Frame(float realDelta)
+        {
+            Time.frameCount++;
+            Time.realtimeSinceStartup += realDelta;
+            Time.unscaledDelta = Time.captureFramerate > 0 ? 1f / Time.captureFramerate : realDelta;
+            float delta = Time.unscaledDelta * Time.timeScale;
+            Time.smoothDeltaTime = Time.frameCount == 1 ? delta : Mathf.Lerp(Time.smoothDeltaTime, delta, 0.2f);
+            Input.BeginFrame();
+
+            float frameTime = Time.time + delta;
+            while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= frameTime)
+            {
+                fixedTime += Time.fixedDeltaTime;
+                Time.time = fixedTime;
+                Time.deltaTime = Time.fixedDeltaTime;
+                Physics.Step();
+                Send("FixedUpdate");
+                Resume(co => co.waitFor is WaitForFixedUpdate);
+            }
+            Time.time = frameTime;
+            Time.deltaTime = delta;
+
+            foreach (MonoBehaviour mb in Scripts())
+                if (!mb.started) { mb.started = true; mb.Call("Start"); }
+            Send("Update");
+            foreach (Invocation i in invokes.Where(i => i.at <= Time.time).ToArray())
+            {
+                invokes.Remove(i);
+                if (i.owner) i.owner.Call(i.method);
+            }
+            Resume(co => !(co.waitFor is WaitForFixedUpdate));
+            Send("LateUpdate");
+            GUI.BeginFrame();
+            Send("OnGUI");
+            EndOfFrame();
+        }
+
+        static void Resume(Func<Coroutine, bool> which)
+        {
+            foreach (Coroutine co in coroutines.ToArray())
+                if (!co.done && co.lastFrame != Time.frameCount && which(co) && Ready(co)) Step(co);
+            coroutines.RemoveAll(co => co.done);
+        }
+
+        static bool Ready(Coroutine co)
+        {
+            object w = co.waitFor;
+            if (w is WaitForSeconds) return Time.time >= co.resumeAt;
+            if (w is Coroutine) return ((Coroutine)w).done;
+            if (w is WWW) return ((WWW)w).WaitUntilDone();
+            return true;
+        }
+
+        // Runs a coroutine to its next yield and records what it waits for.
+        internal static void Step(Coroutine co)
+        {
+            co.lastFrame = Time.frameCount;
+            while (!co.done)
+            {
+                if (!co.owner || !co.owner.gameObject.active) { co.done = true; return; }
+                IEnumerator routine = co.routines.Peek();
+                bool more;
+                try { more = routine.MoveNext(); }
+                catch (Exception e) { Report(e); co.done = true; return; }
+                if (!more)
+                {
+                    co.routines.Pop();
+                    if (co.routines.Count == 0) co.done = true;
+                    continue;
+                }
+                object w = routine.Current;
+                if (w is IEnumerator) { co.routines.Push((IEnumerator)w); continue; }
+                co.waitFor = w;
+                if (w is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)w).seconds;
+                return;
+            }
+        }
+
+        static void EndOfFrame()
+        {
+            foreach (Object o in timedDestroy.Where(o => o.destroyAt <= Time.time).ToArray())
+            {
+                timedDestroy.Remove(o);
+                pendingDestroy.Add(o);
+            }
+            while (pendingDestroy.Count > 0)
+            {
+                Object[] batch = pendingDestroy.ToArray();
+                pendingDestroy.Clear();
+                foreach (Object o in batch) if (!ReferenceEquals(o, null)) o.DestroyNow();
+            }
+            coroutines.RemoveAll(co => co.done || !co.owner);
+            if (levelToLoad >= 0) LoadLevel();
+        }
+
+        static void LoadLevel()
+        {
+            int level = levelToLoad;
+            levelToLoad = -1;
+            foreach (GameObject go in objects.ToArray())
+                if (!go.destroyed && go.transform.parentTransform == null && !go.keep) go.DestroyNow();
+            EngineHost.levelsLoaded.Add(level);
+            if (EngineHost.levels.TryGetValue(level, out Action build)) build();
+            foreach (MonoBehaviour mb in Scripts()) mb.Call("OnLevelWasLoaded", level);
+        }
+
+        internal static void Reset()
+        {
+            foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+            objects.Clear();
+            pendingDestroy.Clear();
+            timedDestroy.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            levelToLoad = -1;
+            fixedTime = 0;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in for Unity 3's GUIText, GUITexture and TextMesh (not the real engine): plain components
+// that keep what is set; nothing is drawn.
+namespace UnityEngine
+{
+    public class GUIElement : Behaviour { }
+
+    public sealed class GUIText : GUIElement
+    {
+        private Material textMaterial;
+
+        public string text { get; set; } = "";
+
+        // Unity falls back to the font's material; here each text makes its own on first use.
+        public Material material
+        {
+            get
+            {
+                if (textMaterial == null) textMaterial = new Material(Shader.Find("GUI/Text Shader"));
+                return textMaterial;
+            }
+            set { textMaterial = value; }
+        }
+    }
+
+    public sealed class GUITexture : GUIElement
+    {
+        public Texture texture { get; set; }
+        public Rect pixelInset { get; set; }
+        public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+    }
+
+    public sealed class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+    }
+}

@@ -1,0 +1,252 @@
+// Stand-in for Unity 3's GameObject and Component (not the real engine): components, the Unity 3
+// activation model (each object's own `active`), Awake/OnEnable/OnDisable/OnDestroy, cloning.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool keep;
+        private bool isActive = true;
+        private string tagName = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name)
+        {
+            this.name = name;
+            components.Add(new Transform { go = this });
+            Engine.objects.Add(this);
+        }
+
+        private GameObject(bool clone) { }
+
+        public Transform transform { get { return (Transform)components[0]; } }
+        public int layer { get; set; }
+        public string tag { get { return tagName; } set { tagName = value; } }
+        public bool CompareTag(string tag) { return tagName == tag; }
+
+        public bool active
+        {
+            get { return isActive; }
+            set
+            {
+                if (value == isActive) return;
+                isActive = value;
+                if (value) Activate(); else Deactivate();
+            }
+        }
+
+        public void SetActiveRecursively(bool state)
+        {
+            active = state;
+            foreach (Transform child in transform.children.ToArray()) child.gameObject.SetActiveRecursively(state);
+        }
+
+        internal void Activate()
+        {
+            foreach (Component c in components.ToArray()) c.OnActivated();
+        }
+
+        void Deactivate()
+        {
+            foreach (Component c in components.ToArray()) c.OnDeactivated();
+        }
+
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
+        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
+        public Collider collider { get { return GetComponent<Collider>(); } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
+
+        public Component AddComponent(Type type)
+        {
+            Component c = (Component)Activator.CreateInstance(type);
+            c.go = this;
+            components.Add(c);
+            if (isActive) c.OnActivated();
+            return c;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+
+        public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
+            return null;
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            if (isActive)
+            {
+                Component c = GetComponent(type);
+                if (c) return c;
+            }
+            foreach (Transform child in transform.children)
+            {
+                Component c = child.gameObject.GetComponentInChildren(type);
+                if (c) return c;
+            }
+            return null;
+        }
+
+        public Component[] GetComponentsInChildren(Type type)
+        {
+            List<Component> found = new List<Component>();
+            CollectComponents(type, found);
+            System.Array result = System.Array.CreateInstance(type, found.Count);
+            for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
+            return result as Component[] ?? found.ToArray();
+        }
+
+        void CollectComponents(Type type, List<Component> found)
+        {
+            if (isActive) found.AddRange(components.Where(c => !c.destroyed && type.IsInstanceOfType(c)));
+            foreach (Transform child in transform.children) child.gameObject.CollectComponents(type, found);
+        }
+
+        // Sends a message to every script on this object; methods returning IEnumerator run as coroutines.
+        internal void Message(string method, params object[] args)
+        {
+            foreach (Component c in components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb && isActive) mb.Call(method, args);
+            }
+        }
+
+        internal GameObject CloneHierarchy(Transform parent, Dictionary<Object, Object> map = null)
+        {
+            bool top = map == null;
+            if (top) map = new Dictionary<Object, Object>();
+            GameObject copy = new GameObject(true) { name = name, layer = layer, tagName = tagName, isActive = isActive };
+            map[this] = copy;
+            foreach (Component c in components)
+            {
+                if (c.destroyed) continue;
+                Component cc = (Component)Activator.CreateInstance(c.GetType());
+                cc.go = copy;
+                copy.components.Add(cc);
+                map[c] = cc;
+            }
+            Engine.objects.Add(copy);
+            Transform t = copy.transform;
+            t.localPosition = transform.localPosition;
+            t.localRotation = transform.localRotation;
+            t.localScale = transform.localScale;
+            if (parent != null) { t.parentTransform = parent; parent.children.Add(t); }
+            foreach (Transform child in transform.children) child.gameObject.CloneHierarchy(t, map);
+            if (top)
+                foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+                    if (pair.Key is Component) ((Component)pair.Key).CopyFieldsTo((Component)pair.Value, map);
+            return copy;
+        }
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            Transform t = transform;
+            foreach (Transform child in t.children.ToArray()) child.gameObject.DestroyNow();
+            foreach (Component c in components.ToArray()) c.DestroyNow();
+            destroyed = true;
+            Engine.objects.Remove(this);
+            if (t.parentTransform != null) t.parentTransform.children.Remove(t);
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+
+        public GameObject gameObject { get { return go; } }
+        public Transform transform { get { return go.transform; } }
+        public Rigidbody rigidbody { get { return go.GetComponent<Rigidbody>(); } }
+        public Renderer renderer { get { return go.GetComponent<Renderer>(); } }
+        public Light light { get { return go.GetComponent<Light>(); } }
+        public GUITexture guiTexture { get { return go.GetComponent<GUITexture>(); } }
+        public ConstantForce constantForce { get { return go.GetComponent<ConstantForce>(); } }
+        public Collider collider { get { return go.GetComponent<Collider>(); } }
+        public Camera camera { get { return go.GetComponent<Camera>(); } }
+        public AudioSource audio { get { return go.GetComponent<AudioSource>(); } }
+        public Animation animation { get { return go.GetComponent<Animation>(); } }
+        public string tag { get { return go.tag; } }
+
+        public Component GetComponent(Type type) { return go.GetComponent(type); }
+        public Component GetComponent(string type) { return go.GetComponent(type); }
+        public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
+        public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
+        public Component[] GetComponentsInChildren(Type type) { return go.GetComponentsInChildren(type); }
+        public bool CompareTag(string tag) { return go.CompareTag(tag); }
+
+        public void SendMessage(string methodName, object value) { go.Message(methodName, value); }
+
+        internal virtual void OnActivated() { }
+        internal virtual void OnDeactivated() { }
+
+        // What Instantiate copies: a script's serialized fields (public ones), a built-in component's state.
+        internal void CopyFieldsTo(Component copy, Dictionary<Object, Object> map)
+        {
+            for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
+            {
+                bool script = t.Assembly != typeof(Component).Assembly;
+                if (!script && (t == typeof(MonoBehaviour) || t == typeof(Transform))) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (script && (!f.IsPublic || f.IsDefined(typeof(NonSerializedAttribute)))) continue;
+                    f.SetValue(copy, Remap(f.GetValue(this), map));
+                }
+            }
+            copy.AfterCopy();
+        }
+
+        static object Remap(object value, Dictionary<Object, Object> map)
+        {
+            Object o = value as Object;
+            if (!ReferenceEquals(o, null)) return map.TryGetValue(o, out Object mapped) ? mapped : o;
+            System.Array array = value as System.Array;
+            if (array == null || !typeof(Object).IsAssignableFrom(array.GetType().GetElementType())) return value;
+            System.Array copy = (System.Array)array.Clone();
+            for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+            return copy;
+        }
+
+        // A built-in component that owns collections gives the copy its own here.
+        internal virtual void AfterCopy() { }
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            OnDeactivated();
+            destroyed = true;
+            go.components.Remove(this);
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        private bool isEnabled = true;
+
+        public bool enabled
+        {
+            get { return isEnabled; }
+            set
+            {
+                if (value == isEnabled) return;
+                isEnabled = value;
+                if (go != null && go.active) EnabledChanged(value);
+            }
+        }
+
+        internal virtual void EnabledChanged(bool value) { }
+    }
+}
