@@ -1,11 +1,12 @@
 // Stand-in only (not Unity API): the host's part. Tests and the example run the loop, queue input,
-// set the screen, give builders for levels and reset all engine state here; src/ never uses it.
+// set the screen, give builders for levels, make blank clips and reset all engine state here;
+// src/ never uses it.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public static partial class EngineHost
+    public static class EngineHost
     {
         public static readonly List<string> log = new List<string>();
         public static Action<string> onLog;
@@ -52,6 +53,53 @@ namespace UnityEngine
             levelsLoaded.Clear();
             levels.Clear();
             quit = false;
+        }
+
+        // Presses and releases take effect at the start of the next frame.
+        public static void PressKey(string key) { Input.keys.Queue(key, true); }
+        public static void ReleaseKey(string key) { Input.keys.Queue(key, false); }
+        public static void PressButton(string button) { Input.buttons.Queue(button, true); }
+        public static void ReleaseButton(string button) { Input.buttons.Queue(button, false); }
+        public static void SetAxis(string axis, float value) { Input.axes[axis] = value; }
+        public static void SetMouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); }
+
+        // A click for the button (or selection-grid cell) with this label, or with this control name;
+        // it waits until such a control is drawn enabled.
+        public static void Click(string labelOrName) { GUI.clicks.Add(labelOrName); }
+
+        // Text for the next TextField with this control name or this current text.
+        public static void TypeText(string nameOrText, string text)
+        {
+            GUI.typed.Add(new KeyValuePair<string, string>(nameOrText, text));
+        }
+
+        // Event.current during the next frame's OnGUI, e.g. SendKeyEvent("return", EventType.KeyUp).
+        public static void SendKeyEvent(string key, EventType type)
+        {
+            Event e = Event.KeyboardEvent(key);
+            e.type = type;
+            GUI.nextEvent = e;
+        }
+
+        public static void SetScreen(int width, int height, bool fullScreen, int desktopWidth = 1920, int desktopHeight = 1080)
+        {
+            Screen.SetResolution(width, height, fullScreen);
+            Screen.desktop = Screen.Size(desktopWidth, desktopHeight);
+        }
+
+        // Blank assets: there are no sound or animation files.
+        public static AudioClip MakeClip(string name, float length)
+        {
+            return new AudioClip { name = name, length = length };
+        }
+
+        // The first clip added becomes the animation's default clip.
+        public static AnimationState AddClip(Animation animation, string name, float length)
+        {
+            AnimationState state = new AnimationState(new AnimationClip { name = name, length = length });
+            animation.states.Add(state);
+            if (animation.clip == null) animation.clip = state.clip;
+            return state;
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input (not the real engine): keys, virtual buttons, axes and the mouse
-// position are what the host sets (EngineHost.Input.cs); presses and releases queued between frames
+// position are what the host sets (EngineHost); presses and releases queued between frames
 // become this frame's down/up state when the loop calls BeginFrame.
 using System.Collections.Generic;
 
