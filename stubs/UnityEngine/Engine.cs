@@ -18,6 +18,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static int levelToLoad = -1;
         static float fixedTime;
+        static int step;
 
         internal static void Report(Exception e)
         {
@@ -54,6 +55,7 @@ namespace UnityEngine
             while (Time.fixedDeltaTime > 0 && fixedTime + Time.fixedDeltaTime <= frameTime)
             {
                 fixedTime += Time.fixedDeltaTime;
+                step++;
                 Time.time = fixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 Physics.Step();
@@ -62,6 +64,7 @@ namespace UnityEngine
             }
             Time.time = frameTime;
             Time.deltaTime = delta;
+            step++;
 
             foreach (MonoBehaviour mb in Scripts())
                 if (!mb.started) { mb.started = true; mb.Call("Start"); }
@@ -81,7 +84,7 @@ namespace UnityEngine
         static void Resume(Func<Coroutine, bool> which)
         {
             foreach (Coroutine co in coroutines.ToArray())
-                if (!co.done && co.lastFrame != Time.frameCount && which(co) && Ready(co)) Step(co);
+                if (!co.done && co.lastStep != step && which(co) && Ready(co)) Step(co);
             coroutines.RemoveAll(co => co.done);
         }
 
@@ -97,7 +100,7 @@ namespace UnityEngine
         // Runs a coroutine to its next yield and records what it waits for.
         internal static void Step(Coroutine co)
         {
-            co.lastFrame = Time.frameCount;
+            co.lastStep = step;
             while (!co.done)
             {
                 if (!co.owner || !co.owner.gameObject.active) { co.done = true; return; }

@@ -52,6 +52,13 @@ namespace UnityEngine
             foreach (Component c in components.ToArray()) c.OnActivated();
         }
 
+        // A clone wakes every active object of its hierarchy.
+        internal void ActivateHierarchy()
+        {
+            if (isActive) Activate();
+            foreach (Transform child in transform.children.ToArray()) child.gameObject.ActivateHierarchy();
+        }
+
         void Deactivate()
         {
             foreach (Component c in components.ToArray()) c.OnDeactivated();

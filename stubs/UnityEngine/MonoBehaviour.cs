@@ -23,7 +23,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal object waitFor;
         internal float resumeAt;
-        internal int lastFrame;
+        internal int lastStep;
         internal bool done;
     }
 

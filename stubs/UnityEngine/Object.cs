@@ -37,7 +37,7 @@ namespace UnityEngine
             if (go == null) return original.CopyObject();
             GameObject copy = go.CloneHierarchy(null);
             copy.name = go.name + "(Clone)";
-            if (copy.active) copy.Activate();
+            copy.ActivateHierarchy();
             return copy;
         }
 
@@ -48,7 +48,7 @@ namespace UnityEngine
             copy.name = go.name + "(Clone)";
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            if (copy.active) copy.Activate();
+            copy.ActivateHierarchy();
             return original is Component ? (Object)copy.GetComponent(original.GetType()) : copy;
         }
 
