@@ -21,8 +21,7 @@ public class captureScript : MonoBehaviour {
 		
 		count = 1;
 		// Skips over folders that already exist, so count ends up at the first free number.
-		while (Directory.Exists(realFolder)) {
-			realFolder = folder + count;
+		while (Directory.Exists(folder + count)) {
 			count = count + 1;
 		}
 	}

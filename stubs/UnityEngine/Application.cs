@@ -134,6 +134,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public RequireComponent(Type requiredComponent) { }
+        internal readonly Type type;
+
+        public RequireComponent(Type requiredComponent) { type = requiredComponent; }
     }
 }

@@ -12,6 +12,7 @@ namespace UnityEngine
         internal class Invocation { internal MonoBehaviour owner; internal string method; internal float at; }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Object> assets = new List<Object>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<Object> timedDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -19,6 +20,7 @@ namespace UnityEngine
         internal static int levelToLoad = -1;
         static float fixedTime;
         static int step;
+        static GameObject mouseOver, mouseDown;
 
         internal static void Report(Exception e)
         {
@@ -37,9 +39,52 @@ namespace UnityEngine
                     }
         }
 
+        // As Unity, a script's Start comes before its first FixedUpdate, Update or LateUpdate.
         static void Send(string message)
         {
-            foreach (MonoBehaviour mb in Scripts()) mb.Call(message);
+            foreach (MonoBehaviour mb in Scripts())
+            {
+                if (!mb.started) { mb.started = true; mb.Call("Start"); }
+                mb.Call(message);
+            }
+        }
+
+        // The mouse messages, before Update: the topmost GUITexture under the mouse, else the collider
+        // the main camera's ray hits. The left mouse button is the Fire1 button.
+        static void MouseEvents()
+        {
+            GameObject hit = MouseTarget();
+            if (hit != mouseOver)
+            {
+                if (mouseOver) mouseOver.Message("OnMouseExit");
+                if (hit) hit.Message("OnMouseEnter");
+                mouseOver = hit;
+            }
+            if (hit) hit.Message("OnMouseOver");
+            if (mouseDown && Input.GetButton("Fire1")) mouseDown.Message("OnMouseDrag");
+            else if (mouseDown)
+            {
+                mouseDown.Message("OnMouseUp");
+                mouseDown = null;
+            }
+            if (hit && Input.GetButtonDown("Fire1"))
+            {
+                mouseDown = hit;
+                hit.Message("OnMouseDown");
+            }
+        }
+
+        static GameObject MouseTarget()
+        {
+            Vector3 mouse = Input.mousePosition;
+            GUITexture top = null;
+            foreach (GUITexture t in Object.FindObjectsOfType(typeof(GUITexture)))
+                if (t.enabled && t.Contains(mouse) && (!top || t.transform.position.z > top.transform.position.z)) top = t;
+            if (top) return top.gameObject;
+            Camera camera = Camera.main;
+            RaycastHit hit;
+            if (camera && Physics.Raycast(camera.ScreenPointToRay(mouse), out hit, camera.farClipPlane, ~(1 << 2))) return hit.collider.gameObject;
+            return null;
         }
 
         internal static void Frame(float realDelta)
@@ -66,6 +111,7 @@ namespace UnityEngine
             Time.deltaTime = delta;
             step++;
 
+            MouseEvents();
             foreach (MonoBehaviour mb in Scripts())
                 if (!mb.started) { mb.started = true; mb.Call("Start"); }
             Send("Update");
@@ -152,8 +198,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+            // Unloaded as a level is, so scripts see OnDestroy.
+            foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parentTransform == null) go.DestroyNow();
             objects.Clear();
+            assets.Clear();
+            mouseOver = mouseDown = null;
             pendingDestroy.Clear();
             timedDestroy.Clear();
             coroutines.Clear();

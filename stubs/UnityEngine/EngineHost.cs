@@ -87,6 +87,14 @@ namespace UnityEngine
             Screen.desktop = Screen.Size(desktopWidth, desktopHeight);
         }
 
+        // A prefab as a scene holds one: build it inactive, set its fields, then hand it here. It is taken
+        // out of the scene and marked active without waking, so Instantiate makes woken clones.
+        public static GameObject MakePrefab(GameObject go)
+        {
+            go.MakePrefab();
+            return go;
+        }
+
         // Blank assets: there are no sound or animation files.
         public static AudioClip MakeClip(string name, float length)
         {

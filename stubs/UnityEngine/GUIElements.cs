@@ -27,6 +27,16 @@ namespace UnityEngine
         public Texture texture { get; set; }
         public Rect pixelInset { get; set; }
         public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+
+        // Its screen rectangle: centred on the position, as wide as the scale (1 = the screen) plus the inset.
+        internal bool Contains(Vector3 screenPoint)
+        {
+            Vector3 p = transform.position, s = transform.localScale;
+            Rect inset = pixelInset;
+            float w = s.x * Screen.width, h = s.y * Screen.height;
+            return new Rect(p.x * Screen.width - 0.5f * w + inset.x, p.y * Screen.height - 0.5f * h + inset.y,
+                w + inset.width, h + inset.height).Contains(screenPoint);
+        }
     }
 
     public sealed class TextMesh : Component

@@ -1,6 +1,7 @@
 // Stand-in for Unity 3's GameObject and Component (not the real engine): components, the Unity 3
 // activation model (each object's own `active`), Awake/OnEnable/OnDisable/OnDestroy, cloning.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -52,6 +53,14 @@ namespace UnityEngine
             foreach (Component c in components.ToArray()) c.OnActivated();
         }
 
+        // Out of the scene, active but not woken: a prefab asset.
+        internal void MakePrefab(bool root = true)
+        {
+            if (root) isActive = true;
+            Engine.objects.Remove(this);
+            foreach (Transform child in transform.children) child.gameObject.MakePrefab(false);
+        }
+
         // A clone wakes every active object of its hierarchy.
         internal void ActivateHierarchy()
         {
@@ -71,6 +80,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(r.type) == null) AddComponent(r.type);
             Component c = (Component)Activator.CreateInstance(type);
             c.go = this;
             components.Add(c);
@@ -111,9 +122,7 @@ namespace UnityEngine
         {
             List<Component> found = new List<Component>();
             CollectComponents(type, found);
-            System.Array result = System.Array.CreateInstance(type, found.Count);
-            for (int i = 0; i < found.Count; i++) result.SetValue(found[i], i);
-            return result as Component[] ?? found.ToArray();
+            return (Component[])TypedArray(type, found);
         }
 
         void CollectComponents(Type type, List<Component> found)
@@ -176,6 +185,7 @@ namespace UnityEngine
         internal GameObject go;
 
         public GameObject gameObject { get { return go; } }
+        public override string name { get { return go.name; } set { go.name = value; } }
         public Transform transform { get { return go.transform; } }
         public Rigidbody rigidbody { get { return go.GetComponent<Rigidbody>(); } }
         public Renderer renderer { get { return go.GetComponent<Renderer>(); } }
@@ -209,21 +219,31 @@ namespace UnityEngine
                 if (!script && (t == typeof(MonoBehaviour) || t == typeof(Transform))) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (script && (!f.IsPublic || f.IsDefined(typeof(NonSerializedAttribute)))) continue;
+                    if (script && (!f.IsPublic || f.IsDefined(typeof(NonSerializedAttribute)) || !Serialized(f.FieldType))) continue;
                     f.SetValue(copy, Remap(f.GetValue(this), map));
                 }
             }
             copy.AfterCopy();
         }
 
+        // What Unity serializes: values, strings, Objects, arrays and Lists of them, serializable classes
+        // (the engine's own among them) but no other collections; the rest keeps the clone's initial value.
+        static bool Serialized(Type t)
+        {
+            if (t.IsArray) return Serialized(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t != typeof(object) && (t.IsSerializable || t.Assembly == typeof(Object).Assembly) && !typeof(IEnumerable).IsAssignableFrom(t);
+        }
+
+        // Arrays and lists are copied; references into the cloned hierarchy point at the clone's parts.
         static object Remap(object value, Dictionary<Object, Object> map)
         {
             Object o = value as Object;
             if (!ReferenceEquals(o, null)) return map.TryGetValue(o, out Object mapped) ? mapped : o;
-            System.Array array = value as System.Array;
-            if (array == null || !typeof(Object).IsAssignableFrom(array.GetType().GetElementType())) return value;
-            System.Array copy = (System.Array)array.Clone();
-            for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+            if (!(value is System.Array || value is IList && value.GetType().IsGenericType)) return value;
+            IList copy = value is System.Array ? (IList)((System.Array)value).Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
+            for (int i = 0; i < copy.Count; i++) copy[i] = Remap(copy[i], map);
             return copy;
         }
 

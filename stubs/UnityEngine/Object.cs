@@ -13,7 +13,13 @@ namespace UnityEngine
         internal float destroyAt = -1;
         private string objectName = "";
 
-        public string name { get { return objectName; } set { objectName = value; } }
+        // Assets (materials, textures, clips...) are found by FindObjectsOfType as Unity finds loaded ones.
+        public Object()
+        {
+            if (!(this is GameObject) && !(this is Component)) Engine.assets.Add(this);
+        }
+
+        public virtual string name { get { return objectName; } set { objectName = value; } }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -57,6 +63,7 @@ namespace UnityEngine
         {
             Object copy = (Object)MemberwiseClone();
             copy.name = name + "(Clone)";
+            Engine.assets.Add(copy);
             return copy;
         }
 
@@ -77,7 +84,7 @@ namespace UnityEngine
 
         public static Object[] FindObjectsOfType(Type type)
         {
-            List<Object> found = new List<Object>();
+            List<Object> found = Engine.assets.Where(a => !a.destroyed && type.IsInstanceOfType(a)).ToList();
             foreach (GameObject go in Engine.objects.ToArray())
             {
                 if (!go || !go.active) continue;
@@ -85,10 +92,22 @@ namespace UnityEngine
                 foreach (Component c in go.components)
                     if (c && type.IsInstanceOfType(c)) found.Add(c);
             }
-            return found.ToArray();
+            return (Object[])TypedArray(type, found);
+        }
+
+        // An array of the asked type, as Unity returns, so callers can cast it to that type's array.
+        internal static System.Array TypedArray(Type type, System.Collections.IList items)
+        {
+            System.Array result = System.Array.CreateInstance(type, items.Count);
+            items.CopyTo(result, 0);
+            return result;
         }
 
         // Actually destroys the object (called at the end of the frame).
-        internal virtual void DestroyNow() { destroyed = true; }
+        internal virtual void DestroyNow()
+        {
+            destroyed = true;
+            Engine.assets.Remove(this);
+        }
     }
 }
