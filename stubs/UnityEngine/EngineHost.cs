@@ -64,10 +64,10 @@ namespace UnityEngine
         public static void SetMouse(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); }
 
         // A click for the button (or selection-grid cell) with this label, or with this control name;
-        // it waits until such a control is drawn enabled.
+        // it waits until such a control is drawn, and is lost if that control is disabled.
         public static void Click(string labelOrName) { GUI.clicks.Add(labelOrName); }
 
-        // Text for the next TextField with this control name or this current text.
+        // Text for the next TextField with this control name or this current text (lost if disabled).
         public static void TypeText(string nameOrText, string text)
         {
             GUI.typed.Add(new KeyValuePair<string, string>(nameOrText, text));

@@ -87,12 +87,13 @@ namespace UnityEngine
             return name;
         }
 
+        // A click on a disabled control is lost, as in Unity.
         static bool TakeClick(string name, string label)
         {
-            if (!enabled) return false;
             int i = clicks.FindIndex(c => c == name || c == label);
             if (i < 0) return false;
             clicks.RemoveAt(i);
+            if (!enabled) return false;
             changed = true;
             return true;
         }
@@ -108,11 +109,11 @@ namespace UnityEngine
         public static string TextField(Rect position, string text, GUIStyle style)
         {
             string name = TakeName();
-            if (!enabled) return text;
             int i = typed.FindIndex(t => t.Key == name || t.Key == text);
             if (i < 0) return text;
             string value = typed[i].Value;
             typed.RemoveAt(i);
+            if (!enabled) return text;
             if (value != text) changed = true;
             return value;
         }
@@ -121,11 +122,11 @@ namespace UnityEngine
         public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount)
         {
             TakeName();
-            if (!enabled) return selected;
             int i = clicks.FindIndex(c => Array.IndexOf(texts, c) >= 0);
             if (i < 0) return selected;
             int index = Array.IndexOf(texts, clicks[i]);
             clicks.RemoveAt(i);
+            if (!enabled) return selected;
             changed = true;
             return index;
         }

@@ -236,15 +236,41 @@ namespace UnityEngine
                 || t != typeof(object) && (t.IsSerializable || t.Assembly == typeof(Object).Assembly) && !typeof(IEnumerable).IsAssignableFrom(t);
         }
 
-        // Arrays and lists are copied; references into the cloned hierarchy point at the clone's parts.
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        // Arrays, lists and serializable classes are copied by value; references into the cloned
+        // hierarchy point at the clone's parts.
         static object Remap(object value, Dictionary<Object, Object> map)
         {
             Object o = value as Object;
             if (!ReferenceEquals(o, null)) return map.TryGetValue(o, out Object mapped) ? mapped : o;
-            if (!(value is System.Array || value is IList && value.GetType().IsGenericType)) return value;
-            IList copy = value is System.Array ? (IList)((System.Array)value).Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
-            for (int i = 0; i < copy.Count; i++) copy[i] = Remap(copy[i], map);
+            if (value == null || value is string || value.GetType().IsValueType) return value;
+            if (value is System.Array || value is IList && value.GetType().IsGenericType)
+            {
+                IList list = value is System.Array ? (IList)((System.Array)value).Clone() : (IList)Activator.CreateInstance(value.GetType(), value);
+                for (int i = 0; i < list.Count; i++) list[i] = Remap(list[i], map);
+                return list;
+            }
+            if (!Serialized(value.GetType())) return value;
+            object copy = memberwiseClone.Invoke(value, null);
+            for (Type t = value.GetType(); t != null; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(copy, Remap(f.GetValue(copy), map));
             return copy;
+        }
+
+        // As Unity's serializer leaves a script: no serialized string, array, list or class field is null.
+        internal void FillSerialized()
+        {
+            for (Type t = GetType(); t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    Type type = f.FieldType;
+                    if (f.GetValue(this) != null || f.IsDefined(typeof(NonSerializedAttribute)) || !Serialized(type) || typeof(Object).IsAssignableFrom(type)) continue;
+                    if (type == typeof(string)) f.SetValue(this, "");
+                    else if (type.IsArray) f.SetValue(this, System.Array.CreateInstance(type.GetElementType(), 0));
+                    else if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null) f.SetValue(this, Activator.CreateInstance(type, true));
+                }
         }
 
         // A built-in component that owns collections gives the copy its own here.

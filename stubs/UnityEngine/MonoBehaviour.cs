@@ -58,7 +58,12 @@ namespace UnityEngine
 
         internal override void OnActivated()
         {
-            if (!awoken) { awoken = true; Call("Awake"); }
+            if (!awoken)
+            {
+                awoken = true;
+                FillSerialized();
+                Call("Awake");
+            }
             if (enabled && go.active && !destroyed) Call("OnEnable");
         }
 
