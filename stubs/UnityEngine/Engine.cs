@@ -49,7 +49,7 @@ namespace UnityEngine
             }
         }
 
-        // The mouse messages, before Update: the topmost GUITexture under the mouse, else the collider
+        // The mouse messages, before Update: the topmost GUI element under the mouse, else the collider
         // the main camera's ray hits. The left mouse button is the Fire1 button.
         static void MouseEvents()
         {
@@ -77,8 +77,8 @@ namespace UnityEngine
         static GameObject MouseTarget()
         {
             Vector3 mouse = Input.mousePosition;
-            GUITexture top = null;
-            foreach (GUITexture t in Object.FindObjectsOfType(typeof(GUITexture)))
+            GUIElement top = null;
+            foreach (GUIElement t in Object.FindObjectsOfType(typeof(GUIElement)))
                 if (t.enabled && t.Contains(mouse) && (!top || t.transform.position.z > top.transform.position.z)) top = t;
             if (top) return top.gameObject;
             Camera camera = Camera.main;

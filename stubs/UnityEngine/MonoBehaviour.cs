@@ -52,6 +52,7 @@ namespace UnityEngine
             object result = null;
             try { result = m.Invoke(this, args); }
             catch (TargetInvocationException e) { Engine.Report(e.InnerException); return null; }
+            catch (ArgumentException e) { Engine.Report(e); return null; }
             IEnumerator routine = result as IEnumerator;
             return routine != null ? StartCoroutine(routine) : result;
         }
