@@ -40,11 +40,18 @@ namespace UnityEngine
         }
 
         // As Unity, a script's Start comes before its first FixedUpdate, Update or LateUpdate.
+        static void Start(MonoBehaviour mb)
+        {
+            if (mb.started) return;
+            mb.started = true;
+            mb.Call("Start");
+        }
+
         static void Send(string message)
         {
             foreach (MonoBehaviour mb in Scripts())
             {
-                if (!mb.started) { mb.started = true; mb.Call("Start"); }
+                Start(mb);
                 mb.Call(message);
             }
         }
@@ -112,8 +119,7 @@ namespace UnityEngine
             step++;
 
             MouseEvents();
-            foreach (MonoBehaviour mb in Scripts())
-                if (!mb.started) { mb.started = true; mb.Call("Start"); }
+            foreach (MonoBehaviour mb in Scripts()) Start(mb);
             Send("Update");
             foreach (Invocation i in invokes.Where(i => i.at <= Time.time).ToArray())
             {
