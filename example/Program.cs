@@ -44,6 +44,7 @@ class Program
             for (; levels < EngineHost.levelsLoaded.Count; levels++)
                 Console.WriteLine($"{Time.realtimeSinceStartup:0.00}s level {EngineHost.levelsLoaded[levels]} loaded");
         }
+        Console.WriteLine("prefs: Version " + PlayerPrefs.GetString("Version") + ", numberOfLaunches " + PlayerPrefs.GetInt("numberOfLaunches"));
         Console.WriteLine("latest version found: " + gameControllerScript.latestVersion + ", newer: " + gameControllerScript.displayVersionDialog);
         Console.WriteLine("screen: " + Screen.width + "x" + Screen.height + ", music track: " + gameControllerScript.currentMusicTrack);
     }

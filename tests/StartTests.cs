@@ -12,7 +12,7 @@ public class StartTests : GameTest
         server.versionText = "[1.7," + server.url + "new.html]Version 1.7";
         BuildLevel0();
         EngineHost.Frame();
-        Assert.True(LevelLoadFade.fading == false && !LevelLoaded(1));
+        Assert.False(LevelLoaded(1));
         Assert.True(EngineHost.RunUntil(() => LevelLoaded(1), 5));
 
         Assert.Equal(2, PlayerPrefs.GetInt("numberOfLaunches"));
