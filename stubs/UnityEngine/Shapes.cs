@@ -19,7 +19,6 @@ namespace UnityEngine
             this.a = a;
         }
 
-
         public static Color white => new Color(1f, 1f, 1f, 1f);
         public static Color black => new Color(0f, 0f, 0f, 1f);
         public static Color red => new Color(1f, 0f, 0f, 1f);
@@ -128,7 +127,6 @@ namespace UnityEngine
         public Vector3 origin { get; }
         public Vector3 direction { get; }
 
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct LayerMask
