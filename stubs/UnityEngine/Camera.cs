@@ -7,8 +7,8 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float farClipPlane { get; set; } = 1000;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float fieldOfView { get; set; } = 60;
+        internal float nearClipPlane { get; set; } = 0.3f;
+        internal float fieldOfView { get; set; } = 60;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 
         // The first enabled camera tagged MainCamera on an active object, else the first enabled one.

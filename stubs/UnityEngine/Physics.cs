@@ -113,7 +113,7 @@ namespace UnityEngine
     {
         public float mass { get; set; } = 1;
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
+        internal bool useGravity { get; set; } = true;
         public Vector3 velocity { get; set; } = Vector3.zero;
         public Vector3 angularVelocity { get; set; } = Vector3.zero;
 
