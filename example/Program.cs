@@ -21,7 +21,7 @@ class Program
         EngineHost.onLog = line => Console.WriteLine("log: " + line);
         EngineHost.levels[1] = BuildLogoScene;
 
-        GameObject main = new GameObject("Main Camera") { active = false, tag = "MainCamera" };
+        GameObject main = new GameObject("Main Camera") { active = false };
         main.AddComponent(typeof(Camera));
         AudioSource music = (AudioSource)main.AddComponent(typeof(AudioSource));
         main.AddComponent(typeof(ScreenMethods));

@@ -1,7 +1,9 @@
 // Test helpers: a fresh engine per test, objects built the way a scene builds them, and the
 // level-0 object of the start with the server stand-in behind the version and server URLs.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using StandIns;
 using UnityEngine;
 using Xunit;
@@ -43,7 +45,6 @@ public abstract class GameTest : IDisposable
     {
         return Build<gameControllerScript>("Main Camera", gc =>
         {
-            gc.gameObject.tag = "MainCamera";
             gc.musicSource = gc.audio;
             gc.musicTracks = new AudioClip[9];
             for (int i = 0; i < gc.musicTracks.Length; i++) gc.musicTracks[i] = EngineHost.MakeClip("track" + i, 120);
@@ -54,5 +55,246 @@ public abstract class GameTest : IDisposable
     protected static void AsStartedTrial()
     {
         gameControllerScript.demo = !licenseValidate.ValidateLicense(PlayerPrefs.GetString("License"));
+    }
+
+    // The game as a returning trial player meets it: level 0 started with L held (music muted) loads
+    // the game level (BuildGameScene), whose first menu shows the licence dialog; Play Demo closes it.
+    protected static sceneControllerScript StartGame()
+    {
+        PlayerPrefs.SetInt("numberOfLaunches", 2);
+        EngineHost.levels[2] = () => BuildGameScene();
+        EngineHost.PressKey("l");
+        BuildLevel0();
+        Assert.True(EngineHost.RunUntil(() => LicenceDialog() != null, 30));
+        EngineHost.ReleaseKey("l");
+        EngineHost.Click("Play Demo");
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
+        return sceneControllerScript.sc;
+    }
+
+    protected static licenseValidate LicenceDialog()
+    {
+        UnityEngine.Object[] shown = UnityEngine.Object.FindObjectsOfType(typeof(licenseValidate));
+        return shown.Length > 0 ? (licenseValidate)shown[0] : null;
+    }
+
+    // Chooses a maze as hovering its preview does, then presses LOAD MAZE.
+    protected static void LoadMaze(int maze)
+    {
+        sceneControllerScript.sc.MazeSelect(maze);
+        menuControllerScript.mc.SendMessage("LoadMaze", 0);
+        EngineHost.Frame();
+    }
+
+    // As a scene links a script's parts: each unset Object field gets a plain part of its type (a
+    // material, a blank clip, or a child object: hidden, or holding a component of that type); the
+    // arrays that `lengths` names get that many parts, the others stay empty.
+    protected static T Link<T>(T script, IDictionary<string, int> lengths = null) where T : Component
+    {
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            Type type = f.FieldType;
+            if (type.IsArray && lengths != null && lengths.TryGetValue(f.Name, out int n) && ((Array)f.GetValue(script) ?? new object[0]).Length == 0)
+            {
+                Array parts = Array.CreateInstance(type.GetElementType(), n);
+                for (int i = 0; i < n; i++) parts.SetValue(Part(type.GetElementType(), f.Name + i, script.transform), i);
+                f.SetValue(script, parts);
+            }
+            else if (typeof(UnityEngine.Object).IsAssignableFrom(type) && f.GetValue(script) == null)
+                f.SetValue(script, Part(type, f.Name, script.transform));
+        }
+        return script;
+    }
+
+    static object Part(Type type, string name, Transform parent)
+    {
+        if (type == typeof(Material)) return new Material(Shader.Find("Diffuse"));
+        if (type == typeof(AudioClip)) return EngineHost.MakeClip(name, 1);
+        if (type == typeof(Renderer)) type = typeof(MeshRenderer);
+        if (type == typeof(Collider)) type = typeof(BoxCollider);
+        if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return null;
+        GameObject go = new GameObject(name) { active = false };
+        go.transform.parent = parent;
+        if (type == typeof(GameObject)) return go;
+        if (type == typeof(startEffectScript)) go.AddComponent(typeof(GUITexture));
+        Component c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+        go.active = true;
+        return c;
+    }
+
+    static readonly Dictionary<string, int> sceneLengths = new Dictionary<string, int>
+    {
+        { "secondaryMenuObjects", 22 }, { "mazeMenus", 6 }, { "musicButtons", 5 }, { "versionIndicator", 1 },
+        { "difficultyMenuButtons", 2 }, { "difficultyCollapseGraphics", 2 }, { "editorCollapseGraphics", 2 },
+        { "tutorialPages", 3 }, { "tutorialNavigation", 5 }, { "editorMenuButtons", 2 }, { "creditsDisplayBoxes", 2 },
+        { "textTransforms", 1 }, { "colorPathButtons", 8 }, { "colorBuildButtons", 8 }, { "mazeColors", 8 },
+    };
+
+    // The game level (2) as its scene holds it: the ground (turned 180 degrees about Y) with the
+    // cell marks, the camera on its yaw and pitch pivots, the maze generator, the scene and menu
+    // controllers with their parts, and the six mazes with their previews.
+    protected static sceneControllerScript BuildGameScene()
+    {
+        GameObject ground = new GameObject("Ground") { tag = "plane" };
+        ground.transform.rotation = Quaternion.Euler(0, 180, 0);
+        BoxCollider groundCollider = (BoxCollider)ground.AddComponent(typeof(BoxCollider));
+        groundCollider.size = new Vector3(12, 0.1f, 12);
+        Transform mark = Child(ground.transform, "Ground mark", new Vector3(4, 0, 4.5f));
+        Transform lite = Child(ground.transform, "Ground mark lite", Vector3.zero);
+
+        Transform pivotX = new GameObject("Camera pivot X").transform;
+        Transform pivotY = Child(pivotX, "Camera pivot Y", Vector3.zero);
+        Transform holder = Child(pivotY, "Camera holder", new Vector3(0, 12, 0));
+        GameObject cam = Child(holder, "Game camera", Vector3.zero).gameObject;
+        cam.transform.localRotation = Quaternion.Euler(90, 0, 0);
+        cam.tag = "MainCamera";
+        cam.AddComponent(typeof(Camera));
+        cam.AddComponent(typeof(AudioListener));
+
+        Build<MazeGenerator>("Maze generator", mg =>
+        {
+            mg.groundPlane = ground.transform;
+            mg.mazeColors = new Color[8];
+            for (int i = 0; i < 8; i++) mg.mazeColors[i] = MazeGenerator.GetColorFromCode((char)('a' + i));
+            mg.markerTransform = Prefab("Path marker", typeof(Pathmarker));
+            mg.pathEndTransform = Prefab("Path end", "endMarker", typeof(BoxCollider), typeof(Pathoffset));
+            mg.wallUnit = Prefab("Wall", "pathWall", typeof(BoxCollider), typeof(Pathoffset));
+            mg.pathCollider = Prefab("Path collider", "maze", typeof(BoxCollider));
+            mg.buildCollider = Prefab("Build collider", "maze", typeof(BoxCollider));
+            mg.emptyCollider = Prefab("Empty collider", "maze", typeof(BoxCollider));
+            mg.infoGraphic = Prefab("Info", typeof(TextMesh));
+            Link(mg, sceneLengths);
+        });
+        Build<enemyListScript>("Enemy list", list =>
+        {
+            ((BoxCollider)list.collider).size = new Vector3(12, 4, 12);
+            list.collider.isTrigger = true;
+        }, typeof(BoxCollider));
+        Build<Countdown>("Countdown", cd => Link(cd, sceneLengths));
+        Build<currencyScript>("Currency", cs => Link(cs));
+        Build<typewriterText>("Typewriter", tt => Link(tt));
+        menuControllerScript menu = Build<menuControllerScript>("Menu", mc =>
+        {
+            Link(mc, sceneLengths);
+            Link((licenseValidate)mc.secondaryMenuObjects[menuControllerScript.licenseDialogIndex].AddComponent(typeof(licenseValidate)));
+            Link((hiscoreDialog)mc.secondaryMenuObjects[menuControllerScript.hiscoreDialogIndex].AddComponent(typeof(hiscoreDialog)));
+            Link((shareMapDialog)mc.secondaryMenuObjects[menuControllerScript.shareDialogIndex].AddComponent(typeof(shareMapDialog)));
+            Link((mazeBrowser)mc.secondaryMenuObjects[menuControllerScript.mazeBrowserIndex].AddComponent(typeof(mazeBrowser)));
+        });
+        return Build<sceneControllerScript>("Scene controller", sc =>
+        {
+            sc.ground = groundCollider;
+            sc.castMask = ~(1 << 2);
+            sc.groundMarkRenderer = (Renderer)Child(mark, "mark", Vector3.zero).gameObject.AddComponent(typeof(MeshRenderer));
+            sc.groundMarkLiteRenderer = (Renderer)Child(lite, "mark", Vector3.zero).gameObject.AddComponent(typeof(MeshRenderer));
+            sc.groundMarkRenderer.sharedMaterial = sc.groundMarkLiteRenderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+            sc.gmLiteTransform = lite;
+            sc.cameraPivotX = pivotX;
+            sc.cameraPivotY = pivotY;
+            sc.originalCamMarker = Child(pivotY, "Original camera marker", Vector3.zero);
+            sc.buttonParent = Build<buttonTrackingScript>("Buttons", bt => Link(bt)).transform;
+            sc.buttonParentObject = sc.buttonParent.gameObject;
+            sc.menuController = menu;
+            sc.mainAudioListener = (AudioListener)cam.GetComponent(typeof(AudioListener));
+            sc.creditAudio = (AudioSource)sc.gameObject.AddComponent(typeof(AudioSource));
+            sc.genericMaze = (mazeInfoScript)MazePrefab("Unlimited").GetComponent(typeof(mazeInfoScript));
+            sc.mazes = new GameObject[6];
+            sc.mazeGraphics = new GameObject[6];
+            for (int i = 0; i < 6; i++)
+            {
+                sc.mazes[i] = MazePrefab(MazeGenerator.GetMazeName(i));
+                sc.mazeGraphics[i] = Prefab("Maze graphics " + i, typeof(mazeGraphicsScript)).gameObject;
+                mazeGraphicsScript graphics = (mazeGraphicsScript)sc.mazeGraphics[i].GetComponent(typeof(mazeGraphicsScript));
+                graphics.generateGraphics = true;
+                graphics.pathGraphic = graphics.startGraphic = graphics.endGraphic = graphics.meleeGraphic = Prefab("Tile", typeof(MeshRenderer));
+                graphics.startLight = graphics.endLight = Prefab("Light", typeof(Light));
+                graphics.levelMaterials = new[] { new Material(Shader.Find("Transparent/Specular")), new Material(Shader.Find("Transparent/Specular")) };
+                graphics.bkgMaterial = new Material(Shader.Find("Transparent/Diffuse"));
+            }
+            sc.bastoidCollider = Prefab("Enemy collider", "enemy", typeof(SphereCollider), typeof(Rigidbody), typeof(avoidanceBehavior)).gameObject;
+            ((Rigidbody)sc.bastoidCollider.GetComponent(typeof(Rigidbody))).isKinematic = true;
+            sc.healthObject = Prefab("Health bar", typeof(GUITexture), typeof(Healthbar)).gameObject;
+            Link((Healthbar)sc.healthObject.GetComponent(typeof(Healthbar)), new Dictionary<string, int> { { "textOutline", 2 } });
+            ((Healthbar)sc.healthObject.GetComponent(typeof(Healthbar))).indicatorObject = Prefab("Lead marker", typeof(GUITexture)).gameObject;
+            sc.spawnInObject = SpawnEffectPrefab("Spawn glow");
+            sc.spawnOutObject = SpawnEffectPrefab("Leak glow");
+            sc.creditIndObject = Prefab("Credit label", typeof(creditIndScript)).gameObject;
+            creditIndScript label = (creditIndScript)sc.creditIndObject.GetComponent(typeof(creditIndScript));
+            label.thisTransform = label.transform;
+            Link(label, new Dictionary<string, int> { { "thisOutline", 2 } });
+            Link(sc, sceneLengths);
+        });
+    }
+
+    static Transform Child(Transform parent, string name, Vector3 localPosition)
+    {
+        Transform t = new GameObject(name).transform;
+        t.parent = parent;
+        t.localPosition = localPosition;
+        t.localRotation = Quaternion.identity;
+        return t;
+    }
+
+    // A prefab as the scene holds one: its parts, and a tag; its collider a trigger.
+    protected static Transform Prefab(string name, params Type[] parts) { return Prefab(name, "Untagged", parts); }
+
+    protected static Transform Prefab(string name, string tag, params Type[] parts)
+    {
+        GameObject go = new GameObject(name) { active = false, tag = tag };
+        foreach (Type t in parts) go.AddComponent(t);
+        if (go.collider) go.collider.isTrigger = true;
+        return EngineHost.MakePrefab(go).transform;
+    }
+
+    static GameObject SpawnEffectPrefab(string name)
+    {
+        spawnEffectScript glow = (spawnEffectScript)Prefab(name, typeof(MeshRenderer), typeof(spawnEffectScript)).GetComponent(typeof(spawnEffectScript));
+        glow.thisTransform = glow.transform;
+        glow.thisRenderer = glow.renderer;
+        glow.renderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        return glow.gameObject;
+    }
+
+    // An enemy as the scene's prefab holds it: walking the path with a behaviour by name, its graphics
+    // (parts, animation), light, poison cloud and materials.
+    protected static GameObject EnemyPrefab(string name, float moveSpeed = 5, int number = 3, string behavior = "circleBastoidBehavior")
+    {
+        GameObject enemy = new GameObject(name) { active = false, tag = "enemy" };
+        ((SphereCollider)enemy.AddComponent(typeof(SphereCollider))).radius = 0.3f;
+        ((Rigidbody)enemy.AddComponent(typeof(Rigidbody))).isKinematic = true;
+        Pathwalk p = (Pathwalk)enemy.AddComponent(typeof(Pathwalk));
+        enemy.AddComponent(Type.GetType(behavior + ", Assembly-CSharp"));
+        p.bastoidBehaviorType = behavior;
+        p.moveSpeed = moveSpeed;
+        p.numberBastoids = number;
+        p.childLight = (Light)Child(enemy.transform, "Light", Vector3.zero).gameObject.AddComponent(typeof(Light));
+        p.originalMaterial = new Material(Shader.Find("Specular"));
+        p.freezeMaterial = new Material(Shader.Find("Specular"));
+        GameObject graphics = new GameObject(name + " graphics") { active = false };
+        circleParts parts = (circleParts)graphics.AddComponent(typeof(circleParts));
+        parts.partsList = new[] { Child(graphics.transform, "Part", Vector3.zero) };
+        parts.partsList[0].gameObject.AddComponent(typeof(MeshRenderer));
+        p.graphics = EngineHost.MakePrefab(graphics);
+        Transform poison = Prefab(name + " poison", typeof(ParticleEmitter), typeof(ParticleRenderer));
+        poison.renderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        p.poisonObject = poison.gameObject;
+        return EngineHost.MakePrefab(enemy);
+    }
+
+    // A wave as the scene holds one: its groups of enemies.
+    protected static waveScript Wave(params GameObject[] groups)
+    {
+        return Build<waveScript>("Wave", w => { w.bastoids = groups; w.displayBox = new GameObject("Wave box") { active = false }; });
+    }
+
+    // A maze as the scene's prefab holds it: its info with an ordered list of waves.
+    protected static GameObject MazePrefab(string name)
+    {
+        GameObject maze = new GameObject(name) { active = false };
+        mazeInfoScript info = (mazeInfoScript)maze.AddComponent(typeof(mazeInfoScript));
+        info.mazeName = name;
+        info.countdownTime = 5;
+        info.waveList = new[] { Wave(EnemyPrefab("Circle")), Wave(EnemyPrefab("Circle")) };
+        return EngineHost.MakePrefab(maze);
     }
 }
