@@ -30,10 +30,11 @@ namespace UnityEngine
             if (!quitCancelled) EngineHost.quit = true;
         }
 
-        // No renderer: a blank PNG of the screen's size.
+        // No renderer: a blank PNG of the screen's size (its texture is no loaded asset, as in Unity).
         public static void CaptureScreenshot(string filename)
         {
             Texture2D blank = new Texture2D(Screen.width, Screen.height, TextureFormat.ARGB32, false);
+            Engine.assets.Remove(blank);
             File.WriteAllBytes(filename, blank.EncodeToPNG());
         }
     }

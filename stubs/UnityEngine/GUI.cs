@@ -24,7 +24,8 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static void Label(string text, params GUILayoutOption[] options) { }
+        // Nothing is drawn; the text is kept for the host (EngineHost.labels) until the next OnGUI.
+        public static void Label(string text, params GUILayoutOption[] options) { EngineHost.labels.Add(text); }
     }
 
     public static class Gizmos
@@ -152,6 +153,7 @@ namespace UnityEngine
             backgroundColor = Color.white;
             skin = null;
             nextName = null;
+            EngineHost.labels.Clear();
             Event.current = nextEvent ?? new Event { type = EventType.Repaint };
             nextEvent = null;
         }
