@@ -118,6 +118,7 @@ public abstract class GameTest : IDisposable
         if (type == typeof(GameObject)) return go;
         if (type == typeof(startEffectScript)) go.AddComponent(typeof(GUITexture));
         Component c = type == typeof(Transform) ? go.transform : go.AddComponent(type);
+        if (c is Renderer) ((Renderer)c).sharedMaterial = new Material(Shader.Find("Diffuse"));
         go.active = true;
         return c;
     }
@@ -128,11 +129,13 @@ public abstract class GameTest : IDisposable
         { "difficultyMenuButtons", 2 }, { "difficultyCollapseGraphics", 2 }, { "editorCollapseGraphics", 2 },
         { "tutorialPages", 3 }, { "tutorialNavigation", 5 }, { "editorMenuButtons", 2 }, { "creditsDisplayBoxes", 2 },
         { "textTransforms", 1 }, { "colorPathButtons", 8 }, { "colorBuildButtons", 8 }, { "mazeColors", 8 },
+        { "fieldIn", 5 }, { "fieldOut", 5 }, { "fieldInMaterial", 5 }, { "fieldOutMaterial", 5 },
     };
 
     // The game level (2) as its scene holds it: the ground (turned 180 degrees about Y) with the
-    // cell marks, the camera on its yaw and pitch pivots, the maze generator, the scene and menu
-    // controllers with their parts, and the six mazes with their previews.
+    // cell marks, the camera (with its shake) on its yaw and pitch pivots, the maze generator, the
+    // enemy list's trigger on the Ignore Raycast layer, the scene and menu controllers with their
+    // parts, the tower menus, and the six mazes with their previews.
     protected static sceneControllerScript BuildGameScene()
     {
         GameObject ground = new GameObject("Ground") { tag = "plane" };
@@ -150,6 +153,7 @@ public abstract class GameTest : IDisposable
         cam.tag = "MainCamera";
         cam.AddComponent(typeof(Camera));
         cam.AddComponent(typeof(AudioListener));
+        cam.AddComponent(typeof(CameraShake));
 
         Build<MazeGenerator>("Maze generator", mg =>
         {
@@ -169,10 +173,11 @@ public abstract class GameTest : IDisposable
         {
             ((BoxCollider)list.collider).size = new Vector3(12, 4, 12);
             list.collider.isTrigger = true;
+            list.gameObject.layer = 2;
         }, typeof(BoxCollider));
         Build<Countdown>("Countdown", cd => Link(cd, sceneLengths));
         Build<currencyScript>("Currency", cs => Link(cs));
-        Build<typewriterText>("Typewriter", tt => Link(tt));
+        Build<typewriterText>("Typewriter", tt => Link(tt, sceneLengths));
         menuControllerScript menu = Build<menuControllerScript>("Menu", mc =>
         {
             Link(mc, sceneLengths);
@@ -194,6 +199,7 @@ public abstract class GameTest : IDisposable
             sc.originalCamMarker = Child(pivotY, "Original camera marker", Vector3.zero);
             sc.buttonParent = Build<buttonTrackingScript>("Buttons", bt => Link(bt)).transform;
             sc.buttonParentObject = sc.buttonParent.gameObject;
+            TowerMenus(sc);
             sc.menuController = menu;
             sc.mainAudioListener = (AudioListener)cam.GetComponent(typeof(AudioListener));
             sc.creditAudio = (AudioSource)sc.gameObject.AddComponent(typeof(AudioSource));
@@ -296,5 +302,240 @@ public abstract class GameTest : IDisposable
         info.countdownTime = 5;
         info.waveList = new[] { Wave(EnemyPrefab("Circle")), Wave(EnemyPrefab("Circle")) };
         return EngineHost.MakePrefab(maze);
+    }
+
+    // The six tower kinds in the order of the buy buttons (the silo's first-person HUD is number 4),
+    // with the attack number of each kind's first level in Damage's groups.
+    protected const int Turret = 0, Fire = 1, Ice = 2, Poison = 3, Silo = 4, Electric = 5;
+    protected static readonly int[] firstAttack = { 0, 7, 4, 13, 10, 16 };
+    static readonly Type[] towerScripts = { typeof(turretTowerScript), typeof(fireTowerScript), typeof(iceTowerScript),
+        typeof(poisonTowerScript), typeof(ballisticSiloScript), typeof(elecTowerScript) };
+    static readonly Color[] towerColors = { Color.gray, Color.red, new Color(0, 1, 1, 1), Color.green, new Color(1, 1, 0, 1), new Color(1, 0, 1, 1) };
+
+    // The tower menus under the tracked button parent, inactive until a cell is selected: a buy
+    // button per kind (its build script with the tower prefab and ghosts) and the sell menu (sell,
+    // upgrade, first-person view), each button with a relay that passes the mouse on once its menu
+    // is interactive; and a range indicator per attack number, with one more for a fourth partner.
+    static void TowerMenus(sceneControllerScript sc)
+    {
+        sc.buyButtonObject = Child(sc.buttonParent, "Buy buttons", Vector3.zero).gameObject;
+        sc.buyButtonRelays = Child(sc.buttonParent, "Buy relays", Vector3.zero).gameObject;
+        sc.sellButtonObject = Child(sc.buttonParent, "Sell buttons", Vector3.zero).gameObject;
+        sc.sellButtonRelays = Child(sc.buttonParent, "Sell relays", Vector3.zero).gameObject;
+        sc.buyButtonRelays.active = sc.sellButtonRelays.active = false;
+        sc.buyButtons = new buttonScript[6];
+        for (int kind = 0; kind < 6; kind++)
+        {
+            GameObject tower = TowerPrefab(kind);
+            towerInfo info = (towerInfo)tower.GetComponent(typeof(towerInfo));
+            string ghost = tower.name + " ghost";
+            if (kind == Silo)
+                sc.buyButtons[kind] = MenuButton<siloButtonScript>(sc, true, kind, b => { b.tower = tower; b.towerInformation = info; b.ghostControl = Ghost(ghost); });
+            else if (kind == Electric)
+                sc.buyButtons[kind] = MenuButton<elecButtonScript>(sc, true, kind, b =>
+                {
+                    b.tower = tower;
+                    b.towerInformation = info;
+                    b.mainGhost = Ghost(ghost);
+                    b.ghostControls = new[] { Ghost(ghost + " 0"), Ghost(ghost + " 1"), Ghost(ghost + " 2"), Ghost(ghost + " 3") };
+                });
+            else
+                sc.buyButtons[kind] = MenuButton<meleeButtonScript>(sc, true, kind, b => { b.tower = tower; b.towerInformation = info; b.ghostControl = Ghost(ghost); });
+        }
+        sc.sellButtons = new[] { MenuButton<sellButtonScript>(sc, false, 0, null), MenuButton<upgradeButtonScript>(sc, false, 1, null), MenuButton<fpsButtonScript>(sc, false, 2, null) };
+        sc.rangeIndicators = new ghostScript[20];
+        for (int i = 0; i < sc.rangeIndicators.Length; i++) sc.rangeIndicators[i] = Ghost("Range " + i);
+    }
+
+    static buttonScript MenuButton<T>(sceneControllerScript sc, bool buy, int number, Action<T> setup) where T : Component
+    {
+        GameObject go = new GameObject(typeof(T).Name) { active = false };
+        go.transform.parent = (buy ? sc.buyButtonObject : sc.sellButtonObject).transform;
+        T script = (T)go.AddComponent(typeof(T));
+        setup?.Invoke(script);
+        buttonScript button = Link((buttonScript)go.AddComponent(typeof(buttonScript)));
+        button.number = number;
+        button.buttonType = typeof(T).Name;
+        GameObject relay = new GameObject(typeof(T).Name + " relay") { active = false };
+        relay.transform.parent = (buy ? sc.buyButtonRelays : sc.sellButtonRelays).transform;
+        ((buttonRelayScript)relay.AddComponent(typeof(buttonRelayScript))).theButton = button;
+        return button;
+    }
+
+    // A ghost: a tower outline and a range to tint.
+    static ghostScript Ghost(string name)
+    {
+        return Build<ghostScript>(name, g => Link(g, new Dictionary<string, int> { { "ghostRenderers", 1 }, { "rangeRenderers", 1 } }));
+    }
+
+    // A tower as the scene's prefab holds it: its kind's script with this level's attack number and
+    // the next level to upgrade to; a body to click (tagged "tower", glowing) whose material is the
+    // tower's colour; a range trigger on the Ignore Raycast layer (the silo has none, the electric
+    // towers' arc has its own); the boxes of its sell menu (a sellBox first); the kind's parts.
+    protected static GameObject TowerPrefab(int kind, int level = 0)
+    {
+        GameObject go = new GameObject(towerScripts[kind].Name + " " + level) { active = false };
+        if (kind < Silo)
+        {
+            go.layer = 2;
+            SphereCollider range = (SphereCollider)go.AddComponent(typeof(SphereCollider));
+            range.radius = kind == Fire || kind == Poison ? 1.5f : 2.5f;
+            range.isTrigger = true;
+        }
+        go.AddComponent(typeof(AudioSource));
+        transparencyControl tower = (transparencyControl)go.AddComponent(towerScripts[kind]);
+        tower.attackNumber = firstAttack[kind] + level;
+        tower.hudIndex = kind;
+        tower.canUpgrade = level + 1 < (kind == Turret ? 4 : 3);
+        if (tower.canUpgrade) tower.upgradeTower = TowerPrefab(kind, level + 1);
+        tower.ustBoxes = new[] { Prefab("Sell box", typeof(sellBox)).gameObject, Prefab("Upgrade box").gameObject, Prefab("View box").gameObject };
+        GameObject body = Child(go.transform, "Body", new Vector3(0, 0.25f, 0)).gameObject;
+        body.tag = "tower";
+        ((BoxCollider)body.AddComponent(typeof(BoxCollider))).size = new Vector3(0.8f, 0.5f, 0.8f);
+        Renderer look = (Renderer)body.AddComponent(typeof(MeshRenderer));
+        look.sharedMaterial = new Material(Shader.Find("Specular")) { color = towerColors[kind] };
+        body.AddComponent(typeof(glowEmissiveScript));
+        tower.towerRenderers = new[] { look };
+        Transform gun = Child(go.transform, "Gun", new Vector3(0, 0.4f, 0));
+        LayerMask shots = ~(1 << 2);
+        switch (tower)
+        {
+            case turretTowerScript t:
+                t.gun = gun;
+                t.ghost = Child(go.transform, "Aim", gun.localPosition);
+                t.gunGraphics = Child(gun, "Barrel", Vector3.zero);
+                t.shotMarkers = new[] { Child(gun, "Muzzle", new Vector3(0, 0, 0.3f)) };
+                t.topCollider = body;
+                t.rayMask = shots;
+                t.isUpgrade = level > 0;
+                lineAutoDestruct line = (lineAutoDestruct)Prefab("Shot line", typeof(MeshRenderer), typeof(lineAutoDestruct)).GetComponent(typeof(lineAutoDestruct));
+                line.thisRenderer = line.renderer;
+                line.thisMaterials = new[] { new Material(Shader.Find("Particles/Additive")) };
+                line.shotLight = (Light)Child(line.transform, "Light", Vector3.zero).gameObject.AddComponent(typeof(Light));
+                t.trail = t.fpsTrail = line.gameObject;
+                lightFadeOut sparks = (lightFadeOut)Prefab("Sparks", typeof(Light), typeof(lightFadeOut)).GetComponent(typeof(lightFadeOut));
+                sparks.shotLight = sparks.light;
+                t.sparks = sparks.gameObject;
+                break;
+            case fireTowerScript f:
+                f.gun = gun;
+                f.ghost = Child(go.transform, "Aim", gun.localPosition);
+                f.isUpgrade = level > 0;
+                fireCriticalScript critical = (fireCriticalScript)Prefab("Critical fire", typeof(ParticleEmitter), typeof(fireCriticalScript)).GetComponent(typeof(fireCriticalScript));
+                critical.emitter = (ParticleEmitter)critical.GetComponent(typeof(ParticleEmitter));
+                f.fireCritObject = critical.gameObject;
+                break;
+            case iceTowerScript ice:
+                ice.towerCollider = body;
+                ice.rayMask = shots;
+                ice.verticalOffset = 0.5f;
+                missileScript missile = (missileScript)Prefab("Ice missile", typeof(SphereCollider), typeof(Light), typeof(AudioSource), typeof(missileScript)).GetComponent(typeof(missileScript));
+                ((SphereCollider)missile.collider).radius = 0.1f;
+                missile.missileGraphics = Prefab("Ice missile graphics").gameObject;
+                missile.coldSparks = Prefab("Cold sparks").gameObject;
+                ice.missile = missile.gameObject;
+                break;
+            case poisonTowerScript poison:
+                poison.anim = (Animation)Child(go.transform, "Bellows", Vector3.zero).gameObject.AddComponent(typeof(Animation));
+                EngineHost.AddClip(poison.anim, "idle", 1);
+                EngineHost.AddClip(poison.anim, "puff", 1);
+                poison.poison = Prefab("Poison cloud", typeof(ParticleEmitter), typeof(ParticleRenderer)).gameObject;
+                poison.poison.renderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+                break;
+            case ballisticSiloScript silo:
+                EngineHost.AddClip((Animation)Child(go.transform, "Doors", Vector3.zero).gameObject.AddComponent(typeof(Animation)), "open", 1);
+                silo.missile = BallisticMissilePrefab();
+                break;
+            case elecTowerScript e:
+                e.towerColliders = new[] { body };
+                e.rayMask = shots;
+                e.electricityPrefab = ArcPrefab();
+                break;
+        }
+        accelLookScript view = Build<accelLookScript>("View", a => Link(a));
+        view.transform.parent = go.transform;
+        towerScripts[kind].GetField("accelLookInstance").SetValue(tower, view);
+        Link(tower);
+        return EngineHost.MakePrefab(go);
+    }
+
+    // The silo's missile: a trigger with a kinematic body, lights, smoke and fire that outlive it,
+    // and a shockwave to leave where it explodes.
+    static GameObject BallisticMissilePrefab()
+    {
+        GameObject go = new GameObject("Ballistic missile") { active = false };
+        SphereCollider trigger = (SphereCollider)go.AddComponent(typeof(SphereCollider));
+        trigger.radius = 0.15f;
+        trigger.isTrigger = true;
+        ((Rigidbody)go.AddComponent(typeof(Rigidbody))).isKinematic = true;
+        go.AddComponent(typeof(AudioSource));
+        ballisticMissileScript missile = (ballisticMissileScript)go.AddComponent(typeof(ballisticMissileScript));
+        missile.smokePartEmit = (ParticleEmitter)Child(go.transform, "Smoke", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter));
+        missile.smokePartEmit.gameObject.AddComponent(typeof(ParticleAnimator));
+        missile.firePartEmit = (ParticleEmitter)Child(go.transform, "Fire", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter));
+        missile.firePartEmit.gameObject.AddComponent(typeof(ParticleAnimator));
+        missile.explosionMask = ~(1 << 2);
+        shockwaveAutoDestruct shock = (shockwaveAutoDestruct)Prefab("Shockwave", typeof(MeshRenderer), typeof(shockwaveAutoDestruct)).GetComponent(typeof(shockwaveAutoDestruct));
+        shock.shockTransform = shock.transform;
+        shock.shockRenderer = shock.renderer;
+        shock.shockRenderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        shock.maxScale = 4 * Vector3.one;
+        shock.initialColor = Color.white;
+        missile.shockwave = shock.gameObject;
+        Link(missile);
+        return EngineHost.MakePrefab(go);
+    }
+
+    // The arc between two electric towers: a trigger across the path on the Ignore Raycast layer,
+    // line frames, sparks and their light.
+    static GameObject ArcPrefab()
+    {
+        GameObject go = new GameObject("Arc") { active = false, layer = 2 };
+        BoxCollider trigger = (BoxCollider)go.AddComponent(typeof(BoxCollider));
+        trigger.size = new Vector3(0.8f, 1, 1.2f);
+        trigger.isTrigger = true;
+        go.AddComponent(typeof(AudioSource));
+        electricity arc = (electricity)go.AddComponent(typeof(electricity));
+        arc.sparksEmitter = (ParticleEmitter)Child(go.transform, "Sparks", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter));
+        arc.sparksAnimator = (ParticleAnimator)arc.sparksEmitter.gameObject.AddComponent(typeof(ParticleAnimator));
+        arc.sparksTransform = arc.sparksEmitter.transform;
+        Link(arc, new Dictionary<string, int> { { "lineRenderers", 3 } });
+        return EngineHost.MakePrefab(go);
+    }
+
+    // Clicks a cell as the player does (the mouse over its centre, Fire1 pressed and released) and
+    // waits until its menu (buy, or sell for a tower) takes the mouse.
+    protected static void SelectCell(int cell)
+    {
+        Vector3 world = sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell));
+        Vector3 view = Camera.main.WorldToViewportPoint(world);
+        EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
+        EngineHost.Frame();
+        EngineHost.PressButton("Fire1");
+        EngineHost.Frame();
+        EngineHost.ReleaseButton("Fire1");
+        sceneControllerScript sc = sceneControllerScript.sc;
+        Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active, 2));
+    }
+
+    // Presses a button of the open menu as the mouse does through its relay (over, down, up); on
+    // release buttonScript calls its build script's PerformAction if the button is available.
+    protected static void Press(buttonScript button)
+    {
+        foreach (buttonRelayScript relay in UnityEngine.Object.FindObjectsOfType(typeof(buttonRelayScript)))
+            if (relay.theButton == button)
+                foreach (string message in new[] { "OnMouseOver", "OnMouseDown", "OnMouseUp" })
+                {
+                    relay.SendMessage(message, null);
+                    EngineHost.Frame();
+                }
+    }
+
+    // Builds a tower of a kind on a cell as the player does; the tower, or null if none was built.
+    protected static towerInfo BuildTower(int kind, int cell)
+    {
+        SelectCell(cell);
+        Press(sceneControllerScript.sc.buyButtons[kind]);
+        return sceneControllerScript.gridTower[cell] as towerInfo;
     }
 }
