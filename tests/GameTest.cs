@@ -61,15 +61,21 @@ public abstract class GameTest : IDisposable
     // the game level (BuildGameScene), whose first menu shows the licence dialog; Play Demo closes it.
     protected static sceneControllerScript StartGame()
     {
+        StartGameUntil(() => LicenceDialog() != null);
+        EngineHost.Click("Play Demo");
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
+        return sceneControllerScript.sc;
+    }
+
+    // The same start, run until its first menu shows what `shown` looks for.
+    protected static void StartGameUntil(Func<bool> shown)
+    {
         PlayerPrefs.SetInt("numberOfLaunches", 2);
         EngineHost.levels[2] = () => BuildGameScene();
         EngineHost.PressKey("l");
         BuildLevel0();
-        Assert.True(EngineHost.RunUntil(() => LicenceDialog() != null, 30));
+        Assert.True(EngineHost.RunUntil(shown, 30));
         EngineHost.ReleaseKey("l");
-        EngineHost.Click("Play Demo");
-        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
-        return sceneControllerScript.sc;
     }
 
     protected static licenseValidate LicenceDialog()

@@ -20,13 +20,13 @@ public class LicenceTrialTests : GameTest
     }
 
     [Fact]
-    public void TheDialogStripsSpacesAndCaseButKeepsUnlockOffAndGetNowOnForAnInvalidKey()
+    public void FirstMenuOpensTheDialogWhereAStrippedInvalidKeyKeepsTheTrialAndPlayDemoClosesIt()
     {
-        server.versionText = "[1.1," + server.url + "buy.html]";
-        BuildLevel0();
-        Assert.True(EngineHost.RunUntil(() => EngineHost.levelsLoaded.Contains(1), 5));
+        server.versionText = "[1.0," + server.url + "buy.html]";
         licenseValidate.registrantInfo = null;
-        Build<licenseValidate>("License");
+        StartGameUntil(() => LicenceDialog() != null);
+        menuControllerScript mc = menuControllerScript.mc;
+        Assert.False(mc.mainMenuButton.buttonActive);
         EngineHost.Click("Type or paste registration key here");
         EngineHost.Frame();
         EngineHost.TypeText("textEntry", " w123 - 4567 [an na] 8901-2345 ");
@@ -39,6 +39,12 @@ public class LicenceTrialTests : GameTest
         Assert.Equal(new[] { server.url + "buy.html?ver=1.0&plat=w" }, EngineHost.openedURLs.ToArray());
         Assert.True(gameControllerScript.demo);
         Assert.False(PlayerPrefs.HasKey("License"));
+        Assert.Equal("Trial Version 1.0", mc.versionIndicator[0].text);
+
+        EngineHost.Click("Play Demo");
+        Assert.True(EngineHost.RunUntil(() => mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
+        Assert.Null(LicenceDialog());
+        Assert.Empty(EngineHost.exceptions);
     }
 
     [Fact]
