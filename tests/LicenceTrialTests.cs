@@ -1,4 +1,6 @@
-// S6 licence dialog, S7 trial limits: no key is ever made, so every key here is refused.
+// S6 licence dialog (first menu, licence button, keys, launch count), S7 trial limits (maze and music
+// buttons, the wave cap at demoWaveNum). No key is ever made, so every key here is refused.
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +46,74 @@ public class LicenceTrialTests : GameTest
         EngineHost.Click("Play Demo");
         Assert.True(EngineHost.RunUntil(() => mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
         Assert.Null(LicenceDialog());
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheLicenceButtonOpensTheDialogWithTheMenuMusicAndCurrencyButtonsOffUntilPlayDemo()
+    {
+        StartGame();
+        menuControllerScript mc = menuControllerScript.mc;
+        mc.SendMessage("UserLicenseDialog", 0);
+        EngineHost.Frame();
+        Assert.NotNull(LicenceDialog());
+        Assert.False(mc.mainMenuButton.buttonActive || mc.currencyButton.buttonActive || mc.musicButtons[MazeGenerator.easyMazeIndex].buttonActive);
+        Assert.DoesNotContain(true, mc.mazeMenus.Select(b => b.buttonActive));
+
+        EngineHost.Click("Play Demo");
+        Assert.True(EngineHost.RunUntil(() => mc.mainMenuButton.buttonActive, 5));
+        Assert.Null(LicenceDialog());
+        Assert.True(mc.currencyButton.buttonActive && mc.musicButtons[MazeGenerator.easyMazeIndex].buttonActive);
+        AssertTrialGating(mc);
+    }
+
+    static void AssertTrialGating(menuControllerScript mc)
+    {
+        Assert.Equal(new[] { false, true, false, false, true, true }, mc.mazeMenus.Select(b => b.buttonActive));
+        Assert.True(mc.licenseDemoButton.buttonActive);
+        Assert.False(mc.musicButtons[MazeGenerator.hardMazeIndex].buttonActive);
+        Assert.False(mc.musicButtons[MazeGenerator.impossibleMazeIndex].buttonActive);
+    }
+
+    [Fact]
+    public void TrialKeepsMazes023AndTheHardAndImpossibleMusicOffWhenTheMenuReturns()
+    {
+        StartGame();
+        menuControllerScript mc = menuControllerScript.mc;
+        AssertTrialGating(mc);
+        mc.SendMessage("MainMenu", 0);
+        EngineHost.Frame();
+        Assert.DoesNotContain(true, mc.mazeMenus.Select(b => b.buttonActive));
+        mc.SendMessage("MainMenu", 0);
+        EngineHost.Frame();
+        AssertTrialGating(mc);
+
+        // Choosing a track re-applies the music buttons: the playing one off, the trial's two still off.
+        mc.SendMessage("SelectTrackButton", MazeGenerator.normalMazeIndex);
+        Assert.False(mc.musicButtons[MazeGenerator.normalMazeIndex].buttonActive);
+        Assert.True(mc.musicButtons[MazeGenerator.easyMazeIndex].buttonActive && mc.musicButtons[4].buttonActive);
+        AssertTrialGating(mc);
+    }
+
+    [Fact]
+    public void TrialPlayStopsWhenWaveDemoWaveNumWouldStartWithTheDemoCompleteScreen()
+    {
+        sceneControllerScript sc = StartGame();
+        mazeInfoScript maze = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        maze.waveList = new[] { maze.waveList[0], maze.waveList[1], maze.waveList[0], maze.waveList[1] };
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.demoCompleteObject.active, 120));
+        Assert.False(sceneControllerScript.playing);
+        Assert.Equal(sc.demoWaveNum, sceneControllerScript.waveNum);
+        Assert.Equal((sc.demoWaveNum - 1) + "/4", sc.waveInd.text);
+        Assert.Equal(sc.demoWaveNum - 1, PlayerPrefs.GetInt(maze.mazeName));
+
+        // The menu comes back with the licence dialog at once.
+        Assert.True(EngineHost.RunUntil(() => LicenceDialog() != null, 60));
+        Assert.False(menuControllerScript.mc.demoCompleteObject.active);
+        EngineHost.Click("Play Demo");
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.mainMenuButton.buttonActive, 5));
+        AssertTrialGating(menuControllerScript.mc);
         Assert.Empty(EngineHost.exceptions);
     }
 
