@@ -117,6 +117,27 @@ public class LicenceTrialTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    public override void Dispose()
+    {
+        highScoreScript.mazeComplete = new bool[6];
+        base.Dispose();
+    }
+
+    [Fact]
+    public void TrialUnlimitedPlayDrawsOnlyTheWavesBeforeDemoWaveNum()
+    {
+        sceneControllerScript sc = StartGame();
+        mazeInfoScript normal = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        PlayerPrefs.SetInt(normal.mazeName, normal.waveList.Length + 1);
+        Build<highScoreScript>("Normal progress", h => { h.mazeInfo = normal; h.mazeNumber = MazeGenerator.normalMazeIndex; }, typeof(GUIText));
+        waveScript[] generic = { Wave(EnemyPrefab("A")), Wave(EnemyPrefab("B")), Wave(EnemyPrefab("C")), Wave(EnemyPrefab("D")) };
+        sc.genericMaze.waveList = generic;
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        menuControllerScript.mc.SendMessage("LoadUnlimitedWaves", 0);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        Assert.Equal(generic.Take(sc.demoWaveNum - 1), sceneControllerScript.mazeInfo.waveList.OrderBy(w => System.Array.IndexOf(generic, w)));
+    }
+
     [Fact]
     public void TheLaunchCountMessageShowsFromTheTenthToTheFortyNinthLaunch()
     {
