@@ -164,8 +164,8 @@ public abstract class GameTest : IDisposable
         Build<MazeGenerator>("Maze generator", mg =>
         {
             mg.groundPlane = ground.transform;
-            mg.mazeColors = new Color[8];
-            for (int i = 0; i < 8; i++) mg.mazeColors[i] = MazeGenerator.GetColorFromCode((char)('a' + i));
+            mg.mazeColors = new[] { new Color(1, 0, 0, 1), new Color(0, 1, 0, 1), new Color(0, 0, 1, 1), new Color(1, 1, 0, 1),
+                new Color(0, 1, 1, 1), new Color(1, 0, 1, 1), new Color(1, 0.5f, 0, 1), new Color(0.5f, 0, 1, 1) };
             mg.markerTransform = Prefab("Path marker", typeof(Pathmarker));
             mg.pathEndTransform = Prefab("Path end", "endMarker", typeof(BoxCollider), typeof(Pathoffset));
             mg.wallUnit = Prefab("Wall", "pathWall", typeof(BoxCollider), typeof(Pathoffset));
@@ -214,13 +214,18 @@ public abstract class GameTest : IDisposable
             sc.mazeGraphics = new GameObject[6];
             for (int i = 0; i < 6; i++)
             {
-                sc.mazes[i] = MazePrefab(MazeGenerator.GetMazeName(i));
-                sc.mazeGraphics[i] = Prefab("Maze graphics " + i, typeof(mazeGraphicsScript)).gameObject;
+                sc.mazes[i] = MazePrefab(i == MazeGenerator.userMazeIndex ? "custom" : MazeGenerator.GetMazeName(i));
+                HighScoreLabel(menu.mazeMenuObject, sc.mazes[i], i);
+                // Only the user maze's tiles are generated, in its colour code; a built-in maze's
+                // tiles are modelled (its own renderer) in its own colours.
+                bool generate = i == MazeGenerator.userMazeIndex;
+                sc.mazeGraphics[i] = Prefab("Maze graphics " + i, generate ? new[] { typeof(mazeGraphicsScript) } : new[] { typeof(mazeGraphicsScript), typeof(MeshRenderer) }).gameObject;
                 mazeGraphicsScript graphics = (mazeGraphicsScript)sc.mazeGraphics[i].GetComponent(typeof(mazeGraphicsScript));
-                graphics.generateGraphics = true;
+                graphics.generateGraphics = generate;
                 graphics.pathGraphic = graphics.startGraphic = graphics.endGraphic = graphics.meleeGraphic = Prefab("Tile", typeof(MeshRenderer));
                 graphics.startLight = graphics.endLight = Prefab("Light", typeof(Light));
                 graphics.levelMaterials = new[] { new Material(Shader.Find("Transparent/Specular")), new Material(Shader.Find("Transparent/Specular")) };
+                if (!graphics.generateGraphics) graphics.levelMaterials[0].color = graphics.levelMaterials[1].color = new Color(0.1f * i, 0.5f, 1 - 0.1f * i, 0);
                 graphics.bkgMaterial = new Material(Shader.Find("Transparent/Diffuse"));
             }
             sc.bastoidCollider = Prefab("Enemy collider", "enemy", typeof(SphereCollider), typeof(Rigidbody), typeof(avoidanceBehavior)).gameObject;
@@ -236,6 +241,17 @@ public abstract class GameTest : IDisposable
             Link(label, new Dictionary<string, int> { { "thisOutline", 2 } });
             Link(sc, sceneLengths);
         });
+    }
+
+    // A maze's progress label on the maze menu.
+    static void HighScoreLabel(GameObject menu, GameObject maze, int number)
+    {
+        GameObject label = new GameObject("Progress " + number) { active = false };
+        label.transform.parent = menu.transform;
+        label.AddComponent(typeof(GUIText));
+        highScoreScript hs = (highScoreScript)label.AddComponent(typeof(highScoreScript));
+        hs.mazeInfo = (mazeInfoScript)maze.GetComponent(typeof(mazeInfoScript));
+        hs.mazeNumber = number;
     }
 
     static Transform Child(Transform parent, string name, Vector3 localPosition)
