@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
         EngineHost.prefsPath = prefsFile;
         gameControllerScript.versionURL = server.url + "version.txt";
         serverController.serverURL = server.url;
+        highScoreScript.mazeComplete = new bool[6];
     }
 
     public virtual void Dispose()
