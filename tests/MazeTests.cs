@@ -41,7 +41,7 @@ public class MazeTests : GameTest
     }
 
     [Fact]
-    public void LoadMazeCodesThePathFromStartToExitAndWaitsForTheFirstWave()
+    public void LoadMazeCodesThePathFromStartToExitWallsItAndWaitsForTheFirstWave()
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
@@ -51,20 +51,249 @@ public class MazeTests : GameTest
         Assert.Equal(1, MazeGenerator.numEndPoints);
         int start = sceneControllerScript.mazeInfo.startIndex;
         Assert.Equal('s', MazeGenerator.pathMap[start]);
-        // Following the coded directions from the start leads along path cells to the exit.
-        int route = sceneControllerScript.mazeInfo.ChooseRandomRoute();
-        int cell = MazeGenerator.Index(MazeGenerator.GetX(start) + MazeGenerator.xSteps[route], MazeGenerator.GetZ(start) + MazeGenerator.zSteps[route]);
-        int steps = 0;
-        while (MazeGenerator.pathMap[cell] != 'e' && steps++ < MazeGenerator.gridSize)
-        {
-            Assert.True(MazeGenerator.gridPath[cell]);
-            int dir = MazeGenerator.pathDirection[cell];
-            cell = MazeGenerator.Index(MazeGenerator.GetX(cell) + MazeGenerator.xSteps[dir], MazeGenerator.GetZ(cell) + MazeGenerator.zSteps[dir]);
-        }
-        Assert.Equal(MazeGenerator.numPathSquares, steps + 1);
+        // Following the coded directions from the start leads along every path cell to the exit.
+        Assert.Equal(MazeGenerator.numPathSquares, WalkToExit(start, sceneControllerScript.mazeInfo.ChooseRandomRoute()).Count);
+        // A wall on each cell beside the path; no colliders on a built-in maze without empty cells.
+        int walled = 0;
+        for (int i = 0; i < MazeGenerator.gridSize; i++)
+            if (!MazeGenerator.gridPath[i] && Neighbours(i, 4).Exists(n => n >= 0 && MazeGenerator.gridPath[n])) walled++;
+        Transform maze = sceneControllerScript.mazeInfo.transform;
+        Assert.Equal(walled, Count(maze, "Wall(Clone)"));
+        Assert.Equal(0, Count(maze, "Path collider(Clone)") + Count(maze, "Build collider(Clone)") + Count(maze, "Empty collider(Clone)"));
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
         Assert.Equal("1/2", sc.waveInd.text);
         Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheUserMazeLoadsStraightIntoUnlimitedWavesWithAColliderOnEveryCell()
+    {
+        PlayerPrefs.SetString("myMaze", junctionMaze);
+        sceneControllerScript sc = StartGame();
+        LoadMaze(MazeGenerator.userMazeIndex);
+
+        Assert.False(menuControllerScript.mc.secondaryMenuObjects[menuControllerScript.unlimitedDialogIndex].active);
+        Assert.True(EngineHost.RunUntil(() => sc.waveInd.text == "1", 10));
+        Transform maze = sceneControllerScript.mazeInfo.transform;
+        Assert.Equal(19, Count(maze, "Path collider(Clone)"));
+        Assert.Equal(5, Count(maze, "Empty collider(Clone)"));
+        Assert.Equal(MazeGenerator.gridSize - 19 - 5, Count(maze, "Build collider(Clone)"));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void AnInvalidMazeShowsTheInvalidBoxAndSpawnsNothing()
+    {
+        // The default user maze: a start and an end with no path between them.
+        sceneControllerScript sc = StartGame();
+        LoadMaze(MazeGenerator.userMazeIndex);
+        EngineHost.Run(10);
+
+        Assert.True(sceneControllerScript.playing);
+        Assert.False(sceneControllerScript.mazeInfo.MazeValid());
+        Assert.Equal(1, MazeGenerator.numEndPoints);
+        Assert.Same(sc.invalidMazeBox, sceneControllerScript.defaultDisplayBox);
+        Assert.Equal(0, sceneControllerScript.waveNum);
+        Assert.Empty(Object.FindObjectsOfType(typeof(Pathwalk)));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheMazeMenuShowsEachMazesProgressAndACompletedMazeOffersTheModeDialog()
+    {
+        PlayerPrefs.SetInt("Easy Maze", 1);
+        PlayerPrefs.SetInt("Normal Maze", 3);
+        PlayerPrefs.SetInt("Normal MazeUnlimited", 7);
+        PlayerPrefs.SetInt("Hard MazeUnlimited", 4);
+        sceneControllerScript sc = StartGame();
+
+        Assert.Equal(new[] { "1/2", "(2/2), 7", "4", "" }, new[] { Progress(0).text, Progress(1).text, Progress(2).text, Progress(3).text });
+        Assert.False(Progress(3).enabled);
+        Assert.Equal(new[] { false, true, false, false }, highScoreScript.mazeComplete[0..4]);
+        // The completed maze asks for its mode; the unlimited choice loads unlimited waves.
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(menuControllerScript.mc.secondaryMenuObjects[menuControllerScript.unlimitedDialogIndex].active);
+        Assert.False(sceneControllerScript.playing);
+        menuControllerScript.mc.SendMessage("LoadUnlimitedWaves", 0);
+        Assert.True(EngineHost.RunUntil(() => sc.waveInd.text == "1", 10));
+        Assert.False(menuControllerScript.mc.secondaryMenuObjects[menuControllerScript.unlimitedDialogIndex].active);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void CellIndicesMapToGridPositionsAndBack()
+    {
+        MazeGenerator.Initialize(new Vector3(4, 0, 4.5f));
+
+        Assert.Equal(49, MazeGenerator.Index(0, 0));
+        Assert.Equal(0, MazeGenerator.Index(-4, -5));
+        Assert.Equal(89, MazeGenerator.Index(4, 4));
+        Assert.Equal(-3, MazeGenerator.GetX(10));
+        Assert.Equal(-4, MazeGenerator.GetZ(10));
+        // Columns round (half to even), rows floor; both clamp to the grid.
+        Assert.Equal(2, MazeGenerator.GetX(new Vector3(1.5f, 0, 0)));
+        Assert.Equal(2, MazeGenerator.GetX(new Vector3(2.5f, 0, 0)));
+        Assert.Equal(4, MazeGenerator.GetX(new Vector3(9, 0, 0)));
+        Assert.Equal(-1, MazeGenerator.GetZ(new Vector3(0, 0, -0.1f)));
+        Assert.Equal(-5, MazeGenerator.GetZ(new Vector3(0, 0, -20)));
+        Assert.Equal(new Vector3(-3, 0, -3.5f), MazeGenerator.LocalPositionXZ(10));
+        Assert.Equal(10, MazeGenerator.Index(MazeGenerator.LocalPositionXZ(10)));
+    }
+
+    [Fact]
+    public void CreateMazeMarksPathEmptyAndMeleeCells()
+    {
+        MazeGenerator.Initialize(new Vector3(4, 0, 4.5f));
+        MazeGenerator.CreateMaze(junctionMaze.ToCharArray());
+
+        Assert.True(MazeGenerator.gridPath[Cell(1, 5)] && MazeGenerator.gridPath[Cell(4, 5)] && MazeGenerator.gridPath[Cell(4, 8)]);
+        Assert.Equal('s', MazeGenerator.pathMap[Cell(1, 5)]);
+        Assert.Equal('e', MazeGenerator.pathMap[Cell(4, 8)]);
+        Assert.Equal('0', MazeGenerator.pathMap[Cell(4, 5)]);
+        Assert.True(MazeGenerator.gridEmpty[Cell(1, 4)]);
+        Assert.False(MazeGenerator.gridMelee[Cell(1, 4)]);
+        Assert.True(MazeGenerator.gridMelee[Cell(3, 6)]);
+        Assert.True(MazeGenerator.gridMelee[Cell(5, 1)]);
+        Assert.False(MazeGenerator.gridMelee[Cell(2, 1)]);
+        Assert.False(MazeGenerator.gridMelee[Cell(4, 5)]);
+    }
+
+    [Fact]
+    public void EachBuiltInLayoutIsCodedAsOneCorridorFromTheStartToTheExit()
+    {
+        mazeInfoScript info = PathBuilder();
+        int[] pathCells = { 33, 30, 24, 12, 33 };
+        for (int maze = 0; maze <= MazeGenerator.tutorialMazeIndex; maze++)
+        {
+            MazeGenerator.CreateMaze(maze);
+            Assert.False(MazeGenerator.mg.AddPathMarkers(info.transform, info));
+            Assert.Equal(1, MazeGenerator.numEndPoints);
+            Assert.Equal(pathCells[maze] + 1, MazeGenerator.numPathSquares);
+            // One route out of the start, onto its path neighbour.
+            int start = info.startIndex;
+            Assert.Equal('s', MazeGenerator.GetMazeString(maze)[start]);
+            int route = info.ChooseRandomRoute();
+            Assert.True(MazeGenerator.gridPath[Neighbours(start, 4)[route]]);
+            Assert.Single(Neighbours(start, 4).FindAll(n => MazeGenerator.gridPath[n]));
+            // Straight cells are coded 1, bends 2; grid order counts down to the exit.
+            System.Collections.Generic.List<int> walk = WalkToExit(start, route);
+            Assert.Equal(pathCells[maze], walk.Count - 1);
+            for (int k = 0; k < walk.Count - 1; k++)
+            {
+                int before = k == 0 ? start : walk[k - 1], cell = walk[k], after = walk[k + 1];
+                bool straight = before + after == 2 * cell;
+                Assert.Equal(straight ? '1' : '2', MazeGenerator.pathMap[cell]);
+                Assert.Equal(pathCells[maze] - k, MazeGenerator.pathGridOrder[cell]);
+                Assert.Equal(0, MazeGenerator.pathNodeOrder[cell]);
+            }
+            Assert.Equal('e', MazeGenerator.pathMap[walk[walk.Count - 1]]);
+        }
+    }
+
+    [Fact]
+    public void JunctionsAreResolvedFromTheExitsBackToTheStart()
+    {
+        mazeInfoScript info = PathBuilder();
+        MazeGenerator.CreateMaze(junctionMaze.ToCharArray());
+
+        Assert.False(MazeGenerator.mg.AddPathMarkers(info.transform, info));
+        Assert.True(info.MazeValid());
+        Assert.Equal(4, MazeGenerator.numEndPoints);
+        Assert.Equal(15, MazeGenerator.numPathSquares);
+        // The T (one way in from the crossing, out to two exits) is resolved first, the crossing
+        // (in from the start, out on three arms) next, the start last.
+        Assert.Equal('t', MazeGenerator.pathMap[Cell(7, 5)]);
+        Assert.Equal(1, MazeGenerator.pathNodeOrder[Cell(7, 5)]);
+        Assert.Equal('L', MazeGenerator.pathMap[Cell(4, 5)]);
+        Assert.Equal(2, MazeGenerator.pathNodeOrder[Cell(4, 5)]);
+        Assert.Equal(3, MazeGenerator.pathNodeOrder[info.startIndex]);
+        Assert.Equal(MazeGenerator.pathEast, info.ChooseRandomRoute());
+        // The corridors between them lead on towards the exits, counted from the junction ahead.
+        Assert.Equal(new[] { 0, 0 }, new[] { MazeGenerator.pathDirection[Cell(2, 5)], MazeGenerator.pathDirection[Cell(6, 5)] });
+        Assert.Equal(new[] { 2, 1, 2, 1 }, new[] { MazeGenerator.pathGridOrder[Cell(2, 5)], MazeGenerator.pathGridOrder[Cell(3, 5)], MazeGenerator.pathGridOrder[Cell(5, 5)], MazeGenerator.pathGridOrder[Cell(6, 5)] });
+        Assert.Equal(1, MazeGenerator.pathDirection[Cell(4, 7)]);
+        // The user maze's length difficulty: path squares per exit.
+        Assert.Equal(MazeGenerator.mazeDiff_m * Mathf.Pow(15 / 4f, MazeGenerator.mazeDiff_n), MazeGenerator.MazeLengthDifficulty(MazeGenerator.userMazeIndex), 4);
+        Assert.Equal(1, MazeGenerator.MazeLengthDifficulty(MazeGenerator.normalMazeIndex));
+
+        // A junction whose three arms are all exits has no way in: it stays unresolved.
+        MazeGenerator.CreateMaze(Layout("bbbbbbbbb", "bbbbebbbb", "bbbepebbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bspebbbbb", "bbbbbbbbb").ToCharArray());
+        Assert.True(MazeGenerator.mg.AddPathMarkers(info.transform, info));
+        Assert.Equal('3', MazeGenerator.pathMap[Cell(4, 7)]);
+    }
+
+    // A layout drawn row by row, the top (north) row first; cells are (column, row) from the
+    // bottom left.
+    static string Layout(params string[] rowsFromTop)
+    {
+        System.Array.Reverse(rowsFromTop);
+        return string.Concat(rowsFromTop);
+    }
+
+    static int Cell(int column, int row) { return column + MazeGenerator.gridSizeX * row; }
+
+    // The start's corridor meets a crossing at (4,5) whose other arms lead to two exits and to a T
+    // at (7,5) with two more exits; five cells are empty.
+    static readonly string junctionMaze = Layout(
+        "bbbbbbbbb",
+        "bbbbebbeb",
+        "bbbbpbbpb",
+        "bbbbpbbpb",
+        "bsppppppb",
+        "bnbbpbbpb",
+        "bbbbpbbpb",
+        "bbbbebbeb",
+        "nnbbbbbbb",
+        "nnbbbbbbb");
+
+    // The grid with a maze generator (its markers on a plain ground) and a maze's info.
+    static mazeInfoScript PathBuilder()
+    {
+        MazeGenerator.Initialize(new Vector3(4, 0, 4.5f));
+        Build<MazeGenerator>("Maze generator", mg =>
+        {
+            mg.groundPlane = new GameObject("Ground").transform;
+            mg.markerTransform = Prefab("Path marker");
+            mg.pathEndTransform = Prefab("Path end");
+        });
+        return Build<mazeInfoScript>("Maze");
+    }
+
+    // The in-grid neighbours of a cell: the 4 sides, or with the diagonals 8.
+    static System.Collections.Generic.List<int> Neighbours(int cell, int count)
+    {
+        System.Collections.Generic.List<int> result = new System.Collections.Generic.List<int>();
+        for (int i = 0; i < count; i++)
+        {
+            int x = MazeGenerator.GetX(cell) + MazeGenerator.xSteps[i], z = MazeGenerator.GetZ(cell) + MazeGenerator.zSteps[i];
+            result.Add(MazeGenerator.InBounds(x, z) ? MazeGenerator.Index(x, z) : -1);
+        }
+        return result;
+    }
+
+    // The cells met following the coded directions from the start's route, up to the exit.
+    static System.Collections.Generic.List<int> WalkToExit(int start, int route)
+    {
+        System.Collections.Generic.List<int> walk = new System.Collections.Generic.List<int> { Neighbours(start, 4)[route] };
+        while (MazeGenerator.pathMap[walk[walk.Count - 1]] != 'e' && walk.Count <= MazeGenerator.gridSize)
+        {
+            int cell = walk[walk.Count - 1];
+            Assert.True(MazeGenerator.gridPath[cell]);
+            walk.Add(Neighbours(cell, 4)[MazeGenerator.pathDirection[cell]]);
+        }
+        return walk;
+    }
+
+    static int Count(Transform parent, string name)
+    {
+        return System.Array.FindAll(parent.GetComponentsInChildren(typeof(Transform)), t => t.name == name).Length;
+    }
+
+    static GUIText Progress(int maze)
+    {
+        foreach (highScoreScript label in Object.FindObjectsOfType(typeof(highScoreScript)))
+            if (label.mazeNumber == maze) return (GUIText)label.GetComponent(typeof(GUIText));
+        return null;
     }
 
     // The preview of maze i built from its prefab (they share the level materials).
