@@ -255,7 +255,7 @@ public abstract class GameTest : IDisposable
         hs.mazeNumber = number;
     }
 
-    static Transform Child(Transform parent, string name, Vector3 localPosition)
+    protected static Transform Child(Transform parent, string name, Vector3 localPosition)
     {
         Transform t = new GameObject(name).transform;
         t.parent = parent;
