@@ -121,6 +121,38 @@ public class MazeTests : GameTest
     }
 
     [Fact]
+    public void TheEditorBuildsACellFromItsButtonAndOnEndSavesTheRepairedMaze()
+    {
+        PlayerPrefs.SetString("myMazeName", "Corner");
+        PlayerPrefs.SetInt("myMazeShared", 1);
+        PlayerPrefs.SetInt("customUnlimited", 9);
+        sceneControllerScript sc = StartGame();
+        EditButtons(sc, "bpnse");
+        sc.MazeSelect(MazeGenerator.userMazeIndex);
+        menuControllerScript.mc.SendMessage("StartMazeEditor", 0);
+        EngineHost.Run(1);
+        Assert.True(sceneControllerScript.mazeEditor);
+
+        // A path cell beside the start (1,8), from the path button of the cell chosen.
+        ClickCell(Cell(1, 7));
+        ClickEditButton(1);
+        Assert.Equal('p', MazeGenerator.editorMazeData[Cell(1, 7)]);
+        menuControllerScript.mc.SendMessage("EndGame", 0);
+        EngineHost.Run(1);
+
+        // Its dead end became an exit; the edited maze lost its name and shared flag.
+        char[] saved = MazeGenerator.GetMazeData(-1);
+        saved[Cell(1, 8)] = 's';
+        saved[Cell(7, 1)] = 'e';
+        saved[Cell(1, 7)] = 'e';
+        Assert.Equal(new string(saved), PlayerPrefs.GetString("myMaze"));
+        Assert.Equal("unnamed maze", PlayerPrefs.GetString("myMazeName"));
+        Assert.Equal(0, PlayerPrefs.GetInt("myMazeShared"));
+        Assert.Equal(0, PlayerPrefs.GetInt("customUnlimited"));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
     public void CellIndicesMapToGridPositionsAndBack()
     {
         MazeGenerator.Initialize(new Vector3(4, 0, 4.5f));
@@ -287,6 +319,57 @@ public class MazeTests : GameTest
     static int Count(Transform parent, string name)
     {
         return System.Array.FindAll(parent.GetComponentsInChildren(typeof(Transform)), t => t.name == name).Length;
+    }
+
+    // The editor's cell buttons as the scene holds them: a button per cell type under
+    // editButtonObject, and under editButtonRelays a relay taking the pointer for each, along the
+    // top right of the screen.
+    static void EditButtons(sceneControllerScript sc, string types)
+    {
+        sc.editButtons = new buttonScript[types.Length];
+        for (int i = 0; i < types.Length; i++)
+        {
+            GameObject go = new GameObject("Edit " + types[i]) { active = false };
+            go.transform.parent = sc.editButtonObject.transform;
+            go.transform.localScale = Vector3.zero;
+            ((customButtonScript)go.AddComponent(typeof(customButtonScript))).buildTypeChar = types[i].ToString();
+            buttonScript button = sc.editButtons[i] = (buttonScript)go.AddComponent(typeof(buttonScript));
+            button.number = i;
+            button.buttonType = "customButtonScript";
+            button.buttonGraphics = (GUITexture)go.AddComponent(typeof(GUITexture));
+            button.highlight = (GUITexture)Child(go.transform, "Highlight", Vector3.zero).gameObject.AddComponent(typeof(GUITexture));
+            button.highlight.transform.localScale = Vector3.zero;
+            GameObject relay = new GameObject("Edit relay " + types[i]) { active = false };
+            relay.transform.parent = sc.editButtonRelays.transform;
+            relay.transform.position = new Vector3(0.5f + 0.1f * i, 0.9f, 10);
+            relay.transform.localScale = new Vector3(0.05f, 0.05f, 1);
+            relay.AddComponent(typeof(GUITexture));
+            ((buttonRelayScript)relay.AddComponent(typeof(buttonRelayScript))).theButton = button;
+        }
+    }
+
+    // A click on a cell of the ground, as the game camera shows it; the cell's buttons come up.
+    static void ClickCell(int cell)
+    {
+        Vector3 p = Camera.main.WorldToViewportPoint(MazeGenerator.mg.groundPlane.TransformPoint(MazeGenerator.LocalPositionXZ(cell)));
+        Click(p.x * Screen.width, p.y * Screen.height);
+        EngineHost.Run(1);
+    }
+
+    static void ClickEditButton(int i)
+    {
+        Click((0.5f + 0.1f * i) * Screen.width, 0.9f * Screen.height);
+    }
+
+    static void Click(float x, float y)
+    {
+        EngineHost.SetMouse(x, y);
+        EngineHost.Frame();
+        EngineHost.PressButton("Fire1");
+        EngineHost.Frame();
+        EngineHost.ReleaseButton("Fire1");
+        EngineHost.Frame();
+        EngineHost.Frame();
     }
 
     static GUIText Progress(int maze)
