@@ -1174,7 +1174,7 @@ public void ToggleEditorGrid() {sceneControllerScript.sc.ShowEditorGrid(!sceneCo
 
 public void EditorPathColor(int colCode) {
 	string oldSuffix = null;
-	// editorMazeColor holds the build colour at position 0 and the path colour at position 1. A
+	// editorMazeColor holds the path colour at position 0 and the build colour at position 1. A
 	// missing character falls back to "a".
 	if (MazeGenerator.editorMazeColor.Length>1) oldSuffix = MazeGenerator.editorMazeColor.Substring(1,1);
 	else oldSuffix = "a";
