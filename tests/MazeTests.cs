@@ -126,11 +126,7 @@ public class MazeTests : GameTest
         PlayerPrefs.SetString("myMazeName", "Corner");
         PlayerPrefs.SetInt("myMazeShared", 1);
         PlayerPrefs.SetInt("customUnlimited", 9);
-        sceneControllerScript sc = StartGame();
-        EditButtons(sc, "bpnse");
-        sc.MazeSelect(MazeGenerator.userMazeIndex);
-        menuControllerScript.mc.SendMessage("StartMazeEditor", 0);
-        EngineHost.Run(1);
+        StartEditor();
         Assert.True(sceneControllerScript.mazeEditor);
 
         // A path cell beside the start (1,8), from the path button of the cell chosen.
@@ -149,6 +145,127 @@ public class MazeTests : GameTest
         Assert.Equal("unnamed maze", PlayerPrefs.GetString("myMazeName"));
         Assert.Equal(0, PlayerPrefs.GetInt("myMazeShared"));
         Assert.Equal(0, PlayerPrefs.GetInt("customUnlimited"));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheEditorKeepsOneStartAndItsConfirmedResetsKeepTheStart()
+    {
+        StartEditor();
+        ClickCell(Cell(3, 3));
+        ClickEditButton(3);
+        Assert.Equal('s', MazeGenerator.editorMazeData[Cell(3, 3)]);
+        Assert.Equal('p', MazeGenerator.editorMazeData[Cell(1, 8)]);
+
+        menuControllerScript.mc.SendMessage("ResetEditorMaze", 0);
+        Assert.True(menuControllerScript.mc.secondaryMenuObjects[menuControllerScript.resetEditorMazeDialogIndex].active);
+        Assert.Equal('p', MazeGenerator.editorMazeData[Cell(1, 8)]);
+        menuControllerScript.mc.SendMessage("ResetEditorMazeConfirm", 0);
+        Assert.Equal(new string('b', Cell(3, 3)) + "s" + new string('b', MazeGenerator.gridSize - Cell(3, 3) - 1), new string(MazeGenerator.editorMazeData));
+
+        menuControllerScript.mc.SendMessage("EmptyEditorMaze", 0);
+        Assert.True(menuControllerScript.mc.secondaryMenuObjects[menuControllerScript.emptyEditorMazeDialogIndex].active);
+        menuControllerScript.mc.SendMessage("EmptyEditorMazeConfirm", 0);
+        Assert.Equal(new string('n', Cell(3, 3)) + "s" + new string('n', MazeGenerator.gridSize - Cell(3, 3) - 1), new string(MazeGenerator.editorMazeData));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void CellButtonsAllowOnlyCellsTheRulesAllow()
+    {
+        MazeGenerator.Initialize(new Vector3(4, 0, 4.5f));
+        MazeGenerator.editorMazeData = Layout(
+            "bbbbbbbbb",
+            "bsbbbbbbb",
+            "bppbbbbbb",
+            "bbpbbbbbb",
+            "bbebbbbbb",
+            "bbbbbbbbb",
+            "bbbbbbbbb",
+            "bbbbbbbbb",
+            "bbbbbbbbb",
+            "bbbbbbbbb").ToCharArray();
+        // A path cell may not close a 2x2 block of path (start and exit count as path).
+        Assert.False(CanBuild('p', Cell(2, 8)));
+        Assert.False(CanBuild('p', Cell(1, 6)));
+        Assert.True(CanBuild('p', Cell(3, 7)));
+        Assert.True(CanBuild('p', Cell(6, 2)));
+        // Nothing replaces the start or the same cell type; start and exit go on path or where path may go.
+        Assert.False(CanBuild('b', Cell(1, 8)));
+        Assert.False(CanBuild('p', Cell(1, 7)));
+        Assert.True(CanBuild('s', Cell(2, 5)));
+        Assert.True(CanBuild('s', Cell(2, 6)));
+        Assert.False(CanBuild('s', Cell(2, 8)));
+        Assert.True(CanBuild('e', Cell(1, 7)));
+        Assert.False(CanBuild('e', Cell(1, 6)));
+        Assert.True(CanBuild('n', Cell(2, 7)));
+        Assert.True(CanBuild('b', Cell(2, 5)));
+        Assert.False(CanBuild('x', Cell(5, 5)));
+    }
+
+    [Fact]
+    public void RepairMazeEndsTurnsDeadEndsIntoExits()
+    {
+        StartEditor();
+        foreach (int cell in new[] { Cell(1, 7), Cell(1, 6), Cell(2, 6), Cell(3, 6), Cell(1, 5) }) MazeGenerator.EditorApplyChange(cell, 'p');
+        MazeGenerator.EditorApplyChange(Cell(4, 6), 'e');
+        MazeGenerator.RepairMazeEnds();
+
+        // The branch's tip becomes an exit; a cell beside an exit and the corridor stay path.
+        Assert.Equal('e', MazeGenerator.editorMazeData[Cell(1, 5)]);
+        Assert.Equal("ppp", new string(new[] { MazeGenerator.editorMazeData[Cell(1, 7)], MazeGenerator.editorMazeData[Cell(1, 6)], MazeGenerator.editorMazeData[Cell(3, 6)] }));
+        Assert.Equal('e', MazeGenerator.editorMazeData[Cell(4, 6)]);
+        Assert.Equal('e', MazeGenerator.editorMazeData[Cell(7, 1)]);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void EndingTheEditorUneditedKeepsTheMazesNameSharedFlagAndRecord()
+    {
+        PlayerPrefs.SetString("myMazeName", "Corner");
+        PlayerPrefs.SetInt("myMazeShared", 1);
+        PlayerPrefs.SetInt("customUnlimited", 9);
+        StartEditor();
+        menuControllerScript.mc.SendMessage("EndGame", 0);
+
+        Assert.Equal("Corner", PlayerPrefs.GetString("myMazeName"));
+        Assert.Equal(1, PlayerPrefs.GetInt("myMazeShared"));
+        Assert.Equal(9, PlayerPrefs.GetInt("customUnlimited"));
+    }
+
+    [Fact]
+    public void EditorColoursGoToTheirPlaceInTheCodeAndTheGridToggles()
+    {
+        sceneControllerScript sc = StartEditor();
+        MazeGenerator mg = MazeGenerator.mg;
+        for (int i = 0; i < 8; i++)
+        {
+            Assert.Equal(i, MazeGenerator.ColorCodeCharToInt(MazeGenerator.ColorCodeIntToStr(i)[0]));
+            Assert.Equal(mg.mazeColors[i], MazeGenerator.GetColorFromCode((char)('a' + i)));
+        }
+        Assert.Equal("a", MazeGenerator.ColorCodeIntToStr(8));
+        Assert.Equal(0, MazeGenerator.ColorCodeCharToInt('z'));
+
+        // The path colour is the code's first letter, the build colour its second.
+        menuControllerScript.mc.SendMessage("EditorPathColor", 2);
+        menuControllerScript.mc.SendMessage("EditorBuildColor", 6);
+        Assert.Equal("cg", MazeGenerator.editorMazeColor);
+        for (int i = 0; i < 8; i++)
+        {
+            Assert.Equal(i != 2, mg.colorPathButtons[i].buttonActive);
+            Assert.Equal(i != 6, mg.colorBuildButtons[i].buttonActive);
+        }
+        mazeGraphicsScript user = MazeGenerator.editorGraphics;
+        AssertRgb(mg.mazeColors[2], user.levelMaterials[0].color);
+        AssertRgb(mg.mazeColors[6], user.levelMaterials[1].color);
+        AssertRgb(MazeGenerator.NormalizeColor(mg.mazeColors[6]), menuControllerScript.mc.mazeMenus[MazeGenerator.userMazeIndex].mainColor);
+
+        menuControllerScript.mc.SendMessage("ToggleEditorGrid", 0);
+        Assert.True(sc.editorGrid.enabled);
+        menuControllerScript.mc.SendMessage("ToggleEditorGrid", 0);
+        Assert.False(sc.editorGrid.enabled);
+        menuControllerScript.mc.SendMessage("EndGame", 0);
+        Assert.Equal("cg", PlayerPrefs.GetString("myMazeColor"));
         Assert.Empty(EngineHost.exceptions);
     }
 
@@ -319,6 +436,24 @@ public class MazeTests : GameTest
     static int Count(Transform parent, string name)
     {
         return System.Array.FindAll(parent.GetComponentsInChildren(typeof(Transform)), t => t.name == name).Length;
+    }
+
+    // The game at the maze menu with the user maze chosen and its editor started.
+    static sceneControllerScript StartEditor()
+    {
+        sceneControllerScript sc = StartGame();
+        EditButtons(sc, "bpnse");
+        sc.MazeSelect(MazeGenerator.userMazeIndex);
+        menuControllerScript.mc.SendMessage("StartMazeEditor", 0);
+        EngineHost.Run(1);
+        return sc;
+    }
+
+    // Whether a cell button for this type comes up usable on the chosen cell.
+    static bool CanBuild(char type, int cell)
+    {
+        sceneControllerScript.indexG = cell;
+        return Build<customButtonScript>("Cell button", b => b.buildTypeChar = type.ToString()).canBuild;
     }
 
     // The editor's cell buttons as the scene holds them: a button per cell type under
