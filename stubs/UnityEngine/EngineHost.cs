@@ -82,10 +82,12 @@ namespace UnityEngine
             GUI.nextEvent = e;
         }
 
-        public static void SetScreen(int width, int height, bool fullScreen, int desktopWidth = 1920, int desktopHeight = 1080)
+        // The window, and the desktop with the refresh rates the display offers (60 Hz when none are given).
+        public static void SetScreen(int width, int height, bool fullScreen, int desktopWidth = 1920, int desktopHeight = 1080, params int[] refreshRates)
         {
             Screen.SetResolution(width, height, fullScreen);
             Screen.desktop = Screen.Size(desktopWidth, desktopHeight);
+            Screen.refreshRates = refreshRates.Length > 0 ? refreshRates : new[] { 60 };
         }
 
         // A prefab as a scene holds one: build it inactive, set its fields, then hand it here. It is taken

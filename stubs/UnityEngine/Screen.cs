@@ -1,5 +1,5 @@
 // Stand-in for Unity's Screen (not the real engine): the window and desktop sizes the
-// host sets (EngineHost.SetScreen); by default a 1024x768 window on a 1920x1080 desktop.
+// host sets (EngineHost.SetScreen); by default a 1024x768 window on a 1920x1080 desktop at 60 Hz.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,6 +14,7 @@ namespace UnityEngine
         };
 
         internal static Resolution desktop;
+        internal static int[] refreshRates;
 
         static Screen() { Reset(); }
 
@@ -24,18 +25,23 @@ namespace UnityEngine
         public static bool lockCursor { get; set; }
         public static Resolution currentResolution { get { return desktop; } }
 
-        // The common sizes that fit the desktop, and the desktop's own, smallest first.
+        // The common sizes that fit the desktop, and the desktop's own, at each of the display's refresh
+        // rates, smallest first.
         public static Resolution[] resolutions
         {
             get
             {
                 List<Resolution> list = new List<Resolution>();
-                for (int i = 0; i < commonSizes.GetLength(0); i++)
-                    if (commonSizes[i, 0] <= desktop.width && commonSizes[i, 1] <= desktop.height
-                        && (commonSizes[i, 0] != desktop.width || commonSizes[i, 1] != desktop.height))
-                        list.Add(Size(commonSizes[i, 0], commonSizes[i, 1]));
-                list.Add(desktop);
-                list.Sort((a, b) => a.width != b.width ? a.width.CompareTo(b.width) : a.height.CompareTo(b.height));
+                foreach (int rate in refreshRates)
+                {
+                    for (int i = 0; i < commonSizes.GetLength(0); i++)
+                        if (commonSizes[i, 0] <= desktop.width && commonSizes[i, 1] <= desktop.height
+                            && (commonSizes[i, 0] != desktop.width || commonSizes[i, 1] != desktop.height))
+                            list.Add(Size(commonSizes[i, 0], commonSizes[i, 1], rate));
+                    list.Add(Size(desktop.width, desktop.height, rate));
+                }
+                list.Sort((a, b) => a.width != b.width ? a.width.CompareTo(b.width)
+                    : a.height != b.height ? a.height.CompareTo(b.height) : a.refreshRate.CompareTo(b.refreshRate));
                 return list.ToArray();
             }
         }
@@ -47,15 +53,16 @@ namespace UnityEngine
             fullScreen = fullscreen;
         }
 
-        internal static Resolution Size(int width, int height)
+        internal static Resolution Size(int width, int height, int refreshRate = 60)
         {
-            return new Resolution { width = width, height = height, refreshRate = 60 };
+            return new Resolution { width = width, height = height, refreshRate = refreshRate };
         }
 
         internal static void Reset()
         {
             SetResolution(1024, 768, false);
             desktop = Size(1920, 1080);
+            refreshRates = new[] { 60 };
             showCursor = true;
             lockCursor = false;
         }
