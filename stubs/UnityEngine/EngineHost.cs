@@ -11,7 +11,7 @@ namespace UnityEngine
         public static readonly List<string> log = new List<string>();
         public static Action<string> onLog;
         public static readonly List<Exception> exceptions = new List<Exception>();
-        public static readonly List<string> labels = new List<string>();  // GUILayout labels of the last OnGUI
+        public static readonly List<string> labels = new List<string>();  // label and text field texts of the last OnGUI
         public static readonly List<string> openedURLs = new List<string>();
         public static readonly List<int> levelsLoaded = new List<int>();
         public static readonly Dictionary<int, Action> levels = new Dictionary<int, Action>();

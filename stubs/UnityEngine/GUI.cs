@@ -111,12 +111,18 @@ namespace UnityEngine
         {
             string name = TakeName();
             int i = typed.FindIndex(t => t.Key == name || t.Key == text);
-            if (i < 0) return text;
-            string value = typed[i].Value;
-            typed.RemoveAt(i);
-            if (!enabled) return text;
-            if (value != text) changed = true;
-            return value;
+            if (i >= 0)
+            {
+                string value = typed[i].Value;
+                typed.RemoveAt(i);
+                if (enabled && value != text)
+                {
+                    changed = true;
+                    text = value;
+                }
+            }
+            EngineHost.labels.Add(text);
+            return text;
         }
 
         // As Unity, a click on any of the grid's buttons sets GUI.changed.
@@ -141,7 +147,7 @@ namespace UnityEngine
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void Box(Rect position, Texture image, GUIStyle style) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
+        public static void Label(Rect position, string text, GUIStyle style) { EngineHost.labels.Add(text); }
         public static void Label(Rect position, Texture image, GUIStyle style) { }
 
         // The global GUI state Unity resets before OnGUI; the host's queued event becomes current.
