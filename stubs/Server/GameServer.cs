@@ -137,11 +137,12 @@ namespace StandIns
             }
         }
 
-        // Line 0 the total count, then the rows of the requested page.
+        // Line 0 the total count, then the rows of the requested page; pages count from 1.
         static string Page(IEnumerable<string> rows, int total, NameValueCollection f)
         {
-            int perPage = int.Parse(f["perPage"]);
-            IEnumerable<string> page = rows.Skip((int.Parse(f["page"]) - 1) * perPage).Take(perPage);
+            int pageNum = int.Parse(f["page"]), perPage = int.Parse(f["perPage"]);
+            if (pageNum < 1 || perPage < 1) return "Invalid page";
+            IEnumerable<string> page = rows.Skip((pageNum - 1) * perPage).Take(perPage);
             return string.Join("\n", new[] { total.ToString() }.Concat(page));
         }
     }
