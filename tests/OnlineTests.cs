@@ -1,0 +1,183 @@
+// O1 high waves, O2 maze browser, O3 sharing the user maze: against the server stand-in, as the trial.
+using System;
+using System.Collections;
+using StandIns;
+using UnityEngine;
+using Xunit;
+
+public class OnlineTests : GameTest
+{
+    static hiscoreDialog Hiscore() { return (hiscoreDialog)Panel(menuControllerScript.hiscoreDialogIndex).GetComponent(typeof(hiscoreDialog)); }
+    static GameObject Panel(int index) { return menuControllerScript.mc.secondaryMenuObjects[index]; }
+    static bool Drawn(string text) { return EngineHost.labels.Contains(text); }
+
+    // Runs one of serverController's requests to its end, as the dialogs wait for them.
+    static void Send(IEnumerator request)
+    {
+        bool done = false;
+        serverController.sc.StartCoroutine(Then(request, () => done = true));
+        Assert.True(EngineHost.RunUntil(() => done, 5));
+    }
+
+    static IEnumerator Then(IEnumerator request, Action after)
+    {
+        yield return request;
+        after();
+    }
+
+    static void PostScores(int maze, params string[] nameAndWave)
+    {
+        for (int i = 0; i < nameAndWave.Length; i += 2)
+            Send(serverController.sc.PostScore(nameAndWave[i], MazeGenerator.GetMazeString(maze), nameAndWave[i + 1], "", menuControllerScript.difficultyMode));
+    }
+
+    // The dialog as the end of an unlimited game opens it, with its arrow images as the scene has them.
+    static hiscoreDialog OpenHighWaves(int maze, int waveNum)
+    {
+        hiscoreDialog dialog = Hiscore();
+        dialog.rightImage = new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = "next" };
+        dialog.leftImage = new Texture2D(1, 1, TextureFormat.ARGB32, false) { name = "prev" };
+        sceneControllerScript.sc.MazeSelect(maze);
+        sceneControllerScript.waveNum = waveNum;
+        menuControllerScript.mc.StartCoroutine(menuControllerScript.mc.HiscoreDialog());
+        Assert.True(EngineHost.RunUntil(Loaded, 5));
+        return dialog;
+    }
+
+    static bool Loaded() { return EngineHost.labels.Contains(hiscoreDialog.messageTitle) && !EngineHost.labels.Contains(Column("Rank") + "Loading..."); }
+
+    static string Column(string title, params string[] lines) { return title + "\n\n" + string.Concat(Array.ConvertAll(lines, l => l + "\n")); }
+
+    public override void Dispose()
+    {
+        highScoreScript.mazeComplete = new bool[6];
+        sceneControllerScript.waveNum = 0;
+        base.Dispose();
+    }
+
+    [Fact]
+    public void UnlimitedTrialGameEndsWithTheHighWavesOfItsMazeAndDifficultyAndNoSubmitting()
+    {
+        StartGame();
+        int maze = MazeGenerator.normalMazeIndex;
+        PostScores(maze, "Ann", "7", "Bob", "9", "Cy", "9");
+        PostScores(MazeGenerator.easyMazeIndex, "Eve", "20");
+        Send(serverController.sc.PostScore("Dee", MazeGenerator.GetMazeString(maze), "12", "", menuControllerScript.difficultyMode + 1));
+        highScoreScript.mazeComplete[maze] = true;
+        LoadMaze(maze);
+        menuControllerScript.mc.SendMessage("LoadUnlimitedWaves", 0);
+        Assert.True(EngineHost.RunUntil(Loaded, 120));
+
+        Assert.Equal(3, sceneControllerScript.waveNum);
+        Assert.True(Drawn(MazeGenerator.GetMazeName(maze) + " (" + sceneControllerScript.GetDifficulty() + ")"));
+        Assert.True(Drawn("Posting High Waves is only available in the full version of WidgetTD"));
+        Assert.True(Drawn("Wave 3"));
+        Assert.True(Drawn(Column("Rank", "    1", "    1", "    3")));
+        Assert.True(Drawn(Column("Name", "Bob", "Cy", "Ann")));
+        Assert.True(Drawn(Column("Wave", "    9", "    9", "    7")));
+        Assert.True(Drawn("1 of 1"));
+        Assert.Equal(Hiscore().scoreTopPad, Hiscore().scoreGuiStyle.padding.top);
+
+        // The trial shows the name field and Submit, but takes no name and posts nothing.
+        EngineHost.Click("Enter name");
+        EngineHost.Frame();
+        EngineHost.TypeText("textEntry", "Zed");
+        EngineHost.Click("Submit");
+        EngineHost.Frame();
+        Send(serverController.sc.GetHighWaves(1, 10, MazeGenerator.GetMazeString(maze), menuControllerScript.difficultyMode));
+        Assert.Equal("3\nBob\t9\nCy\t9\nAnn\t7", serverController.responseData);
+
+        EngineHost.Click("OK");
+        Assert.True(EngineHost.RunUntil(() => !Hiscore().gameObject.active, 2));
+        // Back at the maze menu, where the trial's licence dialog follows a finished trial game.
+        Assert.True(EngineHost.RunUntil(() => LicenceDialog() != null, 30));
+        Assert.False(sceneControllerScript.playing);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void HighWavePagesRankOnPageOneOnlyWithTiesSharingARankAndEndWithTheRemainder()
+    {
+        StartGame();
+        // 23 entries, waves 25, 25, 24, 24, ... : three pages, the last holding 3.
+        string[] scores = new string[46];
+        for (int i = 0; i < 23; i++) { scores[2 * i] = "P" + i; scores[2 * i + 1] = (25 - i / 2).ToString(); }
+        PostScores(MazeGenerator.normalMazeIndex, scores);
+        OpenHighWaves(MazeGenerator.normalMazeIndex, 2);
+        Assert.True(Drawn(Column("Rank", "    1", "    1", "    3", "    3", "    5", "    5", "    7", "    7", "    9", "    9")));
+        Assert.True(Drawn("1 of 3"));
+
+        EngineHost.Click("prev");
+        EngineHost.Click("next");
+        EngineHost.Frame();
+        Assert.True(EngineHost.RunUntil(() => Drawn("2 of 3"), 2));
+        Assert.True(Drawn(Column("Rank", "    -", "    -", "    -", "    -", "    -", "    -", "    -", "    -", "    -", "    -")));
+        Assert.True(Drawn(Column("Name", "P10", "P11", "P12", "P13", "P14", "P15", "P16", "P17", "P18", "P19")));
+
+        EngineHost.Click("next");
+        Assert.True(EngineHost.RunUntil(() => Drawn("3 of 3"), 2));
+        Assert.True(Drawn(Column("Name", "P20", "P21", "P22")));
+        EngineHost.Click("next");
+        EngineHost.Frame();
+        EngineHost.Frame();
+        Assert.True(Drawn("3 of 3"));
+
+        // A page past the end gets the count and no lines: only the lines received are read.
+        Hiscore().IncrementPressed(1);
+        Assert.True(EngineHost.RunUntil(() => Drawn("4 of 3"), 2));
+        Assert.True(Drawn(Column("Name")));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void HighWaveLoadsRollBackOnAnErrorOrARefusalAndStaleRepliesAreDropped()
+    {
+        StartGame();
+        string[] scores = new string[30];
+        for (int i = 0; i < 15; i++) { scores[2 * i] = "P" + i; scores[2 * i + 1] = (20 - i).ToString(); }
+        PostScores(MazeGenerator.normalMazeIndex, scores);
+        hiscoreDialog dialog = OpenHighWaves(MazeGenerator.normalMazeIndex, 2);
+        string live = serverController.serverURL;
+        GameServer gone = new GameServer();
+        gone.Dispose();
+
+        // Next fails and Back follows at once: only the later load may touch the dialog.
+        serverController.serverURL = gone.url;
+        dialog.IncrementPressed(1);
+        serverController.serverURL = live;
+        dialog.IncrementPressed(-1);
+        EngineHost.Run(0.2f);
+        Assert.True(Drawn("1 of 2") && Drawn(Column("Wave", "    20", "    19", "    18", "    17", "    16", "    15", "    14", "    13", "    12", "    11")));
+
+        serverController.serverURL = gone.url;
+        EngineHost.Click("next");
+        Assert.True(EngineHost.RunUntil(() => Drawn(Column("Rank") + "Error occured. Please check internet connection"), 2));
+        Assert.Equal(1, hiscoreDialog.pageNum);
+        Assert.False(Drawn("1 of 2"));
+
+        // Page 0 is refused by the server; both arrows stay off after it.
+        serverController.serverURL = live;
+        dialog.IncrementPressed(-1);
+        Assert.True(EngineHost.RunUntil(() => Drawn(Column("Rank") + "Error occured"), 2));
+        Assert.Equal(1, hiscoreDialog.pageNum);
+        EngineHost.Click("next");
+        EngineHost.Run(0.2f);
+        Assert.Equal(1, hiscoreDialog.pageNum);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void NoEntriesAndAGameEndedByWaveOneShowACollapsedDialogThatReturnCloses()
+    {
+        StartGame();
+        hiscoreDialog dialog = OpenHighWaves(MazeGenerator.normalMazeIndex, 1);
+        Assert.True(Drawn(Column("Rank") + "No entries found for this maze"));
+        Assert.False(Drawn("Wave 1"));
+        Assert.Equal(dialog.scoreTopPad + (int)(dialog.bkgCollapse.y - dialog.bkgSize.y), dialog.scoreGuiStyle.padding.top);
+        Assert.Equal(dialog.pageVertOffset + dialog.bkgCollapse.y - dialog.bkgSize.y, dialog.pageGuiStyle.contentOffset.y);
+
+        EngineHost.SendKeyEvent("return", EventType.KeyUp);
+        Assert.True(EngineHost.RunUntil(() => !dialog.gameObject.active, 2));
+        Assert.Empty(EngineHost.exceptions);
+    }
+}
