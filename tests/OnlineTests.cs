@@ -48,6 +48,54 @@ public class OnlineTests : GameTest
 
     static string Column(string title, params string[] lines) { return title + "\n\n" + string.Concat(Array.ConvertAll(lines, l => l + "\n")); }
 
+    // The browser's rows, previews, markers and sorting buttons, as the scene links them.
+    static mazeBrowser Browser()
+    {
+        mazeBrowser mb = (mazeBrowser)Panel(menuControllerScript.mazeBrowserIndex).GetComponent(typeof(mazeBrowser));
+        int n = mazeBrowser.maxPerPage;
+        mb.mazeButtonScripts = new menuButtonScript[n];
+        mb.unshareButtonScripts = new menuButtonScript[n];
+        mb.mazeButtons = new GameObject[n];
+        mb.unshareButtons = new GameObject[n];
+        mb.markerList = new Transform[n];
+        mb.mazeGraphicsObj = new Transform[n];
+        for (int i = 0; i < n; i++)
+        {
+            mb.mazeButtons[i] = (mb.mazeButtonScripts[i] = BrowserButton(mb, "PlayFromBrowser", i)).gameObject;
+            mb.unshareButtons[i] = (mb.unshareButtonScripts[i] = BrowserButton(mb, "UnshareFromBrowser", i)).gameObject;
+            mb.markerList[i] = new GameObject("Marker " + i).transform;
+            mb.markerList[i].parent = mb.transform;
+            mb.mazeGraphicsObj[i] = sceneControllerScript.sc.mazeGraphics[MazeGenerator.userMazeIndex].transform;
+        }
+        mb.sortingButtons = new menuButtonScript[4];
+        for (int q = 0; q < 4; q++) mb.sortingButtons[q] = BrowserButton(mb, "SortBrowserBy", q);
+        return mb;
+    }
+
+    static menuButtonScript BrowserButton(mazeBrowser mb, string action, int argument)
+    {
+        GameObject go = new GameObject(action + " " + argument) { active = false };
+        go.transform.parent = mb.transform;
+        menuButtonScript button = (menuButtonScript)go.AddComponent(typeof(menuButtonScript));
+        button.action = action;
+        button.argument = argument;
+        // The row's info box, hidden until the row is hovered.
+        button.displayBox = new GameObject("Box") { active = false };
+        button.boxControl = (generalBox)button.displayBox.AddComponent(typeof(generalBox));
+        return Link(button);
+    }
+
+    static bool[] Active(menuButtonScript[] buttons) { return Array.ConvertAll(buttons, b => b.buttonActive); }
+    static bool[] Shown(GameObject[] rows) { return Array.ConvertAll(rows, r => r.active); }
+
+    // A shared maze's layout: the normal maze with one border cell emptied.
+    static string Map(int i)
+    {
+        char[] map = MazeGenerator.GetMazeString(MazeGenerator.normalMazeIndex).ToCharArray();
+        map[i] = 'n';
+        return new string(map);
+    }
+
     public override void Dispose()
     {
         highScoreScript.mazeComplete = new bool[6];
@@ -178,6 +226,101 @@ public class OnlineTests : GameTest
 
         EngineHost.SendKeyEvent("return", EventType.KeyUp);
         Assert.True(EngineHost.RunUntil(() => !dialog.gameObject.active, 2));
+        Assert.Empty(EngineHost.exceptions);
+    }
+    [Fact]
+    public void BrowserShowsSharedMazesWithStatsAndPlaysOneAsTheUserMaze()
+    {
+        sceneControllerScript sc = StartGame();
+        int difficulty = menuControllerScript.difficultyMode;
+        Send(serverController.sc.ShareMaze("First maze", Map(0), "bc", "ann"));
+        Send(serverController.sc.ShareMaze("Second maze", Map(1), "de", "bob"));
+        serverController.sc.UpdateStats(2, "Ann", "12", Map(1), difficulty);
+        serverController.sc.UpdateStats(5, "Cy", "30", Map(1), difficulty + 1);
+        EngineHost.Run(0.1f);
+        mazeBrowser mb = Browser();
+        menuControllerScript.mc.SendMessage("BrowseMazeDialog", 0);
+        Assert.True(EngineHost.RunUntil(() => mb.statusText.text == "1 of 1", 5));
+
+        // Newest first, each with its stats for the current difficulty and its preview on its marker.
+        Assert.Equal(new[] { true, true, false, false, false, false }, Shown(mb.mazeButtons));
+        Assert.Equal(new[] { "Second maze", "First maze" }, new[] { mb.mazeButtonScripts[0].textGraphics.text, mb.mazeButtonScripts[1].textGraphics.text });
+        Assert.Equal("High Wave: 12", mb.mazeButtonScripts[0].secondaryText.text);
+        Assert.Equal(new[] { "Second maze", "Top player:  Ann", "2 records found for this maze" }, BoxText(mb.mazeButtonScripts[0]));
+        Assert.Equal("no records", mb.mazeButtonScripts[1].secondaryText.text);
+        mazeGraphicsScript preview = (mazeGraphicsScript)mb.markerList[0].GetComponentInChildren(typeof(mazeGraphicsScript));
+        Assert.Equal(mb.markerList[0].position, preview.transform.position);
+        Assert.Equal(string.Empty, mb.messageText.text);
+        // The current order's button, the player-only filter and unsharing are off in the trial.
+        Assert.Equal(new[] { false, true, true, true }, Active(mb.sortingButtons));
+        Assert.False(mb.userOnlyButton.buttonActive);
+        Assert.Equal(new bool[6], Shown(mb.unshareButtons));
+
+        menuControllerScript.mc.SendMessage("PlayFromBrowser", 0);
+        EngineHost.Frame();
+        Assert.Equal(new[] { Map(1), "Second maze", "de" }, new[] { MazeGenerator.editorMazeString, MazeGenerator.editorMazeName, MazeGenerator.editorMazeColor });
+        Assert.True(MazeGenerator.editorMazeShared);
+        Assert.Equal(Map(1), PlayerPrefs.GetString(MazeGenerator.userMazeNameKey));
+        Assert.False(mb.gameObject.active || preview);
+        Assert.True(menuControllerScript.mc.mazeMenuObject.active);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    static string[] BoxText(menuButtonScript button) { return new[] { button.boxControl.description, button.boxControl.line2, button.boxControl.line3 }; }
+
+    [Fact]
+    public void BrowserPagesAndSortsByColumnCutsLongNamesAndSkipsRowsWithoutSevenFields()
+    {
+        StartGame();
+        string[] names = { "Hedge", "Labyrinthine passages", "Tab\tmaze", "Fork", "Alley", "Gauntlet", "Corner", "Bend" };
+        for (int i = 0; i < names.Length; i++) Send(serverController.sc.ShareMaze(names[i], Map(i), "aa", "ann"));
+        serverController.sc.UpdateStats(1, "Bo", "9", Map(4), menuControllerScript.difficultyMode);
+        EngineHost.Run(0.1f);
+        mazeBrowser mb = Browser();
+        menuControllerScript.mc.SendMessage("BrowseMazeDialog", 0);
+        Assert.True(EngineHost.RunUntil(() => mb.statusText.text == "1 of 2", 5));
+        // Newest first; the row whose name holds a tab has eight fields and leaves its slot empty.
+        Assert.Equal(new[] { true, true, true, true, true, false }, Shown(mb.mazeButtons));
+        Assert.True(mb.nextButton.buttonActive && mb.nextTenButton.buttonActive);
+        Assert.False(mb.prevButton.buttonActive);
+
+        menuControllerScript.mc.SendMessage("SortBrowserBy", 3);
+        Assert.True(EngineHost.RunUntil(() => mb.sortingButtons[0].buttonActive, 5));
+        Assert.Equal("name", mazeBrowser.OrderColumnName());
+        Assert.Equal(new[] { true, true, true, false }, Active(mb.sortingButtons));
+        Assert.Equal(new[] { "Alley", "Bend", "Corner", "Fork", "Gauntlet", "Hedge" }, Array.ConvertAll(mb.mazeButtonScripts, b => b.textGraphics.text));
+        Assert.Equal(new[] { "Alley", "Top player:  Bo", "1 record found for this maze" }, BoxText(mb.mazeButtonScripts[0]));
+
+        menuControllerScript.mc.SendMessage("IncrementBrowserPage", 10);
+        Assert.True(EngineHost.RunUntil(() => mb.statusText.text == "2 of 2", 5));
+        Assert.Equal(new[] { true, false, false, false, false, false }, Shown(mb.mazeButtons));
+        Assert.Equal("Labyrinthine...", mb.mazeButtonScripts[0].textGraphics.text);
+        Assert.Equal("Labyrinthine passages", mb.mazeButtonScripts[0].boxControl.description);
+        Assert.False(mb.nextButton.buttonActive);
+        Assert.True(mb.prevButton.buttonActive);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void BrowserTellsOfAnEmptyListAndOfAFailedLoadAfterWhichEveryOrderIsOffered()
+    {
+        StartGame();
+        mazeBrowser mb = Browser();
+        menuControllerScript.mc.SendMessage("BrowseMazeDialog", 0);
+        Assert.True(EngineHost.RunUntil(() => mb.messageText.text == mb.noMazesText, 5));
+        Assert.Equal(string.Empty, mb.statusText.text);
+        Assert.Equal(new bool[6], Shown(mb.mazeButtons));
+        Assert.Equal(new[] { false, true, true, true }, Active(mb.sortingButtons));
+
+        GameServer gone = new GameServer();
+        gone.Dispose();
+        serverController.serverURL = gone.url;
+        menuControllerScript.mc.SendMessage("SortBrowserBy", 2);
+        Assert.True(EngineHost.RunUntil(() => mb.statusText.text != "Loading...", 5));
+        Assert.Equal("Error occurred. Pl...", mb.statusText.text);
+        Assert.Equal(new[] { true, true, true, true }, Active(mb.sortingButtons));
+        Assert.Equal(1, mazeBrowser.pageNum);
+        Assert.False(mb.nextButton.buttonActive || mb.prevButton.buttonActive);
         Assert.Empty(EngineHost.exceptions);
     }
 }
