@@ -32,8 +32,7 @@ public class serverController : MonoBehaviour
 		form.AddField("name", name);
 		form.AddField("map", map);
 		form.AddField("wave", wave);
-		// The trial has no registrant.
-		form.AddField("registrant", registrant ?? string.Empty);
+		form.AddField("registrant", registrant);
 		form.AddField("difficulty", difficulty);
 		WWW www = new WWW(serverURL + "postscore", form);
 		yield return www;
@@ -76,7 +75,7 @@ public class serverController : MonoBehaviour
 		form.AddField("name", name);
 		form.AddField("map", map);
 		form.AddField("color", color);
-		form.AddField("registrant", registrant ?? string.Empty);
+		form.AddField("registrant", registrant);
 		WWW www = new WWW(serverURL + "sharemaze", form);
 		yield return www;
 		ReadReply(www);
