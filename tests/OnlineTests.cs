@@ -189,9 +189,11 @@ public class OnlineTests : GameTest
         GameServer gone = new GameServer();
         gone.Dispose();
 
-        // Next fails and Back follows at once: only the later load may touch the dialog.
+        // Next fails and Back follows before the failure is read: only the later load may touch
+        // the dialog.
         serverController.serverURL = gone.url;
         dialog.IncrementPressed(1);
+        EngineHost.Frame();
         serverController.serverURL = live;
         dialog.IncrementPressed(-1);
         EngineHost.Run(0.2f);
@@ -256,11 +258,11 @@ public class OnlineTests : GameTest
         Assert.False(mb.userOnlyButton.buttonActive);
         Assert.Equal(new bool[6], Shown(mb.unshareButtons));
 
-        menuControllerScript.mc.SendMessage("PlayFromBrowser", 0);
+        menuControllerScript.mc.SendMessage("PlayFromBrowser", 1);
         EngineHost.Frame();
-        Assert.Equal(new[] { Map(1), "Second maze", "de" }, new[] { MazeGenerator.editorMazeString, MazeGenerator.editorMazeName, MazeGenerator.editorMazeColor });
+        Assert.Equal(new[] { Map(0), "First maze", "bc" }, new[] { MazeGenerator.editorMazeString, MazeGenerator.editorMazeName, MazeGenerator.editorMazeColor });
         Assert.True(MazeGenerator.editorMazeShared);
-        Assert.Equal(Map(1), PlayerPrefs.GetString(MazeGenerator.userMazeNameKey));
+        Assert.Equal(Map(0), PlayerPrefs.GetString(MazeGenerator.userMazeNameKey));
         Assert.False(mb.gameObject.active || preview);
         Assert.True(menuControllerScript.mc.mazeMenuObject.active);
         Assert.Empty(EngineHost.exceptions);
@@ -322,5 +324,72 @@ public class OnlineTests : GameTest
         Assert.Equal(1, mazeBrowser.pageNum);
         Assert.False(mb.nextButton.buttonActive || mb.prevButton.buttonActive);
         Assert.Empty(EngineHost.exceptions);
+    }
+    [Fact]
+    public void EditorOpensTheShareDialogWhereTheTrialSharesNothingAndCancelReturnsToTheEditor()
+    {
+        StartGame();
+        menuControllerScript mc = menuControllerScript.mc;
+        mc.SendMessage("StartMazeEditor", 0);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.mazeEditor && mc.editorCollapseObj.active, 10));
+        GameObject panel = Panel(menuControllerScript.shareDialogIndex);
+        mc.SendMessage("ShareEditorMaze", 0);
+        EngineHost.Frame();
+        Assert.True(panel.active);
+        Assert.False(mc.mainMenuButton.buttonActive);
+        Assert.True(Drawn(shareMapDialog.messageTitle) && Drawn("Sharing mazes is only available in the full version of WidgetTD"));
+        Assert.True(Drawn(MazeGenerator.editorMazeName));
+
+        EngineHost.TypeText("nameEntry", "Zed's maze");
+        EngineHost.Click("Share");
+        EngineHost.Run(0.2f);
+        Assert.True(Drawn(MazeGenerator.editorMazeName));
+        Send(serverController.sc.GetMaps(1, mazeBrowser.maxPerPage, "id", false, null, menuControllerScript.difficultyMode));
+        Assert.Equal("0", serverController.responseData);
+
+        EngineHost.Click("Cancel");
+        Assert.True(EngineHost.RunUntil(() => !panel.active && mc.mainMenuButton.buttonActive, 2));
+        Assert.True(sceneControllerScript.mazeEditor);
+        Assert.False(MazeGenerator.editorMazeShared || MazeGenerator.mazeSharedActual);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void ShareDialogKeepsTheFirstLineOfTheNameCutToFifteenCharactersAndWarnsOfBannedWords()
+    {
+        StartGame();
+        string[] warnings = hiscoreDialog.badWordResponses.Split(',');
+        foreach (string[] names in new[] { new[] { " Two\nlines", "Two" }, new[] { "The sixteen maze", "The sixteen maz" }, new[] { "Damn maze", "Damn maze" } })
+        {
+            MazeGenerator.editorMazeName = names[0];
+            menuControllerScript.mc.StartCoroutine(menuControllerScript.mc.ShareUserMaze());
+            EngineHost.Frame();
+            Assert.True(Drawn(names[1]), names[1]);
+            bool warned = Array.Exists(warnings, Drawn);
+            Assert.Equal(names[1] == "Damn maze", warned);
+            Assert.Equal(!warned, Drawn("Sharing mazes is only available in the full version of WidgetTD"));
+            EngineHost.Click("Cancel");
+            Assert.True(EngineHost.RunUntil(() => !Panel(menuControllerScript.shareDialogIndex).active, 2));
+        }
+        Assert.Empty(EngineHost.exceptions);
+    }
+    [Fact]
+    public void ServerClientReportsARefusedConnectionAsAnErrorAndARefusalAsReplyText()
+    {
+        Build<serverController>("Server client");
+        GameServer gone = new GameServer();
+        gone.Dispose();
+        serverController.serverURL = gone.url;
+        Send(serverController.sc.GetMaps(1, 6, "id", false, null, 0));
+        Assert.NotEqual(string.Empty, serverController.errorMessage);
+        Assert.Equal(string.Empty, serverController.responseData);
+
+        serverController.serverURL = server.url;
+        Send(serverController.sc.UnshareMaze(Map(0)));
+        Assert.Equal(new[] { "", "Maze not found" }, new[] { serverController.errorMessage, serverController.responseData });
+        Send(serverController.sc.ShareMaze("Mine", Map(0), "ab", "ann"));
+        Assert.Equal(new[] { "", "" }, new[] { serverController.errorMessage, serverController.responseData });
+        Send(serverController.sc.GetMaps(1, 6, "id", false, null, 0));
+        Assert.Equal("1\nMine\t" + Map(0) + "\tab\t0\t\t\tann", serverController.responseData);
     }
 }
