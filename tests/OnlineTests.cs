@@ -25,6 +25,14 @@ public class OnlineTests : GameTest
         after();
     }
 
+    // The address of a server that has stopped: connections to it are refused.
+    static string StoppedServerURL()
+    {
+        GameServer stopped = new GameServer();
+        stopped.Dispose();
+        return stopped.url;
+    }
+
     static void PostScores(int maze, params string[] nameAndWave)
     {
         for (int i = 0; i < nameAndWave.Length; i += 2)
@@ -87,6 +95,7 @@ public class OnlineTests : GameTest
 
     static bool[] Active(menuButtonScript[] buttons) { return Array.ConvertAll(buttons, b => b.buttonActive); }
     static bool[] Shown(GameObject[] rows) { return Array.ConvertAll(rows, r => r.active); }
+    static string[] BoxText(menuButtonScript row) { return new[] { row.boxControl.description, row.boxControl.line2, row.boxControl.line3 }; }
 
     // A shared maze's layout: the normal maze with one border cell emptied.
     static string Map(int i)
@@ -96,11 +105,19 @@ public class OnlineTests : GameTest
         return new string(map);
     }
 
-    public override void Dispose()
+    // The maze editor, from the custom maze menu's button.
+    static void StartEditor()
+    {
+        menuControllerScript.mc.SendMessage("StartMazeEditor", 0);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.mazeEditor && menuControllerScript.mc.editorCollapseObj.active, 10));
+    }
+
+    // The game's statics these tests read, as a fresh start has them.
+    public OnlineTests()
     {
         highScoreScript.mazeComplete = new bool[6];
         sceneControllerScript.waveNum = 0;
-        base.Dispose();
+        sceneControllerScript.playing = sceneControllerScript.mazeEditor = false;
     }
 
     [Fact]
@@ -126,12 +143,13 @@ public class OnlineTests : GameTest
         Assert.True(Drawn("1 of 1"));
         Assert.Equal(Hiscore().scoreTopPad, Hiscore().scoreGuiStyle.padding.top);
 
-        // The trial shows the name field and Submit, but takes no name and posts nothing.
-        EngineHost.Click("Enter name");
+        // The trial shows the name field (Tab brings it up) and Submit, but takes no name and posts nothing.
+        EngineHost.SendKeyEvent("tab", EventType.KeyDown);
         EngineHost.Frame();
         EngineHost.TypeText("textEntry", "Zed");
         EngineHost.Click("Submit");
         EngineHost.Frame();
+        Assert.False(Drawn("Zed"));
         Send(serverController.sc.GetHighWaves(1, 10, MazeGenerator.GetMazeString(maze), menuControllerScript.difficultyMode));
         Assert.Equal("3\nBob\t9\nCy\t9\nAnn\t7", serverController.responseData);
 
@@ -185,13 +203,11 @@ public class OnlineTests : GameTest
         for (int i = 0; i < 15; i++) { scores[2 * i] = "P" + i; scores[2 * i + 1] = (20 - i).ToString(); }
         PostScores(MazeGenerator.normalMazeIndex, scores);
         hiscoreDialog dialog = OpenHighWaves(MazeGenerator.normalMazeIndex, 2);
-        string live = serverController.serverURL;
-        GameServer gone = new GameServer();
-        gone.Dispose();
+        string live = serverController.serverURL, stopped = StoppedServerURL();
 
         // Next fails and Back follows before the failure is read: only the later load may touch
         // the dialog.
-        serverController.serverURL = gone.url;
+        serverController.serverURL = stopped;
         dialog.IncrementPressed(1);
         EngineHost.Frame();
         serverController.serverURL = live;
@@ -199,7 +215,7 @@ public class OnlineTests : GameTest
         EngineHost.Run(0.2f);
         Assert.True(Drawn("1 of 2") && Drawn(Column("Wave", "    20", "    19", "    18", "    17", "    16", "    15", "    14", "    13", "    12", "    11")));
 
-        serverController.serverURL = gone.url;
+        serverController.serverURL = stopped;
         EngineHost.Click("next");
         Assert.True(EngineHost.RunUntil(() => Drawn(Column("Rank") + "Error occured. Please check internet connection"), 2));
         Assert.Equal(1, hiscoreDialog.pageNum);
@@ -230,6 +246,7 @@ public class OnlineTests : GameTest
         Assert.True(EngineHost.RunUntil(() => !dialog.gameObject.active, 2));
         Assert.Empty(EngineHost.exceptions);
     }
+
     [Fact]
     public void BrowserShowsSharedMazesWithStatsAndPlaysOneAsTheUserMaze()
     {
@@ -267,8 +284,6 @@ public class OnlineTests : GameTest
         Assert.True(menuControllerScript.mc.mazeMenuObject.active);
         Assert.Empty(EngineHost.exceptions);
     }
-
-    static string[] BoxText(menuButtonScript button) { return new[] { button.boxControl.description, button.boxControl.line2, button.boxControl.line3 }; }
 
     [Fact]
     public void BrowserPagesAndSortsByColumnCutsLongNamesAndSkipsRowsWithoutSevenFields()
@@ -314,9 +329,7 @@ public class OnlineTests : GameTest
         Assert.Equal(new bool[6], Shown(mb.mazeButtons));
         Assert.Equal(new[] { false, true, true, true }, Active(mb.sortingButtons));
 
-        GameServer gone = new GameServer();
-        gone.Dispose();
-        serverController.serverURL = gone.url;
+        serverController.serverURL = StoppedServerURL();
         menuControllerScript.mc.SendMessage("SortBrowserBy", 2);
         Assert.True(EngineHost.RunUntil(() => mb.statusText.text != "Loading...", 5));
         Assert.Equal("Error occurred. Pl...", mb.statusText.text);
@@ -325,13 +338,13 @@ public class OnlineTests : GameTest
         Assert.False(mb.nextButton.buttonActive || mb.prevButton.buttonActive);
         Assert.Empty(EngineHost.exceptions);
     }
+
     [Fact]
     public void EditorOpensTheShareDialogWhereTheTrialSharesNothingAndCancelReturnsToTheEditor()
     {
         StartGame();
         menuControllerScript mc = menuControllerScript.mc;
-        mc.SendMessage("StartMazeEditor", 0);
-        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.mazeEditor && mc.editorCollapseObj.active, 10));
+        StartEditor();
         GameObject panel = Panel(menuControllerScript.shareDialogIndex);
         mc.SendMessage("ShareEditorMaze", 0);
         EngineHost.Frame();
@@ -358,11 +371,12 @@ public class OnlineTests : GameTest
     public void ShareDialogKeepsTheFirstLineOfTheNameCutToFifteenCharactersAndWarnsOfBannedWords()
     {
         StartGame();
+        StartEditor();
         string[] warnings = hiscoreDialog.badWordResponses.Split(',');
         foreach (string[] names in new[] { new[] { " Two\nlines", "Two" }, new[] { "The sixteen maze", "The sixteen maz" }, new[] { "Damn maze", "Damn maze" } })
         {
             MazeGenerator.editorMazeName = names[0];
-            menuControllerScript.mc.StartCoroutine(menuControllerScript.mc.ShareUserMaze());
+            menuControllerScript.mc.SendMessage("ShareEditorMaze", 0);
             EngineHost.Frame();
             Assert.True(Drawn(names[1]), names[1]);
             bool warned = Array.Exists(warnings, Drawn);
@@ -373,13 +387,12 @@ public class OnlineTests : GameTest
         }
         Assert.Empty(EngineHost.exceptions);
     }
+
     [Fact]
     public void ServerClientReportsARefusedConnectionAsAnErrorAndARefusalAsReplyText()
     {
         Build<serverController>("Server client");
-        GameServer gone = new GameServer();
-        gone.Dispose();
-        serverController.serverURL = gone.url;
+        serverController.serverURL = StoppedServerURL();
         Send(serverController.sc.GetMaps(1, 6, "id", false, null, 0));
         Assert.NotEqual(string.Empty, serverController.errorMessage);
         Assert.Equal(string.Empty, serverController.responseData);
