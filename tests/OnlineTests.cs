@@ -105,9 +105,10 @@ public class OnlineTests : GameTest
         return new string(map);
     }
 
-    // The maze editor, from the custom maze menu's button.
+    // The user maze's editor, from the custom maze menu's button.
     static void StartEditor()
     {
+        sceneControllerScript.sc.MazeSelect(MazeGenerator.userMazeIndex);
         menuControllerScript.mc.SendMessage("StartMazeEditor", 0);
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.mazeEditor && menuControllerScript.mc.editorCollapseObj.active, 10));
     }
@@ -115,7 +116,6 @@ public class OnlineTests : GameTest
     // The game's statics these tests read, as a fresh start has them.
     public OnlineTests()
     {
-        highScoreScript.mazeComplete = new bool[6];
         sceneControllerScript.waveNum = 0;
         sceneControllerScript.playing = sceneControllerScript.mazeEditor = false;
     }
