@@ -527,7 +527,7 @@ public abstract class GameTest : IDisposable
     }
 
     // Clicks a cell as the player does (the mouse over its centre, Fire1 pressed and released) and
-    // waits until its menu (buy, or sell for a tower) takes the mouse.
+    // waits until its menu (buy, or sell for a tower) has shown and takes the mouse.
     protected static void SelectCell(int cell)
     {
         Vector3 world = sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell));
@@ -538,16 +538,19 @@ public abstract class GameTest : IDisposable
         EngineHost.Frame();
         EngineHost.ReleaseButton("Fire1");
         sceneControllerScript sc = sceneControllerScript.sc;
-        Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active, 2));
+        Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active && buttonScript.maxAlpha == 1, 2));
     }
 
     // Presses a button of the open menu as the mouse does through its relay (over, down, up); on
     // release buttonScript calls its build script's PerformAction if the button is available.
-    protected static void Press(buttonScript button)
+    protected static void Press(buttonScript button) { Mouse(button, "OnMouseOver", "OnMouseDown", "OnMouseUp"); }
+
+    // The mouse messages to a button of the interactive menu through its relay, a frame each.
+    protected static void Mouse(buttonScript button, params string[] messages)
     {
         foreach (buttonRelayScript relay in UnityEngine.Object.FindObjectsOfType(typeof(buttonRelayScript)))
             if (relay.theButton == button)
-                foreach (string message in new[] { "OnMouseOver", "OnMouseDown", "OnMouseUp" })
+                foreach (string message in messages)
                 {
                     relay.SendMessage(message, null);
                     EngineHost.Frame();
