@@ -162,4 +162,75 @@ public class TowerTests : TowerTest
         for (int i = 0; i < n; i++) Assert.Equal(i - groups.Last(first => first <= i), Damage.GetUpgradeLevel(i));
         Damage.damage = null;
     }
+
+    [Fact]
+    public void SellButtonShowsTheRefundThenSellsTheTowerForIt()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        towerInfo tower = BuildTower(Turret, PathSide);
+        int credit = sceneControllerScript.credit;
+        SelectCell(PathSide);
+        Mouse(sc.sellButtons[0], "OnMouseOver");
+        EngineHost.Run(0.5f);
+        // 90% of 5 is 4.5, which rounds to the even 4.
+        Assert.Equal("Sell tower for " + currencyScript.currSymbol + "4", typewriterText.tt.fieldIn[0].text);
+        Assert.Equal("This is 90% of its total value", typewriterText.tt.fieldIn[2].text);
+
+        Mouse(sc.sellButtons[0], "OnMouseDown", "OnMouseUp");
+        Assert.False(tower);
+        Assert.False(sceneControllerScript.gridOccupied[PathSide]);
+        Assert.True(sceneControllerScript.gridAvailable[PathSide]);
+        Assert.Equal(credit + 4, sceneControllerScript.credit);
+        SelectCell(PathSide);
+        Assert.True(sc.buyButtonObject.active);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void UpgradeButtonReplacesTheTowerWithItsNextLevelForTheUpgradeCost()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 65;
+        towerInfo tower = BuildTower(Turret, PathSide);
+        SelectCell(PathSide);
+        Press(sc.sellButtons[1]);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.gridTower[PathSide] != (object)tower, 1));
+        turretTowerScript upgraded = (turretTowerScript)sceneControllerScript.gridTower[PathSide];
+        Assert.False(tower);
+        Assert.Equal(1, upgraded.attackNumber);
+        Assert.True(upgraded.isUpgrade);
+        Assert.Equal(PathSide, upgraded.gridIndex);
+        Assert.Equal(CellPosition(PathSide), upgraded.transform.position);
+        Assert.Equal(0, sceneControllerScript.credit);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void UpgradeIsOfferedForItsCostUntilTheTopLevel()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 20 + 199;
+        BuildTower(Poison, PathSide);
+        SelectCell(PathSide);
+        EngineHost.Frame();
+        Assert.False(sc.sellButtons[1].buttonActive);
+        sceneControllerScript.credit = 200;
+        EngineHost.Frame();
+        Press(sc.sellButtons[1]);
+        Assert.True(EngineHost.RunUntil(() => ((towerInfo)sceneControllerScript.gridTower[PathSide]).attackNumber == 14, 2));
+        Assert.Equal(0, sceneControllerScript.credit);
+
+        sceneControllerScript.credit = 2000;
+        SelectCell(PathSide);
+        Press(sc.sellButtons[1]);
+        Assert.True(EngineHost.RunUntil(() => ((towerInfo)sceneControllerScript.gridTower[PathSide]).attackNumber == 15, 2));
+
+        // The top level cannot upgrade: its cost stands at 1,000,000, out of reach even then.
+        sceneControllerScript.credit = 1000000;
+        SelectCell(PathSide);
+        EngineHost.Frame();
+        Assert.False(sc.sellButtons[1].buttonActive);
+        Assert.True(sc.sellButtons[0].buttonActive);
+        Assert.Empty(EngineHost.exceptions);
+    }
 }
