@@ -454,6 +454,7 @@ public abstract class GameTest : IDisposable
                 ice.verticalOffset = 0.5f;
                 missileScript missile = (missileScript)Prefab("Ice missile", typeof(SphereCollider), typeof(Light), typeof(AudioSource), typeof(missileScript)).GetComponent(typeof(missileScript));
                 ((SphereCollider)missile.collider).radius = 0.1f;
+                missile.relRotationSpeed = 3;
                 missile.missileGraphics = Prefab("Ice missile graphics").gameObject;
                 missile.coldSparks = Prefab("Cold sparks").gameObject;
                 ice.missile = missile.gameObject;
@@ -467,7 +468,7 @@ public abstract class GameTest : IDisposable
                 break;
             case ballisticSiloScript silo:
                 EngineHost.AddClip((Animation)Child(go.transform, "Doors", Vector3.zero).gameObject.AddComponent(typeof(Animation)), "open", 1);
-                silo.missile = BallisticMissilePrefab();
+                silo.missile = BallisticMissilePrefab(silo.attackNumber);
                 break;
             case elecTowerScript e:
                 e.towerColliders = new[] { body };
@@ -482,9 +483,9 @@ public abstract class GameTest : IDisposable
         return EngineHost.MakePrefab(go);
     }
 
-    // The silo's missile: a trigger with a kinematic body, lights, smoke and fire that outlive it,
-    // and a shockwave to leave where it explodes.
-    static GameObject BallisticMissilePrefab()
+    // The silo's missile (with its silo's attack number): a trigger with a kinematic body, lights,
+    // smoke and fire that outlive it, and a shockwave to leave where it explodes.
+    static GameObject BallisticMissilePrefab(int attackNumber)
     {
         GameObject go = new GameObject("Ballistic missile") { active = false };
         SphereCollider trigger = (SphereCollider)go.AddComponent(typeof(SphereCollider));
@@ -493,6 +494,7 @@ public abstract class GameTest : IDisposable
         ((Rigidbody)go.AddComponent(typeof(Rigidbody))).isKinematic = true;
         go.AddComponent(typeof(AudioSource));
         ballisticMissileScript missile = (ballisticMissileScript)go.AddComponent(typeof(ballisticMissileScript));
+        missile.attackNumber = attackNumber;
         missile.smokePartEmit = (ParticleEmitter)Child(go.transform, "Smoke", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter));
         missile.smokePartEmit.gameObject.AddComponent(typeof(ParticleAnimator));
         missile.firePartEmit = (ParticleEmitter)Child(go.transform, "Fire", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter));
