@@ -1,0 +1,121 @@
+// T2-T7: each tower kind attacking the enemies of a wave from where the player built it, and T10:
+// the shot effects and tower fades cleaning up after themselves.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TowerAttackTests : TowerTest
+{
+    // The turn from one bearing to another, -180 to 180 degrees.
+    static float Turn(float from, float to) { return ((to - from) % 360 + 540) % 360 - 180; }
+
+    [Fact]
+    public void TurretShootsTheLeadEnemyInRange()
+    {
+        PlayNormalMaze();
+        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, PathSide);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
+        Pathwalk hit = Enemies().Single(p => p.relHealth < 1);
+        Assert.Same(enemyListScript.lastEnemy, hit);
+        Assert.Equal(Damage.damageMatrix[0], Lost(hit));
+        Assert.Single(Object.FindObjectsOfType(typeof(lineAutoDestruct)));
+        // The next shot waits the turret's attack interval.
+        EngineHost.Run(Damage.attackInterval[0] - 0.1f);
+        Assert.Equal(Damage.damageMatrix[0], Lost(hit));
+        Assert.True(EngineHost.RunUntil(() => Lost(hit) == 2 * Damage.damageMatrix[0], 0.5f));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void FireTowerBurnsTheEnemiesInItsCone()
+    {
+        PlayNormalMaze();
+        sceneControllerScript.credit = 35;
+        fireTowerScript fire = (fireTowerScript)BuildTower(Fire, PathSide);
+        fire.instantKillProb = 0;
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
+        Pathwalk burnt = Enemies().Single(p => p.relHealth < 1);
+        Assert.Equal(Damage.damageMatrix[7], Lost(burnt));
+        Assert.True(fire.fireEmitter.emit && fire.fireLight.enabled);
+        Vector3 aim = fire.gun.TransformDirection(Vector3.forward), toBurnt = burnt.transform.position - fire.gun.position;
+        aim.y = toBurnt.y = 0;
+        Assert.True(Vector3.Angle(aim, toBurnt) < fire.coneHalfAngle);
+        // It keeps burning at its attack interval.
+        Assert.True(EngineHost.RunUntil(() => Lost(burnt) == 2 * Damage.damageMatrix[7], Damage.attackInterval[7] + 0.05f));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void FireHitsOnlyInsideItsConeAndACriticalHitStrikesLater()
+    {
+        PlayNormalMaze();
+        sceneControllerScript.credit = 35;
+        fireTowerScript fire = (fireTowerScript)BuildTower(Fire, PathSide);
+        fire.coneHalfAngle = 0;
+        Assert.True(EngineHost.RunUntil(() => fire.fireEmitter.emit, 20));
+        EngineHost.Run(2);
+        Assert.All(Enemies(), p => Assert.Equal(1, p.relHealth));
+
+        // A critical hit follows its enemy and deals a hundred times the damage after its delay.
+        fire.coneHalfAngle = 20;
+        fire.instantKillProb = 1;
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(fireCriticalScript)).Length > 0, 2));
+        fireCriticalScript critical = (fireCriticalScript)Object.FindObjectsOfType(typeof(fireCriticalScript))[0];
+        EngineHost.Run(0.25f);
+        Pathwalk target = Enemies().Single(p => p.transform.position == critical.transform.position);
+        Assert.Equal(1, target.relHealth);
+        Assert.True(100 * Damage.damageMatrix[7] >= FullHP(target));
+        Assert.True(EngineHost.RunUntil(() => !target.objectAlive, critical.initDelay));
+        Assert.True(EngineHost.RunUntil(() => !critical, 0.1f));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void IceVolleyHitsAndSlowsTheEnemy()
+    {
+        PlayNormalMaze();
+        iceTowerScript ice = (iceTowerScript)BuildTower(Ice, PathSide);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(missileScript)).Length > 0, 20));
+        Assert.Equal(ice.numMissiles, Object.FindObjectsOfType(typeof(missileScript)).Length);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(missileScript)).Length == 0, 5));
+        Pathwalk hit = Enemies().Single(p => p.relHealth < 1);
+        Assert.Equal(ice.numMissiles * Damage.damageMatrix[4], Lost(hit));
+        Assert.True(hit.freezeInfo.frozen);
+        Assert.True(hit.freezeRelSpeed < 1);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void IceVolleyIsSharedInLeadOrderFromARingAlignedWithItsLead()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        ((iceTowerScript)((meleeButtonScript)sc.buyButtons[Ice].GetComponent(typeof(meleeButtonScript))).towerInformation).numMissiles = 5;
+        iceTowerScript ice = (iceTowerScript)BuildTower(Ice, PathSide);
+        System.Func<int> missiles = () => Object.FindObjectsOfType(typeof(missileScript)).Length;
+        Pathwalk[] lead;
+        int[] shares;
+        do
+        {
+            Assert.True(EngineHost.RunUntil(() => missiles() == 0, 10));
+            Assert.True(EngineHost.RunUntil(() => missiles() > 0, 10));
+            // Lead first: the least path node order, then the least grid order.
+            lead = Enemies().Where(p => p.objectAlive).OrderBy(p => MazeGenerator.pathNodeOrder[p.gridIndex]).ThenBy(p => MazeGenerator.pathGridOrder[p.gridIndex]).ToArray();
+            int[] lost = lead.Select(Lost).ToArray();
+            Vector3[] at = lead.Select(p => p.transform.position - ice.transform.position).ToArray();
+            // Five slots of a ring 72 degrees apart, whichever enemies they go to.
+            float[] yaws = Object.FindObjectsOfType(typeof(missileScript)).Select(m => ((missileScript)m).transform.eulerAngles.y).ToArray();
+            Assert.Equal(5, yaws.Length);
+            Assert.All(yaws, yaw => Assert.Equal(0, Turn(yaw, Mathf.Round(yaw / 72) * 72), 1));
+            Assert.Equal(5, yaws.Select(yaw => Mathf.RoundToInt(Mathf.Repeat(yaw, 360) / 72) % 5).Distinct().Count());
+            Assert.True(EngineHost.RunUntil(() => missiles() == 0, 5));
+            shares = lead.Select((p, i) => (Lost(p) - lost[i]) / Damage.damageMatrix[4]).ToArray();
+            // The first missile's slot is the one nearest the bearing of the tower's lead.
+            int first = System.Array.FindIndex(shares, n => n > 0);
+            Assert.True(Mathf.Abs(Turn(yaws[0], (float)System.Math.Atan2(at[first].x, at[first].z) * Mathf.Rad2Deg)) <= 36);
+            shares = shares.Where(n => n > 0).ToArray();
+        } while (shares.Length < 2);
+        // Five among two is three and two, among three two, two and one.
+        Assert.Equal(shares.Length == 2 ? new[] { 3, 2 } : new[] { 2, 2, 1 }, shares);
+        Assert.Empty(EngineHost.exceptions);
+    }
+}
