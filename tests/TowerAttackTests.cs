@@ -118,4 +118,100 @@ public class TowerAttackTests : TowerTest
         Assert.Equal(shares.Length == 2 ? new[] { 3, 2 } : new[] { 2, 2, 1 }, shares);
         Assert.Empty(EngineHost.exceptions);
     }
+
+    [Fact]
+    public void PoisonCloudPoisonsTheEnemiesInRange()
+    {
+        PlayNormalMaze();
+        sceneControllerScript.credit = 20;
+        poisonTowerScript poison = (poisonTowerScript)BuildTower(Poison, PathSide);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.poisonInfo.poisoned), 20));
+        Assert.True(poison.anim["puff"].enabled);
+        Pathwalk poisoned = Enemies().Single(p => p.poisonInfo.poisoned);
+        // The damage spread over the poison's ticks: 45 over 3 s in ticks of 0.2 s is 3 a tick.
+        int tick = Mathf.RoundToInt(poison.poisonDelay * Damage.damageMatrix[13] / poison.poisonTime);
+        Assert.Equal(tick, poisoned.poisonInfo.damage);
+        Assert.Equal(tick, Lost(poisoned));
+        Assert.True(EngineHost.RunUntil(() => Lost(poisoned) == 2 * tick, poison.poisonDelay + 0.05f));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void ElectricTowersAcrossThePathZapWhatCrossesTheirArcUntilOneIsSold()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 50;
+        elecTowerScript west = (elecTowerScript)BuildTower(Electric, PathSide - 2), east = (elecTowerScript)BuildTower(Electric, PathSide);
+        electricity arc = (electricity)Object.FindObjectsOfType(typeof(electricity)).Single();
+        Assert.Same(arc, west.electricityList[0]);
+        Assert.Same(arc, east.electricityList[0]);
+        Assert.Equal(0.5f * (CellPosition(PathSide - 2) + CellPosition(PathSide)) + east.electricityYOffset * Vector3.up, arc.transform.position);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
+        Pathwalk zapped = Enemies().Single(p => p.relHealth < 1);
+        Assert.Equal(Damage.damageMatrix[16], Lost(zapped));
+        Assert.True(EngineHost.RunUntil(() => Lost(zapped) == 2 * Damage.damageMatrix[16], Damage.attackInterval[16] + 0.05f));
+
+        // Selling one tower takes the arc from its partner; the arc fades out and goes.
+        SelectCell(PathSide - 2);
+        Press(sc.sellButtons[0]);
+        Assert.Equal(0, east.electricityList.length);
+        Assert.True(EngineHost.RunUntil(() => !arc, 1));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void ArcDealsTheMeanOfItsTowersDamageOnceAnEnemyEvenIfItEntersTwice()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 50 + 250;
+        BuildTower(Electric, PathSide - 2);
+        BuildTower(Electric, PathSide);
+        SelectCell(PathSide);
+        Press(sc.sellButtons[1]);
+        Assert.True(EngineHost.RunUntil(() => ((towerInfo)sceneControllerScript.gridTower[PathSide]).attackNumber == 17 && Object.FindObjectsOfType(typeof(electricity)).Length == 1, 2));
+        electricity arc = (electricity)Object.FindObjectsOfType(typeof(electricity)).Single();
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
+        Pathwalk zapped = Enemies().Single(p => p.relHealth < 1);
+        int damage = (int)(0.5f * (Damage.damageMatrix[16] + Damage.damageMatrix[17]));
+        Assert.Equal(damage, Lost(zapped));
+        arc.SendMessage("OnTriggerEnter", zapped.collider);
+        Assert.True(EngineHost.RunUntil(() => Lost(zapped) > damage, Damage.attackInterval[16] + 0.05f));
+        Assert.Equal(2 * damage, Lost(zapped));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void SiloLaunchesOnlyAtALiveLeadEnemyAndItsMissileExplodesAroundIt()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 50;
+        Transform holder = Camera.main.transform.parent;
+        Vector3 view = Camera.main.transform.position;
+        ballisticSiloScript silo = (ballisticSiloScript)BuildTower(Silo, NotNearPath);
+        Assert.False(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(ballisticMissileScript)).Length > 0 || silo.audio.isPlaying, 2));
+
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(ballisticMissileScript)).Length > 0, 20));
+        Assert.True(enemyListScript.lastEnemy.objectAlive);
+        ballisticMissileScript missile = (ballisticMissileScript)Object.FindObjectsOfType(typeof(ballisticMissileScript))[0];
+        Assert.Equal(silo.transform.position.x, missile.transform.position.x, 3);
+        Assert.Equal(silo.transform.position.z, missile.transform.position.z, 3);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(shockwaveAutoDestruct)).Length > 0, 10));
+
+        // Damage falls off with the squared distance from the blast, to none at its radius.
+        shockwaveAutoDestruct shock = (shockwaveAutoDestruct)Object.FindObjectsOfType(typeof(shockwaveAutoDestruct))[0];
+        float r2 = missile.explosionRadius * missile.explosionRadius;
+        Assert.Contains(Enemies(), p => p.relHealth < 1);
+        foreach (Pathwalk p in Enemies().Where(p => p.objectAlive))
+        {
+            float fallOff = 1 - (p.transform.position - shock.transform.position).sqrMagnitude / r2;
+            int expected = fallOff > 0 ? Mathf.Max(1, Mathf.RoundToInt(fallOff * Damage.damageMatrix[10])) : 0;
+            Assert.InRange(Lost(p), expected - 2, expected + 2);
+        }
+        // The blast shakes the camera under a shaker, then gives it back to its holder.
+        Assert.Equal("shaker", Camera.main.transform.parent.name);
+        Assert.True(EngineHost.RunUntil(() => !shock, shock.lifeTime + 0.1f));
+        Assert.True(EngineHost.RunUntil(() => Camera.main.transform.parent == holder, missile.shakeTime));
+        Assert.True((view - Camera.main.transform.position).magnitude < 1e-4f);
+        Assert.Empty(EngineHost.exceptions);
+    }
 }
