@@ -214,4 +214,45 @@ public class TowerAttackTests : TowerTest
         Assert.True((view - Camera.main.transform.position).magnitude < 1e-4f);
         Assert.Empty(EngineHost.exceptions);
     }
+
+    [Fact]
+    public void ShotEffectsFadeAndGoAndASoldTowerTakesItsMaterialsAlong()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        towerInfo turret = BuildTower(Turret, PathSide);
+        Material body = ((transparencyControl)turret).towerRenderers[0].material;
+        glowEmissiveScript glow = (glowEmissiveScript)turret.GetComponentInChildren(typeof(glowEmissiveScript));
+        Assert.Equal(Color.Lerp(glow.startColor, glow.endColor, sceneControllerScript.colorLerpParameter), body.GetColor("_Emission"));
+
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(lineAutoDestruct)).Length > 0, 20));
+        lineAutoDestruct line = (lineAutoDestruct)Object.FindObjectsOfType(typeof(lineAutoDestruct))[0];
+        lightFadeOut sparks = (lightFadeOut)Object.FindObjectsOfType(typeof(lightFadeOut))[0];
+        Material lineMaterial = line.thisRenderer.material;
+        Assert.NotSame(line.thisMaterials[0], lineMaterial);
+        Assert.True(sparks.shotLight.intensity > 0);
+        Assert.True(EngineHost.RunUntil(() => !line, line.lifeTime + 0.05f));
+        Assert.False(lineMaterial);
+        Assert.Equal(0, sparks.shotLight.intensity);
+
+        SelectCell(PathSide);
+        Press(sc.sellButtons[0]);
+        Assert.False(turret);
+        Assert.False(body);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TowersFadeToTransparentShadersAndBackOnce()
+    {
+        sceneControllerScript sc = PlayNormalMaze();
+        sceneControllerScript.credit = 100;
+        Material[] bodies = new[] { BuildTower(Turret, PathSide), BuildTower(Fire, PathSide - 2), BuildTower(Silo, NotNearPath) }
+            .Select(t => ((transparencyControl)t).towerRenderers[0].material).ToArray();
+        sc.SetTowerShaders(true);
+        sc.SetTowerShaders(true);
+        Assert.All(bodies, m => Assert.Equal("Transparent/Specular", m.shader.name));
+        sc.SetTowerShaders(false);
+        Assert.All(bodies, m => Assert.Equal("Specular", m.shader.name));
+        Assert.Empty(EngineHost.exceptions);
+    }
 }
