@@ -27,6 +27,43 @@ public class TowerAttackTests : TowerTest
     }
 
     [Fact]
+    public void TurretDamagesOnlyWhatItsRayHits()
+    {
+        PlayNormalMaze(moveSpeed: 0.001f, spacing: 0.001f);
+        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, PathSide);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
+        Pathwalk target = Enemies().Single(p => p.relHealth < 1);
+        int lost = Lost(target), lines = Object.FindObjectsOfType(typeof(lineAutoDestruct)).Length;
+        // Aimed beside it, the ray meets the ground: no shot.
+        turret.gun.LookAt(target.transform.position + turret.gun.TransformDirection(Vector3.right));
+        turret.StartCoroutine(turret.Attack());
+        Assert.Equal(lost, Lost(target));
+        Assert.Equal(lines, Object.FindObjectsOfType(typeof(lineAutoDestruct)).Length);
+        turret.gun.LookAt(target.transform);
+        turret.StartCoroutine(turret.Attack());
+        Assert.Equal(lost + Damage.damageMatrix[0], Lost(target));
+        Assert.Equal(lines + 1, Object.FindObjectsOfType(typeof(lineAutoDestruct)).Length);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TurretTakesTheWeakestOfTheLeadCellAndTheLeadMarkerItsStrongest()
+    {
+        PlayNormalMaze(moveSpeed: 0.001f, spacing: 0.001f);
+        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, PathSide);
+        int start = sceneControllerScript.mazeInfo.startIndex;
+        Assert.True(EngineHost.RunUntil(() => Enemies().Count(p => p.objectAlive && p.gridIndex == start) == 3, 20));
+        Pathwalk[] group = Enemies();
+        group[0].ApplyDamage(FullHP(group[0]) / 10, 0, Vector3.zero, 0, 0);
+        group[2].ApplyDamage(FullHP(group[2]) / 2, 0, Vector3.zero, 0, 0);
+        turret.UpdateTargets();
+        Assert.True(EngineHost.RunUntil(() => Vector3.Angle(turret.gun.TransformDirection(Vector3.forward), group[2].transform.position - turret.gun.position) < 0.5f, 3));
+        enemyListScript.UpdateTargets();
+        Assert.Same(group[1], enemyListScript.lastEnemy);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
     public void FireTowerBurnsTheEnemiesInItsCone()
     {
         PlayNormalMaze();

@@ -5,12 +5,12 @@ using UnityEngine;
 using Xunit;
 
 // The towers' tests start on the normal maze (the enemies walk from cell 73 up the column x = -3),
-// with its waves' enemies made as slow and tough as a test needs.
+// with its waves' enemies made as slow, tough and close together as a test needs.
 public abstract class TowerTest : GameTest
 {
     protected const int PathSide = 65, NotNearPath = 14, NoPartner = 0;
 
-    protected static sceneControllerScript PlayNormalMaze(float moveSpeed = 1, float difficulty = 10)
+    protected static sceneControllerScript PlayNormalMaze(float moveSpeed = 1, float difficulty = 10, float spacing = 1)
     {
         sceneControllerScript sc = StartGame();
         foreach (waveScript wave in ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList)
@@ -19,6 +19,7 @@ public abstract class TowerTest : GameTest
                 Pathwalk p = (Pathwalk)enemy.GetComponent(typeof(Pathwalk));
                 p.moveSpeed = moveSpeed;
                 p.difficulty = difficulty;
+                p.spacing = spacing;
             }
         LoadMaze(MazeGenerator.normalMazeIndex);
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
