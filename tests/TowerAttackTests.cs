@@ -188,8 +188,11 @@ public class TowerAttackTests : TowerTest
         Assert.Equal(Damage.damageMatrix[16], Lost(zapped));
         Assert.True(EngineHost.RunUntil(() => Lost(zapped) == 2 * Damage.damageMatrix[16], Damage.attackInterval[16] + 0.05f));
 
-        // Selling one tower takes the arc from its partner; the arc fades out and goes.
+        // Selecting one shows its partner's range; selling it takes the arc from its partner, and the
+        // arc fades out and goes.
         SelectCell(PathSide - 2);
+        Assert.True(sc.rangeIndicators[Damage.electricA].rangeRenderers[0].enabled);
+        Assert.Equal(CellPosition(PathSide), sc.rangeIndicators[Damage.electricA].transform.position);
         Press(sc.sellButtons[0]);
         Assert.Equal(0, east.electricityList.length);
         Assert.True(EngineHost.RunUntil(() => !arc, 1));
@@ -279,17 +282,23 @@ public class TowerAttackTests : TowerTest
     }
 
     [Fact]
-    public void TowersFadeToTransparentShadersAndBackOnce()
+    public void TowersFadeToTransparentShadersAndBackOnceWithTheSelectedFireTowersAimShown()
     {
         sceneControllerScript sc = PlayNormalMaze();
         sceneControllerScript.credit = 100;
-        Material[] bodies = new[] { BuildTower(Turret, PathSide), BuildTower(Fire, PathSide - 2), BuildTower(Silo, NotNearPath) }
-            .Select(t => ((transparencyControl)t).towerRenderers[0].material).ToArray();
+        towerInfo[] towers = { BuildTower(Turret, PathSide), BuildTower(Silo, NotNearPath), BuildTower(Fire, PathSide - 2) };
+        Material[] bodies = towers.Select(t => ((transparencyControl)t).towerRenderers[0].material).ToArray();
+        fireTowerScript fire = (fireTowerScript)towers[2];
         sc.SetTowerShaders(true);
         sc.SetTowerShaders(true);
         Assert.All(bodies, m => Assert.Equal("Transparent/Specular", m.shader.name));
+        // The fire tower last selected shows its aim, its texture scrolling.
+        Assert.True(fire.aimRenderer.enabled && fire.aimScrollControl.enabled);
+        EngineHost.Run(0.5f);
+        Assert.Equal(Mathf.Repeat(0.5f * fire.aimScrollControl.scrollSpeed.y, 1), fire.aimRenderer.material.mainTextureOffset.y, 1);
         sc.SetTowerShaders(false);
         Assert.All(bodies, m => Assert.Equal("Specular", m.shader.name));
+        Assert.False(fire.aimRenderer.enabled || fire.aimScrollControl.enabled);
         Assert.Empty(EngineHost.exceptions);
     }
 }
