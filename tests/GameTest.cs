@@ -532,8 +532,7 @@ public abstract class GameTest : IDisposable
     // waits until its menu (buy, or sell for a tower) has shown and takes the mouse.
     protected static void SelectCell(int cell)
     {
-        Vector3 world = sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell));
-        Vector3 view = Camera.main.WorldToViewportPoint(world);
+        Vector3 view = Camera.main.WorldToViewportPoint(CellPosition(cell));
         EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
         EngineHost.Frame();
         EngineHost.PressButton("Fire1");
@@ -541,6 +540,12 @@ public abstract class GameTest : IDisposable
         EngineHost.ReleaseButton("Fire1");
         sceneControllerScript sc = sceneControllerScript.sc;
         Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active && buttonScript.maxAlpha == 1, 2));
+    }
+
+    // A cell's centre on the ground, in the world.
+    protected static Vector3 CellPosition(int cell)
+    {
+        return sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell));
     }
 
     // Presses a button of the open menu as the mouse does through its relay (over, down, up); on
