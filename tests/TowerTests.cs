@@ -8,6 +8,8 @@ using Xunit;
 // with its waves' enemies made as slow, tough and close together as a test needs.
 public abstract class TowerTest : GameTest
 {
+    // Cells: beside the path (melee cells 63 and 67 across it), with no path near, and beside the path
+    // with no melee cell across it.
     protected const int PathSide = 65, NotNearPath = 14, NoPartner = 0;
 
     protected static sceneControllerScript PlayNormalMaze(float moveSpeed = 1, float difficulty = 10, float spacing = 1)
@@ -24,11 +26,6 @@ public abstract class TowerTest : GameTest
         LoadMaze(MazeGenerator.normalMazeIndex);
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
         return sc;
-    }
-
-    protected static Vector3 CellPosition(int cell)
-    {
-        return sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell));
     }
 
     // An enemy's hit points when it was spawned, and what it has lost since.
