@@ -29,6 +29,7 @@ public class TowerAttackTests : TowerTest
     [Fact]
     public void TurretDamagesOnlyWhatItsRayHits()
     {
+        // Enemies that all but stand on the start cell, so the ray can be aimed by hand.
         PlayNormalMaze(moveSpeed: 0.001f, spacing: 0.001f);
         turretTowerScript turret = (turretTowerScript)BuildTower(Turret, PathSide);
         Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 20));
@@ -53,6 +54,7 @@ public class TowerAttackTests : TowerTest
         turretTowerScript turret = (turretTowerScript)BuildTower(Turret, PathSide);
         int start = sceneControllerScript.mazeInfo.startIndex;
         Assert.True(EngineHost.RunUntil(() => Enemies().Count(p => p.objectAlive && p.gridIndex == start) == 3, 20));
+        // Three standing on the start cell, the lead cell: one hurt a little, one whole, one half dead.
         Pathwalk[] group = Enemies();
         group[0].ApplyDamage(FullHP(group[0]) / 10, 0, Vector3.zero, 0, 0);
         group[2].ApplyDamage(FullHP(group[2]) / 2, 0, Vector3.zero, 0, 0);
