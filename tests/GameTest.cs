@@ -310,10 +310,22 @@ public abstract class GameTest : IDisposable
         return EngineHost.MakePrefab(enemy);
     }
 
-    // A wave as the scene holds one: its groups of enemies.
+    // A wave as the scene holds one: its groups of enemies and its info box.
     protected static waveScript Wave(params GameObject[] groups)
     {
-        return Build<waveScript>("Wave", w => { w.bastoids = groups; w.displayBox = new GameObject("Wave box") { active = false }; });
+        return Build<waveScript>("Wave", w => { w.bastoids = groups; w.displayBox = WaveBox(groups[0].name); });
+    }
+
+    // A wave's info box as the scene's prefab holds it: the enemy's name and a model of it whose walk
+    // keeps the wave's pace.
+    static GameObject WaveBox(string enemy)
+    {
+        GameObject box = new GameObject(enemy + " box") { active = false };
+        ((waveInfoBox)box.AddComponent(typeof(waveInfoBox))).enemyName = enemy;
+        GameObject model = Child(box.transform, enemy + " model", Vector3.zero).gameObject;
+        EngineHost.AddClip((Animation)model.AddComponent(typeof(Animation)), "walk", 1);
+        model.AddComponent(typeof(trackAnimation));
+        return EngineHost.MakePrefab(box);
     }
 
     // A maze as the scene's prefab holds it: its info with an ordered list of waves.

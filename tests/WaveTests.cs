@@ -1,0 +1,90 @@
+// W1-W7: waves, enemies walking the maze, credit, lives, finishing a maze.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class WaveTests : GameTest
+{
+    readonly ITestOutputHelper output;
+    public WaveTests(ITestOutputHelper o) { output = o; }
+
+    static Pathwalk[] Enemies(string name)
+    {
+        return Object.FindObjectsOfType(typeof(Pathwalk)).Cast<Pathwalk>().Where(p => p.name.StartsWith(name)).ToArray();
+    }
+
+    [Fact]
+    public void StartSpawnsTheFirstWaveAtTheStartAndTheCountdownTheNextInOrder()
+    {
+        sceneControllerScript sc = StartGame();
+        mazeInfoScript maze = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        maze.waveList[0] = Wave(EnemyPrefab("Slow", moveSpeed: 1));
+        maze.waveList[1] = Wave(EnemyPrefab("Second", number: 2));
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        // The info box: HP 21.375 (the curve's total at wave 0.5) at speed 1 rounds to 20; the
+        // kill share 0.9 * 13 of wave 1's credit over 3 enemies rounds to 4.
+        EngineHost.Run(0.5f);
+        Assert.Equal("Slow", typewriterText.tt.fieldIn[0].text);
+        Assert.Equal("HP: 20", typewriterText.tt.fieldIn[1].text);
+        Assert.Equal("Value: $4", typewriterText.tt.fieldIn[2].text);
+        Trackanim(0.5f * 1);
+
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Vector3 start = sceneControllerScript.mazeInfo.startMarkerTransform.position;
+        Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 1, 5));
+        Assert.True((Enemies("Slow")[0].transform.position - start).magnitude < 0.5f);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 3, 10));
+        Assert.Empty(Enemies("Second"));
+        // Wave 2 waits for its countdown, then comes without a press.
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.waveNum == 2 && sceneControllerScript.startWave, 40));
+        Assert.Equal("2/2", sc.waveInd.text);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Second").Length == 2, 10));
+        foreach (var e in EngineHost.exceptions) output.WriteLine(e.ToString());
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void EnemiesWalkThePathToTheExitAndLeaksCostLivesUntilTheGameIsOver()
+    {
+        sceneControllerScript sc = StartGame();
+        GameObject heavy = EnemyPrefab("Heavy");
+        ((Pathwalk)heavy.GetComponent(typeof(Pathwalk))).leakValue = 7;
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[0] = Wave(heavy);
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Heavy").Length == 1, 5));
+        Pathwalk first = Enemies("Heavy")[0];
+        System.Collections.Generic.List<int> cells = new System.Collections.Generic.List<int>();
+        while (first.objectAlive)
+        {
+            // Every enemy keeps to the path cells; the first one passes them in the coded order.
+            foreach (Pathwalk p in Enemies("Heavy").Where(p => p.objectAlive))
+                Assert.True(MazeGenerator.gridPath[MazeGenerator.mg.IndexWorldPosition(p.transform.position)]);
+            int cell = MazeGenerator.mg.IndexWorldPosition(first.transform.position);
+            if (cells.Count == 0 || cells[cells.Count - 1] != cell) cells.Add(cell);
+            EngineHost.Frame();
+        }
+        // From the start cell, one neighbour at a time, never back, to the exit: then 7 lives are gone.
+        Assert.Equal(sceneControllerScript.mazeInfo.startIndex, cells[0]);
+        Assert.Equal('e', MazeGenerator.pathMap[cells[cells.Count - 1]]);
+        Assert.Equal(cells.Count, cells.Distinct().Count());
+        for (int i = 1; i < cells.Count; i++)
+            Assert.Equal(1, Mathf.Abs(MazeGenerator.GetX(cells[i]) - MazeGenerator.GetX(cells[i - 1])) + Mathf.Abs(MazeGenerator.GetZ(cells[i]) - MazeGenerator.GetZ(cells[i - 1])));
+        Assert.Equal(13, sceneControllerScript.lives);
+        Assert.True(EngineHost.RunUntil(() => !sceneControllerScript.playing, 20));
+        Assert.Equal(0, sceneControllerScript.lives);
+        Assert.Equal("0", sc.livesIndicator.text);
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.gameOverObject.active, 20));
+        foreach (var e in EngineHost.exceptions) output.WriteLine(e.ToString());
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    static void Trackanim(float speed)
+    {
+        foreach (trackAnimation t in Object.FindObjectsOfType(typeof(trackAnimation)))
+            foreach (AnimationState s in t.animation) Assert.Equal(speed, s.speed);
+    }
+}
