@@ -40,6 +40,8 @@ public class WaveTests : GameTest
         // Wave 2 waits for its countdown, then comes without a press.
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.waveNum == 2 && sceneControllerScript.startWave, 40));
         Assert.Equal("2/2", sc.waveInd.text);
+        EngineHost.Run(0.5f);
+        Trackanim(0.5f * 5);
         Assert.True(EngineHost.RunUntil(() => Enemies("Second").Length == 2, 10));
         foreach (var e in EngineHost.exceptions) output.WriteLine(e.ToString());
         Assert.Empty(EngineHost.exceptions);
@@ -82,9 +84,10 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    // The info box's model walks at the wave's pace.
     static void Trackanim(float speed)
     {
-        foreach (trackAnimation t in Object.FindObjectsOfType(typeof(trackAnimation)))
-            foreach (AnimationState s in t.animation) Assert.Equal(speed, s.speed);
+        trackAnimation model = (trackAnimation)Assert.Single(Object.FindObjectsOfType(typeof(trackAnimation)));
+        Assert.Equal(speed, model.animation["walk"].speed);
     }
 }
