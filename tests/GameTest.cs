@@ -284,30 +284,96 @@ public abstract class GameTest : IDisposable
         return glow.gameObject;
     }
 
-    // An enemy as the scene's prefab holds it: walking the path with a behaviour by name, its graphics
-    // (parts, animation), light, poison cloud and materials.
-    protected static GameObject EnemyPrefab(string name, float moveSpeed = 5, int number = 3, string behavior = "circleBastoidBehavior")
+    // An enemy as the scene's prefab holds it: walking the path with a behaviour by name, its graphics,
+    // light, poison cloud and materials; a blob or mech kind splits into `child` when it dies.
+    protected static GameObject EnemyPrefab(string name, float moveSpeed = 5, int number = 3, string behavior = "circleBastoidBehavior", GameObject child = null)
     {
         GameObject enemy = new GameObject(name) { active = false, tag = "enemy" };
         ((SphereCollider)enemy.AddComponent(typeof(SphereCollider))).radius = 0.3f;
         ((Rigidbody)enemy.AddComponent(typeof(Rigidbody))).isKinematic = true;
         Pathwalk p = (Pathwalk)enemy.AddComponent(typeof(Pathwalk));
-        enemy.AddComponent(Type.GetType(behavior + ", Assembly-CSharp"));
+        Component kind = enemy.AddComponent(Type.GetType(behavior + ", Assembly-CSharp"));
         p.bastoidBehaviorType = behavior;
         p.moveSpeed = moveSpeed;
         p.numberBastoids = number;
         p.childLight = (Light)Child(enemy.transform, "Light", Vector3.zero).gameObject.AddComponent(typeof(Light));
         p.originalMaterial = new Material(Shader.Find("Specular"));
-        p.freezeMaterial = new Material(Shader.Find("Specular"));
-        GameObject graphics = new GameObject(name + " graphics") { active = false };
-        circleParts parts = (circleParts)graphics.AddComponent(typeof(circleParts));
-        parts.partsList = new[] { Child(graphics.transform, "Part", Vector3.zero) };
-        parts.partsList[0].gameObject.AddComponent(typeof(MeshRenderer));
-        p.graphics = EngineHost.MakePrefab(graphics);
+        p.originalMaterial.SetFloat("_Shininess", 0.5f);
+        p.freezeMaterial = new Material(Shader.Find("Specular")) { color = new Color(0.5f, 0.8f, 1, 1) };
+        p.freezeMaterial.SetFloat("_Shininess", 0.5f);
+        p.graphics = EnemyGraphics(name, kind, child);
         Transform poison = Prefab(name + " poison", typeof(ParticleEmitter), typeof(ParticleRenderer));
         poison.renderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
         p.poisonObject = poison.gameObject;
         return EngineHost.MakePrefab(enemy);
+    }
+
+    // An enemy kind's graphics as its prefab holds them: a part with a renderer, and what the kind's
+    // behaviour works on (parts to shrink or scatter, damage emitters, fragments to throw off).
+    static GameObject EnemyGraphics(string name, Component kind, GameObject child)
+    {
+        GameObject graphics = new GameObject(name + " graphics") { active = false };
+        Transform part = Child(graphics.transform, "Part", Vector3.zero);
+        part.gameObject.AddComponent(typeof(MeshRenderer));
+        switch (kind)
+        {
+            case circleBastoidBehavior circle:
+                circle.maxLightRange = 20;
+                ((circleParts)graphics.AddComponent(typeof(circleParts))).partsList = new[] { part };
+                break;
+            case echoBastoidBehavior echo:
+                echoParts parts = (echoParts)graphics.AddComponent(typeof(echoParts));
+                parts.sphere = part;
+                parts.partsList = new[] { Child(graphics.transform, "Shard", Vector3.zero) };
+                parts.partsRendererList = new[] { (Renderer)parts.partsList[0].gameObject.AddComponent(typeof(MeshRenderer)) };
+                parts.partsDirectionList = new[] { 1f };
+                echo.sparkObject = Prefab(name + " sparks", typeof(ParticleEmitter)).gameObject;
+                break;
+            case blobBastoidBehavior blob:
+                Emitter(part);
+                blob.spawnObject = child;
+                break;
+            case sparkBastoidBehavior _:
+                Emitter(part).gameObject.tag = "enemy";
+                break;
+            case stingerBastoidBehavior _:
+                ((Rigidbody)graphics.AddComponent(typeof(Rigidbody))).isKinematic = true;
+                graphics.AddComponent(typeof(BoxCollider));
+                graphics.collider.isTrigger = true;
+                Emitter(part);
+                break;
+            case mechBastoidBehavior mech:
+                Fragment(part);
+                TrailRenderer trail = (TrailRenderer)Child(part, "Trail", Vector3.zero).gameObject.AddComponent(typeof(TrailRenderer));
+                trail.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+                mech.smokeObject = Prefab(name + " smoke", typeof(ParticleEmitter), typeof(ParticleAnimator)).gameObject;
+                mech.sparkObject = Prefab(name + " sparks", typeof(ParticleEmitter), typeof(ParticleAnimator)).gameObject;
+                mech.emitterProbability = 1;
+                mech.spawnObject = child;
+                break;
+            case ufoBastoidBehavior ufo:
+                Fragment(part).gameObject.AddComponent(typeof(ConstantForce));
+                ufo.smokeObject = Prefab(name + " smoke", typeof(ParticleEmitter), typeof(ParticleAnimator)).gameObject;
+                ufo.sparkObject = Prefab(name + " sparks", typeof(ParticleEmitter), typeof(ParticleAnimator)).gameObject;
+                ufo.emitterProbability = 1;
+                break;
+        }
+        return EngineHost.MakePrefab(graphics);
+    }
+
+    static ParticleEmitter Emitter(Transform parent)
+    {
+        GameObject emitter = Child(parent, "Emitter", Vector3.zero).gameObject;
+        emitter.AddComponent(typeof(ParticleAnimator));
+        return (ParticleEmitter)emitter.AddComponent(typeof(ParticleEmitter));
+    }
+
+    static Rigidbody Fragment(Transform part)
+    {
+        part.gameObject.AddComponent(typeof(BoxCollider));
+        Rigidbody body = (Rigidbody)part.gameObject.AddComponent(typeof(Rigidbody));
+        body.isKinematic = true;
+        return body;
     }
 
     // A wave as the scene holds one: its groups of enemies and its info box.

@@ -84,6 +84,54 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    static readonly string[] kinds =
+    {
+        "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
+        "stingerBastoidBehavior", "mechBastoidBehavior", "elementalBastoidBehavior", "ufoBastoidBehavior", "elementalUFOBehavior",
+    };
+
+    // What an enemy shows of its damage: its light's reach and the emission of its graphics' emitters.
+    static float DamageShown(Pathwalk p)
+    {
+        float shown = p.childLight.range;
+        foreach (ParticleEmitter e in Object.FindObjectsOfType(typeof(ParticleEmitter)))
+            for (Transform t = e.transform; t; t = t.parent)
+                if (t == p.graphicsTransform) shown += e.maxEmission;
+        return shown;
+    }
+
+    [Fact]
+    public void EachKindShowsItsDamageAndDiesItsOwnWay()
+    {
+        sceneControllerScript sc = StartGame();
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[0] =
+            Wave(kinds.Select(k => EnemyPrefab(k, moveSpeed: 1, number: 1, behavior: k)).ToArray());
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        System.Collections.Generic.List<GameObject> remains = new System.Collections.Generic.List<GameObject>();
+        foreach (string kind in kinds)
+        {
+            Assert.True(EngineHost.RunUntil(() => Enemies(kind).Length == 1, 5));
+            Pathwalk p = Enemies(kind)[0];
+            EngineHost.Run(0.2f);
+            float healthy = DamageShown(p);
+            p.ApplyDamage(15, 0, p.transform.position, 0, 0);
+            EngineHost.Run(0.1f);
+            Assert.True(DamageShown(p) > healthy, kind);
+            // The kill starts the kind's death, which keeps its graphics until it is over.
+            p.ApplyDamage(15, 0, p.transform.position, 0, 0);
+            Assert.False(p.objectAlive);
+            Assert.True((bool)UnityScript.Lang.UnityRuntimeServices.GetProperty(p.bastoidBehavior, "running"), kind);
+            remains.Add(p.gameObject);
+            remains.Add(p.instGraphicsObj);
+        }
+        // Each kill paid its share, 0.9 * 13 / 10 rounded to 1.
+        Assert.Equal(15 + 10, sceneControllerScript.credit);
+        Assert.True(EngineHost.RunUntil(() => remains.All(r => !r), 10));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     // The info box's model walks at the wave's pace.
     static void Trackanim(float speed)
     {
