@@ -132,6 +132,53 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void BlobAndMechSplitIntoChildrenThatShareTheirHitPointsAndCredit()
+    {
+        sceneControllerScript sc = StartGame();
+        GameObject blob = EnemyPrefab("Blob", 1, 1, "blobBastoidBehavior", EnemyPrefab("Droplet", 1, 1, "blobBastoidBehavior"));
+        GameObject mech = EnemyPrefab("Mech", 1, 1, "mechBastoidBehavior", EnemyPrefab("Core", 1, 1));
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[0] = Wave(blob, mech);
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Mech").Length == 1, 10));
+        EngineHost.Frame();
+        Pathwalk b = Enemies("Blob")[0], m = Enemies("Mech")[0];
+        // Each splitting kind keeps half of the wave's base: HP 21.375 / 2 rounds to 11, credit
+        // 0.9 * 13 / 2 groups / 2 to 3; its children start from that half.
+        Assert.Equal("11", b.healthbar.textInd.text);
+        Assert.Equal("11", m.healthbar.textInd.text);
+        b.StartCoroutine(b.Freeze(0.2f, 1, 1, 0, b.freezeInfo.freezeT));
+        EngineHost.Frame();
+        Assert.Equal(3, Paid(() => b.ApplyDamage(100, 0, b.transform.position, 0, 0)));
+        Vector3 death = b.transform.position - 2 * Pathwalk.colliderOffset;
+        EngineHost.Frame();
+        Pathwalk[] droplets = Enemies("Droplet");
+        Assert.Equal(2, droplets.Length);
+        foreach (Pathwalk d in droplets)
+        {
+            Assert.Equal("11", d.healthbar.textInd.text);
+            Assert.True(d.freezeInfo.frozen);
+            Assert.True((d.transform.position - death).magnitude < 0.1f);
+        }
+        // The blob's droplets split its half of the credit: 1.46 each rounds to 1.
+        Assert.Equal(2, Paid(() => { foreach (Pathwalk d in droplets) d.ApplyDamage(100, 0, d.transform.position, 0, 0); }));
+        Assert.Equal(3, Paid(() => m.ApplyDamage(100, 0, m.transform.position, 0, 0)));
+        EngineHost.Frame();
+        Pathwalk core = Assert.Single(Enemies("Core"));
+        Assert.Equal("11", core.healthbar.textInd.text);
+        Assert.Equal(3, Paid(() => core.ApplyDamage(100, 0, core.transform.position, 0, 0)));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    static int Paid(System.Action kill)
+    {
+        int before = sceneControllerScript.credit;
+        kill();
+        return sceneControllerScript.credit - before;
+    }
+
     // The info box's model walks at the wave's pace.
     static void Trackanim(float speed)
     {
