@@ -84,6 +84,40 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void TheFirstWaveSetsTheCreditKillsPayWithALabelAndLaterWavesAddALump()
+    {
+        sceneControllerScript sc = StartGame();
+        sceneControllerScript.credit = 40;
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[1] = Wave(EnemyPrefab("Slow", 1));
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        // Whatever an earlier game left, wave 1 starts with the maze's initial credit.
+        Assert.True(EngineHost.RunUntil(() => currencyScript.cs.currencyText.text == "$15", 5));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Circle").Length == 1, 5));
+        EngineHost.Run(0.5f);
+        Pathwalk p = Enemies("Circle")[0];
+        Vector3 at = p.transform.position;
+        // A kill pays its share of wave 1: 0.9 * 13 / 3 rounds to 4, shown as a label rising
+        // from the spot and counted up on the display.
+        p.ApplyDamage(100, 0, at, 0, 0);
+        creditIndScript label = (creditIndScript)Assert.Single(Object.FindObjectsOfType(typeof(creditIndScript)));
+        EngineHost.Frame();
+        Assert.Equal("+4", label.thisText.text);
+        Vector3 start = sceneControllerScript.mainCamera.WorldToViewportPoint(at + 0.5f * Vector3.up);
+        Assert.Equal(start.x, label.transform.position.x, 3);
+        Assert.True(label.transform.position.y > start.y);
+        Assert.True(EngineHost.RunUntil(() => !label, 2));
+        Assert.Equal("$19", currencyScript.cs.currencyText.text);
+        // Wave 2 adds the lump share, 0.1 * 14, rounded to 1. Its HP follows the credit earned
+        // (19 of the curve's 28): 34.875 * 19 / 28 at speed 1 is 23.7, rounded to 25.
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.waveNum == 2, 30));
+        Assert.True(EngineHost.RunUntil(() => currencyScript.cs.currencyText.text == "$20", 5));
+        Assert.Equal("HP: 25", typewriterText.tt.fieldIn[1].text);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
