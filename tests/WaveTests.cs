@@ -118,6 +118,70 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    // A wave of slow circles on the normal maze, the first of them walking.
+    static Pathwalk FirstEnemyWalking(int number = 3)
+    {
+        sceneControllerScript sc = StartGame();
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[0] = Wave(EnemyPrefab("Slow", 1, number));
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 1, 5));
+        EngineHost.Run(0.5f);
+        return Enemies("Slow")[0];
+    }
+
+    [Fact]
+    public void AFreezeSlowsAndTintsAnEnemyUntilItThaws()
+    {
+        Pathwalk p = FirstEnemyWalking();
+        p.freezeColor = Color.red;
+        Color light = p.childLight.color;
+        // As an ice missile freezes: down to 0.2 of the speed over 1 s, back over 2 s.
+        p.StartCoroutine_Auto(p.Freeze(0.2f, 1, 2, 0, p.freezeInfo.freezeT));
+        EngineHost.Run(1);
+        Assert.Equal(0.2f, p.freezeRelSpeed, 2);
+        Assert.True(p.currentSpeed <= 0.2f * p.moveSpeed);
+        Assert.Equal(p.currentFreezeMaterial.color.g, p.currentMaterial.color.g, 2);
+        Assert.Equal(0, p.childLight.color.g, 2);
+        EngineHost.Run(1);
+        Assert.InRange(p.freezeRelSpeed, 0.3f, 0.9f);
+        EngineHost.Run(1.2f);
+        Assert.False(p.freezeInfo.frozen);
+        Assert.Equal(1, p.freezeRelSpeed);
+        Assert.Equal(1, p.currentMaterial.color.g);
+        Assert.Equal(light.g, p.childLight.color.g);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void PoisonTicksUntilItsTimeRunsOutAndARepeatRefreshesIt()
+    {
+        Pathwalk p = FirstEnemyWalking();
+        ParticleEmitter cloud = (ParticleEmitter)p.GetComponentInChildren(typeof(ParticleEmitter));
+        Material mat = new Material(Shader.Find("Particles/Additive"));
+        // As the poison cloud does: 1 HP every 0.5 s for 2 s, 4 ticks from 20 HP.
+        p.StartCoroutine(p.Poison(2, 0.5f, 1, mat, 0));
+        Assert.Equal("19", p.healthbar.textInd.text);
+        Assert.True(cloud.emit);
+        EngineHost.Run(2.2f);
+        Assert.Equal("16", p.healthbar.textInd.text);
+        Assert.False(p.poisonInfo.poisoned);
+        Assert.False(cloud.emit);
+        // Poisoned again, and after two ticks once more with 2 HP a tick: the running poison
+        // takes the new damage and starts its 2 s again, 3 more ticks.
+        p.StartCoroutine(p.Poison(2, 0.5f, 1, mat, 0));
+        EngineHost.Run(0.7f);
+        Assert.Equal("14", p.healthbar.textInd.text);
+        p.StartCoroutine(p.Poison(2, 0.5f, 2, mat, 0));
+        EngineHost.Run(1.6f);
+        Assert.True(p.poisonInfo.poisoned);
+        EngineHost.Run(0.4f);
+        Assert.Equal("8", p.healthbar.textInd.text);
+        Assert.False(p.poisonInfo.poisoned);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
