@@ -182,6 +182,36 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void AHitFlashesTheEnemyAndItsBarShowsTheHealthLeftInTheChosenMode()
+    {
+        Pathwalk p = FirstEnemyWalking();
+        Healthbar bar = p.healthbar;
+        // 20 HP: a bar of 7.5 * log10(20), rounded to 10 pixels, hidden until a mode shows it.
+        Assert.Equal(10, bar.healthBar.pixelInset.width);
+        Assert.False(bar.healthBar.enabled);
+        p.ApplyDamage(5, 0, p.transform.position, 0, 0);
+        EngineHost.Run(0.05f);
+        Assert.True(p.flashing);
+        Assert.True(p.currentMaterial.GetFloat("_Shininess") < 0.1f);
+        Assert.True(EngineHost.RunUntil(() => !p.flashing, 1));
+        Assert.Equal(0.5f, p.currentMaterial.GetFloat("_Shininess"));
+        // 15 of 20 left: 7.5 pixels rounded to even, a quarter of the way to red.
+        Assert.Equal(8, bar.healthBar.pixelInset.width);
+        Assert.Equal(0.25f, bar.healthBar.color.r, 3);
+        Assert.Equal("15", bar.textInd.text);
+        // The bar rides over the enemy; the modes show nothing, the bar, the bar and number.
+        Vector3 over = sceneControllerScript.mainCamera.WorldToViewportPoint(p.transform.position);
+        Assert.Equal(over.x, bar.transform.position.x, 2);
+        menuControllerScript.mc.SendMessage("ToggleHealth", 0);
+        Assert.True(bar.healthBar.enabled && bar.bkgBar.enabled && !bar.textInd.enabled);
+        menuControllerScript.mc.SendMessage("ToggleHealth", 0);
+        Assert.True(bar.healthBar.enabled && bar.textInd.enabled && bar.textOutline.All(t => t.enabled));
+        menuControllerScript.mc.SendMessage("ToggleHealth", 0);
+        Assert.False(bar.healthBar.enabled || bar.bkgBar.enabled || bar.textInd.enabled);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
