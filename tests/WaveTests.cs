@@ -212,6 +212,31 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void TheMarkerFollowsTheLeadEnemy()
+    {
+        Pathwalk first = FirstEnemyWalking();
+        lastEnemy marker = Build<lastEnemy>("Lead marker", null, typeof(MeshRenderer));
+        Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 3, 5));
+        EngineHost.Frame();
+        Assert.True(marker.renderer.enabled);
+        Assert.Equal(first.transform.position, marker.transform.position);
+        first.ApplyDamage(100, 0, first.transform.position, 0, 0);
+        EngineHost.Run(0.1f);
+        Pathwalk[] left = Enemies("Slow").Where(p => p.objectAlive).OrderBy(p => MazeGenerator.pathNodeOrder[p.gridIndex] * 1000 + MazeGenerator.pathGridOrder[p.gridIndex]).ToArray();
+        output.WriteLine(string.Join(" ", left.Select(p => MazeGenerator.pathNodeOrder[p.gridIndex] + "/" + MazeGenerator.pathGridOrder[p.gridIndex])));
+        Assert.Equal(left[0].transform.position, marker.transform.position);
+        // Two in one cell: the healthier one leads.
+        left[1].gridIndex = left[0].gridIndex;
+        left[0].ApplyDamage(5, 0, left[0].transform.position, 0, 0);
+        enemyListScript.UpdateTargets();
+        Assert.Same(left[1], enemyListScript.lastEnemy);
+        foreach (Pathwalk p in left) p.ApplyDamage(100, 0, p.transform.position, 0, 0);
+        EngineHost.Run(0.1f);
+        Assert.False(marker.renderer.enabled);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
