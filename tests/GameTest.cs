@@ -240,6 +240,11 @@ public abstract class GameTest : IDisposable
             creditIndScript label = (creditIndScript)sc.creditIndObject.GetComponent(typeof(creditIndScript));
             label.thisTransform = label.transform;
             Link(label, new Dictionary<string, int> { { "thisOutline", 2 } });
+            GameObject alarm = new GameObject("Alarm") { active = false };
+            alarmScript siren = (alarmScript)alarm.AddComponent(typeof(alarmScript));
+            siren.alarmAudio = (AudioSource)alarm.AddComponent(typeof(AudioSource));
+            siren.alarmAudio.clip = EngineHost.MakeClip("alarm", 1);
+            sc.alarmObject = Link(siren, new Dictionary<string, int> { { "lightList", 2 } }).gameObject;
             Link(sc, sceneLengths);
         });
     }

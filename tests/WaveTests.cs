@@ -237,6 +237,63 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void TheLastWaveCompletesTheMazeAfterABossAlarmAndSlowMotion()
+    {
+        sceneControllerScript sc = StartGame();
+        mazeInfoScript maze = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        maze.waveList[1].bossWave = true;
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        Assert.Equal(1, PlayerPrefs.GetInt(maze.mazeName));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.waveNum == 2, 30));
+        Assert.Equal(2, PlayerPrefs.GetInt(maze.mazeName));
+        // The boss wave's alarm lights up while it waits, and fades out once it starts.
+        alarmScript alarm = (alarmScript)sc.alarmObject.GetComponent(typeof(alarmScript));
+        EngineHost.Run(1.5f);
+        Assert.True(sc.alarmObject.active);
+        Assert.Equal(alarm.lightIntensity, alarm.lightList[1].intensity);
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => !sc.alarmObject.active, 3));
+        Assert.Equal(0, alarm.lightList[1].intensity);
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.True(EngineHost.RunUntil(() => Enemies("Circle").Any(p => p.objectAlive), 5));
+            Pathwalk p = Enemies("Circle").First(q => q.objectAlive);
+            p.ApplyDamage(100, 0, p.transform.position, 0, 0);
+        }
+        // The last kill slows time to half, which then eases back to full over the boss's delay.
+        EngineHost.Frame();
+        Assert.Equal(sc.slowTimeScale, Time.timeScale, 2);
+        EngineHost.Run(1.5f);
+        Assert.InRange(Time.timeScale, 0.55f, 0.9f);
+        Assert.True(EngineHost.RunUntil(() => !sceneControllerScript.playing, 3));
+        Assert.Equal(1, Time.timeScale);
+        // Completed: the high wave is the count of waves + 1, and the trial shows its screen.
+        Assert.Equal(3, PlayerPrefs.GetInt(maze.mazeName));
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.demoCompleteObject.active, 5));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void ABossWaveEndingInALeakHasNoSlowMotion()
+    {
+        sceneControllerScript sc = StartGame();
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).waveList[0].bossWave = true;
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        Assert.True(EngineHost.RunUntil(() => Enemies("Circle").Length == 3, 10));
+        Pathwalk[] boss = Enemies("Circle");
+        boss[0].ApplyDamage(100, 0, boss[0].transform.position, 0, 0);
+        float least = 1;
+        Assert.True(EngineHost.RunUntil(() => { least = Mathf.Min(least, Time.timeScale); return sceneControllerScript.waveNum == 2; }, 30));
+        Assert.Equal(1, least);
+        Assert.Equal(18, sceneControllerScript.lives);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
