@@ -294,6 +294,48 @@ public class WaveTests : GameTest
         Assert.Empty(EngineHost.exceptions);
     }
 
+    [Fact]
+    public void GlowsShowEnemiesComingInAndLeakingOut()
+    {
+        StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 10));
+        menuControllerScript.mc.SendMessage("StartWave", 0);
+        spawnEffectScript glow = null;
+        Assert.True(EngineHost.RunUntil(() => (glow = Glow("Spawn")) != null, 5));
+        Assert.Empty(Enemies("Circle"));
+        // The spawn glow slides in and grows to the enemy's size (a sphere of radius 0.3) and full
+        // strength as the enemy appears in it, then goes along with it, fading.
+        Assert.True(EngineHost.RunUntil(() => Enemies("Circle").Length == 1, 2));
+        Pathwalk first = Enemies("Circle")[0];
+        Assert.Equal(0.6f, glow.transform.localScale.x, 3);
+        Assert.Equal(glow.maxOpacity, glow.renderer.sharedMaterial.color.a, 2);
+        EngineHost.Run(0.1f);
+        Assert.Equal(first.transform.position, glow.transform.position);
+        Assert.True(glow.renderer.sharedMaterial.color.a < glow.maxOpacity);
+        Assert.True(EngineHost.RunUntil(() => !glow, 1));
+        // At the exit a leak glow gathers on the enemy, at full strength when it leaves; then it
+        // flies on, shrinking, and goes.
+        spawnEffectScript leak = null;
+        Assert.True(EngineHost.RunUntil(() => (leak = Glow("Leak")) != null, 30));
+        Assert.True(first.objectAlive);
+        float alpha = 0;
+        Assert.True(EngineHost.RunUntil(() => { if (first.objectAlive) alpha = leak.renderer.sharedMaterial.color.a; return !first.objectAlive; }, 2));
+        Assert.Equal(leak.maxOpacity, alpha, 2);
+        Assert.Equal(19, sceneControllerScript.lives);
+        Vector3 left = leak.transform.position;
+        EngineHost.Run(0.1f);
+        Assert.True(leak.transform.localScale.x < 0.6f);
+        Assert.True(Vector3.Dot(leak.transform.position - left, first.GetDir()) > 0);
+        Assert.True(EngineHost.RunUntil(() => !leak, 1));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    static spawnEffectScript Glow(string name)
+    {
+        return Object.FindObjectsOfType(typeof(spawnEffectScript)).Cast<spawnEffectScript>().FirstOrDefault(g => g.name.StartsWith(name));
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
