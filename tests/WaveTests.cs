@@ -9,6 +9,12 @@ public class WaveTests : GameTest
     readonly ITestOutputHelper output;
     public WaveTests(ITestOutputHelper o) { output = o; }
 
+    public override void Dispose()
+    {
+        highScoreScript.mazeComplete = new bool[6];
+        base.Dispose();
+    }
+
     static Pathwalk[] Enemies(string name)
     {
         return Object.FindObjectsOfType(typeof(Pathwalk)).Cast<Pathwalk>().Where(p => p.name.StartsWith(name)).ToArray();
@@ -44,6 +50,39 @@ public class WaveTests : GameTest
         Trackanim(0.5f * 5);
         Assert.True(EngineHost.RunUntil(() => Enemies("Second").Length == 2, 10));
         foreach (var e in EngineHost.exceptions) output.WriteLine(e.ToString());
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void UnlimitedWavesComeShuffledFromTheGenericListAndTheTrialStopsThem()
+    {
+        sceneControllerScript sc = StartGame();
+        sc.genericMaze.waveList = new[] { Wave(EnemyPrefab("A", 1, 1)), Wave(EnemyPrefab("B", 1, 1)), Wave(EnemyPrefab("C", 1, 1)) };
+        // A completed maze offers the mode dialog.
+        highScoreScript.mazeComplete[MazeGenerator.normalMazeIndex] = true;
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        menuControllerScript.mc.SendMessage("LoadUnlimitedWaves", 0);
+        string[] seen = new string[2];
+        int[] hp = new int[2];
+        for (int wave = 1; wave <= 2; wave++)
+        {
+            Assert.True(EngineHost.RunUntil(() => sceneControllerScript.startWave, 40));
+            // Wave numbers count up without an end; the best is kept as it is reached.
+            Assert.Equal(wave.ToString(), sc.waveInd.text);
+            Assert.Equal(wave, PlayerPrefs.GetInt(sceneControllerScript.mazeInfo.mazeName + "Unlimited"));
+            EngineHost.Run(0.5f);
+            hp[wave - 1] = int.Parse(typewriterText.tt.fieldIn[1].text.Substring(4));
+            menuControllerScript.mc.SendMessage("StartWave", 0);
+            Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(Pathwalk)).Length == wave, 10));
+            seen[wave - 1] = Object.FindObjectsOfType(typeof(Pathwalk)).Cast<Pathwalk>().Select(p => p.name.Substring(0, 1)).Except(seen).Single();
+        }
+        // The trial plays the first demoWaveNum - 1 generic waves, shuffled, and ends at the next.
+        Assert.Equal(new[] { "A", "B" }, seen.OrderBy(n => n));
+        Assert.True(hp[1] > hp[0]);
+        Assert.True(EngineHost.RunUntil(() => !sceneControllerScript.playing, 40));
+        Assert.Equal(sc.demoWaveNum, sceneControllerScript.waveNum);
+        Assert.Equal(2, PlayerPrefs.GetInt(sceneControllerScript.mazeInfo.mazeName + "Unlimited"));
+        Assert.True(EngineHost.RunUntil(() => menuControllerScript.mc.demoCompleteObject.active, 5));
         Assert.Empty(EngineHost.exceptions);
     }
 
