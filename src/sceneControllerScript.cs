@@ -2413,7 +2413,7 @@ public class sceneControllerScript : MonoBehaviour
 
     public virtual float CreditDerivative(float n, int initCredit)
     {
-        // This is credit granted for wave n alone. With the numbers above, 136 - 118 = 18, which
+        // This is credit granted for wave n alone. With the numbers above, 136 - 122 = 14, which
         // equals waveSlope + waveNonlinear*(n-1).
         return TotalCreditReceived(n,initCredit) - TotalCreditReceived(n-1,initCredit);
     }

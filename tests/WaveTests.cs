@@ -375,6 +375,70 @@ public class WaveTests : GameTest
         return Object.FindObjectsOfType(typeof(spawnEffectScript)).Cast<spawnEffectScript>().FirstOrDefault(g => g.name.StartsWith(name));
     }
 
+    [Fact]
+    public void ShuffledWavesComeInWholeCyclesWithTheRemainderPopped()
+    {
+        waveScript[] list = { Wave(EnemyPrefab("A")), Wave(EnemyPrefab("B")), Wave(EnemyPrefab("C")) };
+        waveScript[] seven = sceneControllerScript.ShuffleWaves(list, 7);
+        Assert.Equal(7, seven.Length);
+        Assert.Equal(list.OrderBy(w => w.GetHashCode()), seven.Take(3).OrderBy(w => w.GetHashCode()));
+        Assert.Equal(list.OrderBy(w => w.GetHashCode()), seven.Skip(3).Take(3).OrderBy(w => w.GetHashCode()));
+        Assert.Contains(seven[6], list);
+        Assert.Equal(2, sceneControllerScript.ShuffleWaves(list, 2).Distinct().Count());
+    }
+
+    [Fact]
+    public void GroupsVaryByHalfTheirSizeInUnlimitedModeAndNeverVanish()
+    {
+        Pathwalk ten = (Pathwalk)EnemyPrefab("Ten", number: 10).GetComponent(typeof(Pathwalk));
+        Assert.Equal(10, ten.NumberOfBastoids(false));
+        int[] sizes = Enumerable.Range(0, 200).Select(i => ten.NumberOfBastoids(true)).ToArray();
+        Assert.Equal(5, sizes.Min());
+        Assert.Equal(15, sizes.Max());
+        Assert.Equal(1, ((Pathwalk)EnemyPrefab("None", number: 0).GetComponent(typeof(Pathwalk))).NumberOfBastoids(true));
+    }
+
+    [Fact]
+    public void HitPointsGrowForSlowAndSpacedEnemies()
+    {
+        // Fast: e^(1 - v); slow: 1 / v; spaced: 0.5 ln d + 1; close: sqrt d; none below epsilon.
+        Assert.Equal(10 * Mathf.Exp(-1) * (0.5f * Mathf.Log(4) + 1), Pathwalk.AdjustedHP(10, 4, 2, 1), 4);
+        Assert.Equal(10 * 2 * 0.5f, Pathwalk.AdjustedHP(10, 0.25f, 0.5f, 1), 4);
+        Assert.Equal(10 * 3, Pathwalk.AdjustedHP(10, 0, 0, 3), 4);
+    }
+
+    [Fact]
+    public void CreditAndHitPointsFollowTheMazesCurveAndTheDifficultyMode()
+    {
+        sceneControllerScript sc = StartGame();
+        mazeInfoScript maze = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        maze.waveList[0] = Wave(EnemyPrefab("Slow", 1));
+        menuControllerScript.mc.SendMessage("ChangeDifficulty", 0);
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        // Casual mode: 21.375 * 0.666 at speed 1 rounds to 14 (20 in the original mode).
+        Assert.True(EngineHost.RunUntil(() => typewriterText.tt.fieldIn[1].text == "HP: 14", 10));
+        // Total(n) = slope n + initial + nonlinear n (n - 1) / 2, and a wave's share its step.
+        sceneControllerScript.mazeInfo.waveSlope = 10;
+        sceneControllerScript.mazeInfo.waveNonlinear = 2;
+        Assert.Equal(136, sc.TotalCreditReceived(3, 100));
+        Assert.Equal(14, sc.CreditDerivative(3, 100));
+        // Amounts round in steps that grow with them, and never below 1.
+        Assert.Equal(new[] { 0, 1, 4, 25, 330, 3350, 33300, 333500 },
+            new[] { -5, 0.3f, 3.5f, 27, 333, 3333, 33333, 333333 }.Select(RenteRa.GameRounding));
+    }
+
+    [Fact]
+    public void AnExplosionHurtsLessWithTheSquareOfTheDistanceButAtLeast1()
+    {
+        Pathwalk p = FirstEnemyWalking();
+        p.Explosion(8, 0, p.transform.position + 0.5f * Vector3.right, 1, 0);
+        Assert.Equal("14", p.healthbar.textInd.text);
+        p.Explosion(8, 0, p.transform.position + 0.99f * Vector3.right, 1, 0);
+        Assert.Equal("13", p.healthbar.textInd.text);
+        p.Explosion(8, 0, p.transform.position + 1.5f * Vector3.right, 1, 0);
+        Assert.Equal("13", p.healthbar.textInd.text);
+    }
+
     static readonly string[] kinds =
     {
         "circleBastoidBehavior", "elementalCircleBehavior", "blobBastoidBehavior", "echoBastoidBehavior", "sparkBastoidBehavior",
