@@ -323,7 +323,8 @@ public class Pathwalk : MonoBehaviour
 			instAnimation.Sample();
 		}
 		UnityRuntimeServices.Invoke(bastoidBehavior, "GetBaseProperty", new object[1] { currentMaterial }, typeof(MonoBehaviour));
-		ApplyDamage(0, 0f, Vector3.zero, 0f, 0f);
+		// A child killed at birth by an inherited poison tick must not be killed (and paid) again.
+		if (objectAlive) ApplyDamage(0, 0f, Vector3.zero, 0f, 0f);
 	}
 
 	public virtual void FixedUpdate()

@@ -519,11 +519,13 @@ public class WaveTests : GameTest
         }
         // The blob's droplets split its half of the credit: 1.46 each rounds to 1.
         Assert.Equal(2, Paid(() => { foreach (Pathwalk d in droplets) d.ApplyDamage(100, 0, d.transform.position, 0, 0); }));
-        Assert.Equal(3, Paid(() => m.ApplyDamage(100, 0, m.transform.position, 0, 0)));
-        EngineHost.Frame();
-        Pathwalk core = Assert.Single(Enemies("Core"));
-        Assert.Equal("11", core.healthbar.textInd.text);
-        Assert.Equal(3, Paid(() => core.ApplyDamage(100, 0, core.transform.position, 0, 0)));
+        // A poison that kills the mech passes on to its core, which its first tick kills at birth:
+        // each pays its 3 once.
+        int credit = sceneControllerScript.credit;
+        m.StartCoroutine(m.Poison(2, 0.5f, 20, new Material(Shader.Find("Particles/Additive")), 0));
+        Assert.False(Assert.Single(Enemies("Core")).objectAlive);
+        EngineHost.Run(0.5f);
+        Assert.Equal(credit + 6, sceneControllerScript.credit);
         Assert.Empty(EngineHost.exceptions);
     }
 
