@@ -43,11 +43,14 @@ public class WaveTests : GameTest
         Assert.True((Enemies("Slow")[0].transform.position - start).magnitude < 0.5f);
         Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 3, 10));
         Assert.Empty(Enemies("Second"));
-        // Wave 2 waits for its countdown, then comes without a press.
+        // Wave 2 waits for its countdown (the maze's 5 s), then comes without a press.
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.waveNum == 2 && sceneControllerScript.startWave, 40));
         Assert.Equal("2/2", sc.waveInd.text);
-        EngineHost.Run(0.5f);
+        Assert.Equal("5", Countdown.cd.staticText.text);
+        EngineHost.Run(1.5f);
+        Assert.Equal("4", Countdown.cd.staticText.text);
         Trackanim(0.5f * 5);
+        Assert.Empty(Enemies("Second"));
         Assert.True(EngineHost.RunUntil(() => Enemies("Second").Length == 2, 10));
         foreach (var e in EngineHost.exceptions) output.WriteLine(e.ToString());
         Assert.Empty(EngineHost.exceptions);
