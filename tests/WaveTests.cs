@@ -38,12 +38,6 @@ public abstract class WaveTest : GameTest
 
 public class WaveTests : WaveTest
 {
-    public override void Dispose()
-    {
-        highScoreScript.mazeComplete = new bool[6];
-        base.Dispose();
-    }
-
     [Fact]
     public void StartSpawnsTheFirstWaveAtTheStartAndTheCountdownTheNextInOrder()
     {
@@ -87,10 +81,10 @@ public class WaveTests : WaveTest
     [Fact]
     public void UnlimitedWavesComeShuffledFromTheGenericListAndTheTrialStopsThem()
     {
+        // A maze completed (both waves) in an earlier game offers the mode dialog.
+        PlayerPrefs.SetInt(MazeGenerator.GetMazeName(MazeGenerator.normalMazeIndex), 3);
         sceneControllerScript sc = StartGame();
         sc.genericMaze.waveList = new[] { Wave(EnemyPrefab("A", 1, 1)), Wave(EnemyPrefab("B", 1, 1)), Wave(EnemyPrefab("C", 1, 1)) };
-        // A completed maze offers the mode dialog.
-        highScoreScript.mazeComplete[MazeGenerator.normalMazeIndex] = true;
         LoadMaze(MazeGenerator.normalMazeIndex);
         menuControllerScript.mc.SendMessage("LoadUnlimitedWaves", 0);
         string[] seen = new string[2];
