@@ -140,9 +140,10 @@ public abstract class GameTest : IDisposable
     };
 
     // The game level (2) as its scene holds it: the ground (turned 180 degrees about Y) with the
-    // cell marks, the camera (with its shake) on its yaw and pitch pivots, the maze generator, the
-    // enemy list's trigger on the Ignore Raycast layer, the scene and menu controllers with their
-    // parts, the tower menus, and the six mazes with their previews.
+    // cell marks, the camera (with its shake) in its holder on its marker, looking down from the yaw
+    // and pitch pivots (at the default view, 180 and 10 degrees), the maze generator, the enemy
+    // list's trigger on the Ignore Raycast layer, the scene and menu controllers with their parts,
+    // the tower menus tracking the selected cell, and the six mazes with their previews.
     protected static sceneControllerScript BuildGameScene()
     {
         GameObject ground = new GameObject("Ground") { tag = "plane" };
@@ -153,10 +154,13 @@ public abstract class GameTest : IDisposable
         Transform lite = Child(ground.transform, "Ground mark lite", Vector3.zero);
 
         Transform pivotX = new GameObject("Camera pivot X").transform;
+        pivotX.rotation = Quaternion.Euler(0, 180, 0);
         Transform pivotY = Child(pivotX, "Camera pivot Y", Vector3.zero);
-        Transform holder = Child(pivotY, "Camera holder", new Vector3(0, 12, 0));
+        pivotY.localRotation = Quaternion.AngleAxis(10, -Vector3.right);
+        Transform marker = Child(pivotY, "Original camera marker", new Vector3(0, 12, 0));
+        marker.localRotation = Quaternion.Euler(90, 0, 0);
+        Transform holder = Child(marker, "Camera holder", Vector3.zero);
         GameObject cam = Child(holder, "Game camera", Vector3.zero).gameObject;
-        cam.transform.localRotation = Quaternion.Euler(90, 0, 0);
         cam.tag = "MainCamera";
         cam.AddComponent(typeof(Camera));
         cam.AddComponent(typeof(AudioListener));
@@ -203,8 +207,15 @@ public abstract class GameTest : IDisposable
             sc.gmLiteTransform = lite;
             sc.cameraPivotX = pivotX;
             sc.cameraPivotY = pivotY;
-            sc.originalCamMarker = Child(pivotY, "Original camera marker", Vector3.zero);
-            sc.buttonParent = Build<buttonTrackingScript>("Buttons", bt => Link(bt)).transform;
+            sc.originalCamMarker = marker;
+            sc.buttonParent = Build<buttonTrackingScript>("Buttons", bt =>
+            {
+                bt.theCamera = (Camera)cam.GetComponent(typeof(Camera));
+                bt.theRect = Build<cameraScreenAspect>("Button window", a => a.originalCameraRect = new Rect(0, 0, 1, 1));
+                bt.theMaxButton = Child(bt.transform, "Largest button", Vector3.zero);
+                bt.theMaxButton.localScale = new Vector3(0.2f, 0.2f, 1);
+                Link(bt);
+            }).transform;
             sc.buttonParentObject = sc.buttonParent.gameObject;
             TowerMenus(sc);
             sc.menuController = menu;
