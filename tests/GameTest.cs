@@ -143,7 +143,8 @@ public abstract class GameTest : IDisposable
     // cell marks, the camera (with its shake) in its holder on its marker, looking down from the yaw
     // and pitch pivots (at the default view, 180 and 10 degrees), the maze generator, the enemy
     // list's trigger on the Ignore Raycast layer, the scene and menu controllers with their parts,
-    // the tower menus tracking the selected cell, and the six mazes with their previews.
+    // the tower menus tracking the selected cell, the six mazes with their previews, and the tower
+    // view's HUDs (one per kind) and angle indicator.
     protected static sceneControllerScript BuildGameScene()
     {
         GameObject ground = new GameObject("Ground") { tag = "plane" };
@@ -197,6 +198,7 @@ public abstract class GameTest : IDisposable
             Link((shareMapDialog)mc.secondaryMenuObjects[menuControllerScript.shareDialogIndex].AddComponent(typeof(shareMapDialog)));
             Link((mazeBrowser)mc.secondaryMenuObjects[menuControllerScript.mazeBrowserIndex].AddComponent(typeof(mazeBrowser)));
         });
+        Build<angleIndicatorScript>("Angle indicator", ai => Link(ai));
         return Build<sceneControllerScript>("Scene controller", sc =>
         {
             sc.ground = groundCollider;
@@ -256,6 +258,13 @@ public abstract class GameTest : IDisposable
             siren.alarmAudio = (AudioSource)alarm.AddComponent(typeof(AudioSource));
             siren.alarmAudio.clip = EngineHost.MakeClip("alarm", 1);
             sc.alarmObject = Link(siren, new Dictionary<string, int> { { "lightList", 2 } }).gameObject;
+            sc.fpsHUDObjects = new GameObject[5];
+            sc.fpsHUDMaxOpacities = new float[] { 1, 1, 1, 1, 1 };
+            for (int i = 0; i < 5; i++)
+            {
+                sc.fpsHUDObjects[i] = new GameObject("Tower view HUD " + i);
+                EngineHost.AddClip((Animation)sc.fpsHUDObjects[i].AddComponent(typeof(Animation)), "hud", 1);
+            }
             Link(sc, sceneLengths);
         });
     }
