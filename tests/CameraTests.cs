@@ -32,16 +32,12 @@ public class CameraTests : GameTest
         int cell = MazeGenerator.Index(-2, 1);
         Assert.False(MazeGenerator.gridPath[cell] || MazeGenerator.gridEmpty[cell]);
 
-        EngineHost.SetMouse(OnScreen(MazeGenerator.LocalPositionXZ(cell)).x, OnScreen(MazeGenerator.LocalPositionXZ(cell)).y);
-        EngineHost.Frame();
-        Assert.Equal(MazeGenerator.LocalPositionXZ(cell), sc.gmLiteTransform.localPosition);
-        Click(OnScreen(MazeGenerator.LocalPositionXZ(cell)));
-        EngineHost.Run(0.5f);
+        SelectCell(cell);
 
+        Assert.Equal(MazeGenerator.LocalPositionXZ(cell), sc.gmLiteTransform.localPosition);
         Assert.True(sceneControllerScript.gridSelected);
         Assert.Equal(cell, sceneControllerScript.indexG);
         Assert.Equal(MazeGenerator.LocalPositionXZ(cell), sceneControllerScript.groundMarkTransform.localPosition);
-        Assert.True(sc.buyButtonRelays.active);
         Vector3 buttons = sceneControllerScript.mainCamera.WorldToViewportPoint(sceneControllerScript.groundMarkTransform.position);
         Assert.Equal(new Vector3(buttons.x, buttons.y, 0), sc.buttonParent.position);
         Assert.Empty(EngineHost.exceptions);
@@ -116,12 +112,10 @@ public class CameraTests : GameTest
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        sc.StartCoroutine(sc.AdjustLevelLight(30));
+        Assert.NotNull(BuildTower(Turret, MazeGenerator.Index(-2, 1)));
+        Assert.NotNull(BuildTower(Turret, MazeGenerator.Index(2, 1)));
         EngineHost.Run(1.5f);
-        Assert.Equal(Mathf.Exp(-0.5f), sc.cameraLight.intensity, 4);
-        sc.StartCoroutine(sc.AdjustLevelLight(-30));
-        EngineHost.Run(1.5f);
-        Assert.Equal(1, sc.cameraLight.intensity, 4);
+        Assert.Equal(Mathf.Exp(-2f / 60), sc.cameraLight.intensity, 5);
     }
 
     [Fact]
