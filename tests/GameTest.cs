@@ -144,7 +144,7 @@ public abstract class GameTest : IDisposable
     // and pitch pivots (at the default view, 180 and 10 degrees), the maze generator, the enemy
     // list's trigger on the Ignore Raycast layer, the scene and menu controllers with their parts,
     // the tower menus tracking the selected cell, the six mazes with their previews, and the tower
-    // view's HUDs (one per kind) and angle indicator.
+    // view's HUDs before the camera (one per kind, each framed at the top) and angle indicator.
     protected static sceneControllerScript BuildGameScene()
     {
         GameObject ground = new GameObject("Ground") { tag = "plane" };
@@ -247,6 +247,9 @@ public abstract class GameTest : IDisposable
             sc.healthObject = Prefab("Health bar", typeof(GUITexture), typeof(Healthbar)).gameObject;
             Link((Healthbar)sc.healthObject.GetComponent(typeof(Healthbar)), new Dictionary<string, int> { { "textOutline", 2 } });
             ((Healthbar)sc.healthObject.GetComponent(typeof(Healthbar))).indicatorObject = Prefab("Lead marker", typeof(GUITexture)).gameObject;
+            // Its textures are sized by their pixel insets alone, so they cover no more of the screen.
+            foreach (Component bar in sc.healthObject.GetComponentsInChildren(typeof(GUITexture))) bar.transform.localScale = Vector3.zero;
+            ((Healthbar)sc.healthObject.GetComponent(typeof(Healthbar))).indicatorObject.transform.localScale = Vector3.zero;
             sc.spawnInObject = SpawnEffectPrefab("Spawn glow");
             sc.spawnOutObject = SpawnEffectPrefab("Leak glow");
             sc.creditIndObject = Prefab("Credit label", typeof(creditIndScript)).gameObject;
@@ -258,12 +261,18 @@ public abstract class GameTest : IDisposable
             siren.alarmAudio = (AudioSource)alarm.AddComponent(typeof(AudioSource));
             siren.alarmAudio.clip = EngineHost.MakeClip("alarm", 1);
             sc.alarmObject = Link(siren, new Dictionary<string, int> { { "lightList", 2 } }).gameObject;
-            sc.fpsHUDObjects = new GameObject[5];
-            sc.fpsHUDMaxOpacities = new float[] { 1, 1, 1, 1, 1 };
-            for (int i = 0; i < 5; i++)
+            sc.fpsHUDObjects = new GameObject[6];
+            sc.fpsHUDMaxOpacities = new float[] { 1, 1, 1, 1, 1, 1 };
+            for (int i = 0; i < 6; i++)
             {
-                sc.fpsHUDObjects[i] = new GameObject("Tower view HUD " + i);
+                sc.fpsHUDObjects[i] = Child(cam.transform, "Tower view HUD " + i, Vector3.zero).gameObject;
                 EngineHost.AddClip((Animation)sc.fpsHUDObjects[i].AddComponent(typeof(Animation)), "hud", 1);
+                GameObject frame = Child(sc.fpsHUDObjects[i].transform, "Exit frame", new Vector3(0, 0.5f, 1)).gameObject;
+                ((BoxCollider)frame.AddComponent(typeof(BoxCollider))).size = new Vector3(1.5f, 0.1f, 0.01f);
+                ((Renderer)frame.AddComponent(typeof(MeshRenderer))).sharedMaterial = new Material(Shader.Find("Diffuse"));
+                exitFirstPersonScript exit = (exitFirstPersonScript)frame.AddComponent(typeof(exitFirstPersonScript));
+                exit.originalColor = Color.gray;
+                exit.highlightColor = Color.white;
             }
             Link(sc, sceneLengths);
         });
@@ -523,6 +532,8 @@ public abstract class GameTest : IDisposable
         body.AddComponent(typeof(glowEmissiveScript));
         tower.towerRenderers = new[] { look };
         Transform gun = Child(go.transform, "Gun", new Vector3(0, 0.4f, 0));
+        Transform mount = go.transform;
+        Vector3 eye = new Vector3(0, 0.6f, 0);
         LayerMask shots = ~(1 << 2);
         switch (tower)
         {
@@ -568,10 +579,14 @@ public abstract class GameTest : IDisposable
                 EngineHost.AddClip(poison.anim, "puff", 1);
                 poison.poison = Prefab("Poison cloud", typeof(ParticleEmitter), typeof(ParticleRenderer)).gameObject;
                 poison.poison.renderer.sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+                poison.xAxisMarker = Child(poison.anim.transform, "View marker", eye);
                 break;
             case ballisticSiloScript silo:
                 EngineHost.AddClip((Animation)Child(go.transform, "Doors", Vector3.zero).gameObject.AddComponent(typeof(Animation)), "open", 1);
                 silo.missile = BallisticMissilePrefab(silo.attackNumber);
+                silo.fpsAssemblyMarker = Child(go.transform, "View marker", eye);
+                mount = silo.fpsAssembly = Child(go.transform, "View assembly", eye);
+                eye = Vector3.zero;
                 break;
             case elecTowerScript e:
                 e.towerColliders = new[] { body };
@@ -579,8 +594,18 @@ public abstract class GameTest : IDisposable
                 e.electricityPrefab = ArcPrefab();
                 break;
         }
-        accelLookScript view = Build<accelLookScript>("View", a => Link(a));
-        view.transform.parent = go.transform;
+        // The tower's view (its fpsTransform) above the body: looking turns it on a yaw and a pitch pivot.
+        Transform yaw = Child(mount, "View yaw", eye);
+        accelLookScript view = Build<accelLookScript>("View", a =>
+        {
+            a.parentTransform = mount;
+            a.xAxisTransform = yaw;
+            a.yAxisTransform = Child(yaw, "View pitch", Vector3.zero);
+        });
+        view.transform.parent = mount;
+        view.transform.localPosition = eye;
+        tower.fpsTransform = view.transform;
+        if (tower is poisonTowerScript) ((poisonTowerScript)tower).xAxis = yaw;
         towerScripts[kind].GetField("accelLookInstance").SetValue(tower, view);
         Link(tower);
         return EngineHost.MakePrefab(go);
