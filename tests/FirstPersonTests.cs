@@ -1,0 +1,274 @@
+// F1-F3: a tower's first-person view (entering, looking, firing by hand, the HUD, leaving), the fire
+// tower's fireballs, and riding the silo's missile.
+using UnityEngine;
+using Xunit;
+
+public class FirstPersonTests : GameTest
+{
+    static void Hover(int cell)
+    {
+        Vector3 view = Camera.main.WorldToViewportPoint(sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell)));
+        EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
+        EngineHost.Frame();
+    }
+
+    static void Tap(string button)
+    {
+        EngineHost.PressButton(button);
+        EngineHost.Frame();
+        EngineHost.ReleaseButton(button);
+        EngineHost.Frame();
+    }
+
+    // Turns the view (with the mouse) until the ray the tower view shoots along passes through the point.
+    static void AimAt(accelLookScript look, Vector3 point)
+    {
+        for (int i = 0; i < 5; i++)
+        {
+            Ray ray = sceneControllerScript.CameraRay();
+            float yaw = Heading(point - ray.origin) - Heading(ray.direction), pitch = Elevation(point - ray.origin) - Elevation(ray.direction);
+            EngineHost.SetAxis("Mouse X", ((yaw + 540) % 360 - 180) / accelLookScript.sensitivity);
+            EngineHost.SetAxis("Mouse Y", pitch / accelLookScript.sensitivity);
+            EngineHost.Frame();
+        }
+        EngineHost.SetAxis("Mouse X", 0);
+        EngineHost.SetAxis("Mouse Y", 0);
+    }
+
+    static float Heading(Vector3 v) { return (float)(System.Math.Atan2(v.x, v.z) * 180 / System.Math.PI); }
+    static float Elevation(Vector3 v) { return (float)(System.Math.Atan2(v.y, System.Math.Sqrt(v.x * v.x + v.z * v.z)) * 180 / System.Math.PI); }
+
+    // Waits for the first enemy of the wave to come within reach of a tower, and gives it hit points to spare.
+    static Pathwalk EnemyNear(towerInfo tower, float distance)
+    {
+        Assert.True(EngineHost.RunUntil(() => enemyListScript.lastEnemy && (enemyListScript.lastEnemy.thisTransform.position - tower.transform.position).magnitude < distance, 20));
+        enemyListScript.lastEnemy.UpdateAmounts(1000, 0);
+        return enemyListScript.lastEnemy;
+    }
+
+    // The game at the normal maze, whose prefab grants this credit to build with.
+    static sceneControllerScript PlayWithCredit(int credit)
+    {
+        sceneControllerScript sc = StartGame();
+        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).initialCredit = credit;
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        return sc;
+    }
+
+    // Builds a tower of a kind on a cell and enters its view as the player does (Jump over it).
+    static T EnterView<T>(int kind, int cell) where T : towerInfo
+    {
+        T tower = (T)BuildTower(kind, cell);
+        Hover(cell);
+        Tap("Jump");
+        Assert.True(sceneControllerScript.fpsView);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        return tower;
+    }
+
+    static void LookUp(float degrees)
+    {
+        EngineHost.SetAxis("Mouse Y", degrees / accelLookScript.sensitivity);
+        EngineHost.Frame();
+        EngineHost.SetAxis("Mouse Y", 0);
+        EngineHost.Frame();
+    }
+
+    [Fact]
+    public void JumpEntersATurretsViewClickingShootsWhereItLooksAndLookingUpAndClickingLeaves()
+    {
+        sceneControllerScript sc = StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        int cell = MazeGenerator.Index(-2, 1);
+        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, cell);
+        Transform holder = Camera.main.transform.parent;
+        Hover(cell);
+        Tap("Jump");
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.Same(turret.fpsTransform, holder.parent);
+        Assert.True(sc.fpsHUDObjects[Turret].active && angleIndicatorScript.ai.gameObject.active && Screen.lockCursor);
+        Assert.Equal(2, turret.topCollider.layer);
+
+        Pathwalk enemy = EnemyNear(turret, 3);
+        AimAt(turret.accelLookInstance, enemy.thisTransform.position);
+        Tap("Fire1");
+        int damage = Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + turret.attackNumber];
+        Assert.Equal((1000 - damage).ToString(), enemy.healthbar.textInd.text);
+
+        // The frame at the top of the view lights up under the mouse.
+        Renderer frame = sc.fpsHUDObjects[Turret].GetComponentInChildren(typeof(exitFirstPersonScript)).renderer;
+        Vector3 top = Camera.main.WorldToViewportPoint(frame.transform.position);
+        EngineHost.SetMouse(top.x * Screen.width, top.y * Screen.height);
+        EngineHost.Frame();
+        Assert.Equal(Color.white, frame.material.color);
+
+        LookUp(90);
+        Assert.True(accelLookScript.exit);
+        Tap("Fire1");
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.False(sceneControllerScript.fpsView);
+        Assert.Same(sc.originalCamMarker, holder.parent);
+        Assert.False(sc.fpsHUDObjects[Turret].active || Screen.lockCursor);
+        Assert.Equal(0, turret.topCollider.layer);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void OnlyACellWithATowerHasAViewAndItsMenuButtonEntersItToo()
+    {
+        sceneControllerScript sc = StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        int cell = MazeGenerator.Index(-2, 1);
+        towerInfo turret = BuildTower(Turret, cell);
+        Hover(MazeGenerator.Index(2, 1));
+        Tap("Jump");
+        EngineHost.Run(1);
+        Assert.False(sceneControllerScript.fpsView);
+
+        Hover(cell);
+        Tap("Fire3");
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.True(sceneControllerScript.fpsView);
+        Tap("Jump");
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.False(sceneControllerScript.fpsView);
+
+        SelectCell(cell);
+        Press(sc.sellButtons[2]);
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.Same(turret.fpsTransform, Camera.main.transform.parent.parent);
+    }
+
+    [Fact]
+    public void JumpDuringAnUnfinishedExitReturnsToTheTowerAndTheExitGivesUp()
+    {
+        sceneControllerScript sc = StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        int cell = MazeGenerator.Index(-2, 1);
+        towerInfo turret = BuildTower(Turret, cell);
+        Hover(cell);
+        Tap("Jump");
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Hover(MazeGenerator.Index(2, 1));
+        Tap("Jump");
+        EngineHost.Run(0.2f);
+        Assert.False(sceneControllerScript.fpsView || sceneControllerScript.fpsTransitionComplete);
+
+        Tap("Jump");
+        EngineHost.Run(2);
+        Assert.True(sceneControllerScript.fpsView && sceneControllerScript.fpsTransitionComplete);
+        Assert.Same(turret.fpsTransform, Camera.main.transform.parent.parent);
+        Assert.Equal(Vector3.zero, Camera.main.transform.parent.localPosition);
+        Assert.True(sc.fpsHUDObjects[Turret].active);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheHUDLocksOnTheEnemyInViewAndTheChargeRefillsAfterAShot()
+    {
+        StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        turretTowerScript turret = EnterView<turretTowerScript>(Turret, MazeGenerator.Index(-2, 1));
+        angleIndicatorScript ai = angleIndicatorScript.ai;
+        Assert.False(ai.crosshairTexture.enabled);
+
+        Pathwalk enemy = EnemyNear(turret, 3);
+        AimAt(turret.accelLookInstance, enemy.thisTransform.position);
+        Vector3 onScreen = Camera.main.WorldToViewportPoint(enemy.thisTransform.position);
+        Assert.True(ai.crosshairTexture.enabled);
+        Assert.Equal(onScreen, ai.crosshairTransform.position);
+
+        // The charge falls from full to empty in 0.2 s, then refills until the next shot is allowed.
+        float interval = Damage.attackInterval[turret.attackNumber];
+        Tap("Fire1");
+        EngineHost.Run(0.1f - 2f / 60);
+        Assert.InRange(angleIndicatorScript.chargeLevel, 0.45f, 0.55f);
+        EngineHost.Run(0.1f + 0.5f * (interval - 0.2f));
+        Assert.InRange(angleIndicatorScript.chargeLevel, 0.45f, 0.55f);
+
+        // Looking away, the lock fades out over a second before the crosshair goes.
+        LookUp(60);
+        Assert.True(ai.crosshairTexture.enabled);
+        EngineHost.Run(1.1f);
+        Assert.False(ai.crosshairTexture.enabled);
+    }
+
+    [Fact]
+    public void LookTakesItsPitchFromTheViewsAnglesLeavesAbove45DegreesAndStopsAtItsLimits()
+    {
+        accelLookScript.sensitivity = accelLookScript.defaultSensitivity;
+        Transform tower = new GameObject("Tower").transform, yaw = new GameObject("Yaw").transform;
+        yaw.parent = tower;
+        accelLookScript look = Build<accelLookScript>("View", a =>
+        {
+            a.parentTransform = tower;
+            a.xAxisTransform = yaw;
+            a.yAxisTransform = new GameObject("Pitch").transform;
+            a.yAxisTransform.parent = yaw;
+            a.transform.parent = tower;
+        });
+        EngineHost.Frame();
+
+        // Euler x 350 is 10 degrees up, x 20 is 20 degrees down.
+        look.transform.localRotation = Quaternion.Euler(350, 30, 0);
+        look.MouseLook(true);
+        Assert.Equal(10, look.rotationY, 3);
+        Assert.Equal(30, look.rotationX, 3);
+        Assert.Equal(0.63625f * 70 / 105, accelLookScript.relAngle, 4);
+        LookUp(40);
+        Assert.True(accelLookScript.exit);
+        Assert.Equal(0.63625f + 0.36375f * 5 / 35, accelLookScript.relAngle, 4);
+        LookUp(100);
+        Assert.Equal(80, look.rotationY, 3);
+        Assert.Equal(1, accelLookScript.relAngle, 4);
+        look.MouseLook(false);
+        EngineHost.Frame();
+        Assert.False(accelLookScript.exit);
+        Assert.Same(tower, look.transform.parent);
+
+        look.transform.localRotation = Quaternion.Euler(20, 0, 0);
+        look.MouseLook(true);
+        Assert.Equal(-20, look.rotationY, 3);
+        Assert.Equal(-40, look.ClampAngle(-400, -360, 360));
+        Assert.Equal(10, look.ClampAngle(370, -60, 80));
+    }
+
+    [Fact]
+    public void AnIceTowerByHandSendsItsWholeRingAtTheEnemyInView()
+    {
+        StartGame();
+        LoadMaze(MazeGenerator.normalMazeIndex);
+        iceTowerScript ice = EnterView<iceTowerScript>(Ice, MazeGenerator.Index(-2, 1));
+        Assert.Equal(2, ice.towerCollider.layer);
+        // Missiles faster than the enemies, so they can lead them.
+        ((missileScript)ice.missile.GetComponent(typeof(missileScript))).finalVelocity = 8;
+        Pathwalk enemy = EnemyNear(ice, 3);
+        AimAt(ice.accelLookInstance, enemy.thisTransform.position);
+        Tap("Fire1");
+        Assert.Equal(ice.numMissiles, Object.FindObjectsOfType(typeof(missileScript)).Length);
+        Assert.True(EngineHost.RunUntil(() => enemy.freezeInfo.frozen, 3));
+    }
+
+    [Fact]
+    public void AnElectricTowerByHandZapsTheEnemyInViewWithItsChargedDamage()
+    {
+        PlayWithCredit(100);
+        elecTowerScript elec = EnterView<elecTowerScript>(Electric, MazeGenerator.Index(-2, 1));
+        Assert.Equal(2, elec.towerColliders[0].layer);
+        Pathwalk enemy = EnemyNear(elec, 3);
+        AimAt(elec.accelLookInstance, enemy.thisTransform.position);
+        Tap("Fire1");
+        int damage = Mathf.RoundToInt(elec.relManualDamage * elec.relManualInterval * Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + elec.attackNumber]);
+        Assert.Equal((1000 - damage).ToString("#,##0"), enemy.healthbar.textInd.text);
+    }
+
+    [Fact]
+    public void APoisonTowerByHandPuffsPoisonOnTheEnemiesAroundIt()
+    {
+        PlayWithCredit(100);
+        poisonTowerScript poison = EnterView<poisonTowerScript>(Poison, MazeGenerator.Index(-2, 1));
+        Pathwalk enemy = EnemyNear(poison, 1.5f);
+        Tap("Fire1");
+        Assert.True(EngineHost.RunUntil(() => enemy.poisonInfo.poisoned, 2));
+    }
+}
