@@ -428,7 +428,7 @@ public abstract class GameTest : IDisposable
         return EngineHost.MakePrefab(box);
     }
 
-    // A maze as the scene's prefab holds it: its info with an ordered list of waves.
+    // A maze as the scene's prefab holds it: its info with an ordered list of waves, and its board.
     protected static GameObject MazePrefab(string name)
     {
         GameObject maze = new GameObject(name) { active = false };
@@ -436,6 +436,15 @@ public abstract class GameTest : IDisposable
         info.mazeName = name;
         info.countdownTime = 5;
         info.waveList = new[] { Wave(EnemyPrefab("Circle")), Wave(EnemyPrefab("Circle")) };
+        // The board under its cells, what fireballs and missiles land on: just above the ground and
+        // on the Ignore Raycast layer, so that pointing at a cell reaches the ground.
+        Transform board = Child(maze.transform, "Board", Vector3.zero);
+        board.gameObject.tag = "maze";
+        board.gameObject.layer = 2;
+        BoxCollider box = (BoxCollider)board.gameObject.AddComponent(typeof(BoxCollider));
+        box.size = new Vector3(9, 0.1f, 10);
+        box.center = new Vector3(0, 0.05f, 0);
+        box.isTrigger = true;
         return EngineHost.MakePrefab(maze);
     }
 
@@ -561,6 +570,13 @@ public abstract class GameTest : IDisposable
                 fireCriticalScript critical = (fireCriticalScript)Prefab("Critical fire", typeof(ParticleEmitter), typeof(fireCriticalScript)).GetComponent(typeof(fireCriticalScript));
                 critical.emitter = (ParticleEmitter)critical.GetComponent(typeof(ParticleEmitter));
                 f.fireCritObject = critical.gameObject;
+                f.fireManualObject = FireballPrefab(f.fireCritObject);
+                f.aimCollider = Child(go.transform, "Aim zone", Vector3.zero).gameObject;
+                f.aimCollider.layer = 2;
+                SphereCollider zone = (SphereCollider)f.aimCollider.AddComponent(typeof(SphereCollider));
+                zone.radius = ((Fireball)f.fireManualObject.GetComponent(typeof(Fireball))).explosionRadius;
+                zone.isTrigger = true;
+                f.aimCollider.AddComponent(typeof(fireAimerScript));
                 break;
             case iceTowerScript ice:
                 ice.towerCollider = body;
@@ -636,6 +652,25 @@ public abstract class GameTest : IDisposable
         shock.initialColor = Color.white;
         missile.shockwave = shock.gameObject;
         Link(missile);
+        return EngineHost.MakePrefab(go);
+    }
+
+    // The fire tower's fireball: a body that falls, its light, flames and trail to leave behind, and
+    // rays that meet enemies and the board (on any layer); its splash hurts what is not ignored by rays.
+    static GameObject FireballPrefab(GameObject critical)
+    {
+        GameObject go = new GameObject("Fireball") { active = false };
+        Fireball ball = (Fireball)go.AddComponent(typeof(Fireball));
+        ball.thisTransform = go.transform;
+        ball.thisRigidbody = (Rigidbody)go.AddComponent(typeof(Rigidbody));
+        ball.thisLight = (Light)go.AddComponent(typeof(Light));
+        ball.emitters = new[] { (ParticleEmitter)Child(go.transform, "Flames", Vector3.zero).gameObject.AddComponent(typeof(ParticleEmitter)) };
+        ball.emitters[0].gameObject.AddComponent(typeof(ParticleAnimator));
+        ball.trail = (TrailRenderer)Child(go.transform, "Trail", Vector3.zero).gameObject.AddComponent(typeof(TrailRenderer));
+        ball.rayMask = -1;
+        ball.explosionMask = ~(1 << 2);
+        ball.fireCritObject = critical;
+        Link(ball);
         return EngineHost.MakePrefab(go);
     }
 
