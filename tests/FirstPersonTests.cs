@@ -35,6 +35,24 @@ public class FirstPersonTests : GameTest
         EngineHost.SetAxis("Mouse Y", 0);
     }
 
+    // Turns the fire tower's view until its aimer (where a fireball would land) is on the point.
+    static void Lob(fireTowerScript fire, Vector3 point)
+    {
+        for (int i = 0; i < 40; i++)
+        {
+            Vector3 from = fire.fpsTransform.position, want = point - from, aim = fire.aimTransform.position - from;
+            float yaw = Heading(want) - Heading(fire.fpsTransform.TransformDirection(Vector3.forward));
+            EngineHost.SetAxis("Mouse X", ((yaw + 540) % 360 - 180) / accelLookScript.sensitivity);
+            EngineHost.SetAxis("Mouse Y", 10 * (Flat(want) - Flat(aim)) / accelLookScript.sensitivity);
+            EngineHost.Frame();
+        }
+        EngineHost.SetAxis("Mouse X", 0);
+        EngineHost.SetAxis("Mouse Y", 0);
+        EngineHost.Frame();
+    }
+
+    static float Flat(Vector3 v) { return (float)System.Math.Sqrt(v.x * v.x + v.z * v.z); }
+
     static float Heading(Vector3 v) { return (float)(System.Math.Atan2(v.x, v.z) * 180 / System.Math.PI); }
     static float Elevation(Vector3 v) { return (float)(System.Math.Atan2(v.y, System.Math.Sqrt(v.x * v.x + v.z * v.z)) * 180 / System.Math.PI); }
 
@@ -46,11 +64,15 @@ public class FirstPersonTests : GameTest
         return enemyListScript.lastEnemy;
     }
 
-    // The game at the normal maze, whose prefab grants this credit to build with.
-    static sceneControllerScript PlayWithCredit(int credit)
+    // The game at the normal maze, whose prefab grants this credit to build with and whose enemies
+    // walk at this speed.
+    static sceneControllerScript PlayWithCredit(int credit, float enemySpeed = 5)
     {
         sceneControllerScript sc = StartGame();
-        ((mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript))).initialCredit = credit;
+        mazeInfoScript maze = (mazeInfoScript)sc.mazes[MazeGenerator.normalMazeIndex].GetComponent(typeof(mazeInfoScript));
+        maze.initialCredit = credit;
+        foreach (waveScript wave in maze.waveList)
+            foreach (GameObject group in wave.bastoids) ((Pathwalk)group.GetComponent(typeof(Pathwalk))).moveSpeed = enemySpeed;
         LoadMaze(MazeGenerator.normalMazeIndex);
         return sc;
     }
@@ -270,5 +292,76 @@ public class FirstPersonTests : GameTest
         Pathwalk enemy = EnemyNear(poison, 1.5f);
         Tap("Fire1");
         Assert.True(EngineHost.RunUntil(() => enemy.poisonInfo.poisoned, 2));
+    }
+
+    [Fact]
+    public void TheFireTowerByHandLobsAFireballOntoItsAimerAndBurnsTheEnemyThere()
+    {
+        PlayWithCredit(100, 0.5f);
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        Pathwalk enemy = EnemyNear(fire, 2);
+        Lob(fire, enemy.thisTransform.position);
+        Assert.True(enemy.healthbar.indicator.enabled);
+
+        Tap("Fire1");
+        Assert.Single(Object.FindObjectsOfType(typeof(Fireball)));
+        Assert.True(EngineHost.RunUntil(() => enemy.healthbar.textInd.text != "1,000", 1));
+    }
+
+    [Fact]
+    public void AFireballLandsWhereTheAimerWorkedOutItWould()
+    {
+        PlayWithCredit(100);
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        // Looking level, the fireball leaves at 10 m/s, 10 degrees up, from the view's height.
+        Vector3 from = fire.fpsTransform.position, ahead = fire.fpsTransform.TransformDirection(Vector3.forward);
+        float up = 10 * Mathf.Sin(10 * Mathf.Deg2Rad), along = 10 * Mathf.Cos(10 * Mathf.Deg2Rad);
+        float time = (up + Mathf.Sqrt(up * up + 2 * 9.81f * from.y)) / 9.81f;
+        Vector3 landing = from + along * time * ahead;
+        Assert.True((fire.aimTransform.position - new Vector3(landing.x, fireTowerScript.aimerOffset, landing.z)).magnitude < 1e-3f);
+
+        Tap("Fire1");
+        Fireball ball = (Fireball)Object.FindObjectsOfType(typeof(Fireball))[0];
+        Assert.True(EngineHost.RunUntil(() => !ball.thisRigidbody, 2));
+        // It bursts on the maze's board, a tenth above the ground, so that much short.
+        float onBoard = (up + Mathf.Sqrt(up * up + 2 * 9.81f * (from.y - 0.1f))) / 9.81f;
+        Assert.InRange(Flat(ball.transform.position - from - along * onBoard * ahead), 0, 0.15f);
+    }
+
+    [Fact]
+    public void AFireballThroughAnEnemyHurtsItOnceItsSplashAddsTheFalloffAndTheFireTheFullHit()
+    {
+        sceneControllerScript sc = PlayWithCredit(100, 0.5f);
+        fireTowerScript fire = (fireTowerScript)((meleeButtonScript)sc.buyButtons[Fire].GetComponent(typeof(meleeButtonScript))).tower.GetComponent(typeof(fireTowerScript));
+        Assert.True(EngineHost.RunUntil(() => enemyListScript.lastEnemy, 20));
+        Pathwalk enemy = enemyListScript.lastEnemy;
+        enemy.UpdateAmounts(1000, 0);
+        // Thrown level across the enemy's way at 10 units a second, so that the rays of two physics
+        // steps (each ray 1.5 steps long) meet it; it falls onto the board beyond.
+        Vector3 start = enemy.thisTransform.position + new Vector3(-0.74f, 0.2f, 0);
+        Fireball ball = (Fireball)((GameObject)Object.Instantiate(fire.fireManualObject, start, Quaternion.identity)).GetComponent(typeof(Fireball));
+        ball.StartCoroutine(ball.Initialize(fire.relManualInterval, fire.attackNumber, 1, 10 * Vector3.right));
+        Assert.True(EngineHost.RunUntil(() => !ball.thisRigidbody, 1));
+
+        // A hit is the damage of ten automatic attacks at half strength; the splash falls off with
+        // the square of the distance over its radius of 1.
+        int hit = Mathf.RoundToInt(0.5f * fire.relManualInterval * Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + fire.attackNumber]);
+        int splash = Mathf.Max(1, Mathf.RoundToInt((1 - (enemy.thisTransform.position - ball.transform.position).sqrMagnitude) * hit));
+        int taken = 1000 - int.Parse(enemy.healthbar.textInd.text.Replace(",", ""));
+        Assert.InRange(taken, hit + splash - 1, hit + splash + 1);
+        EngineHost.Run(1);
+        Assert.Equal((1000 - taken - hit).ToString("#,##0"), enemy.healthbar.textInd.text);
+    }
+
+    [Fact]
+    public void TheClickThatLeavesTheFireTowerThrowsNoFireball()
+    {
+        PlayWithCredit(100);
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        LookUp(90);
+        Tap("Fire1");
+        Assert.Empty(Object.FindObjectsOfType(typeof(Fireball)));
+        Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
+        Assert.False(sceneControllerScript.fpsView || fire.aimCollider.active);
     }
 }
