@@ -7,7 +7,7 @@ public class FirstPersonTests : GameTest
 {
     static void Hover(int cell)
     {
-        Vector3 view = Camera.main.WorldToViewportPoint(sceneControllerScript.groundMarkTransform.parent.TransformPoint(MazeGenerator.LocalPositionXZ(cell)));
+        Vector3 view = Camera.main.WorldToViewportPoint(CellPosition(cell));
         EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
         EngineHost.Frame();
     }
@@ -363,5 +363,53 @@ public class FirstPersonTests : GameTest
         Assert.Empty(Object.FindObjectsOfType(typeof(Fireball)));
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
         Assert.False(sceneControllerScript.fpsView || fire.aimCollider.active);
+    }
+
+    [Fact]
+    public void FromTheSilosViewThePlayerRidesItsMissileSteersItAndIsBackAtTheSiloAfterTheBlast()
+    {
+        PlayWithCredit(100);
+        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, MazeGenerator.Index(-2, 1));
+        Assert.True(EngineHost.RunUntil(() => ballisticSiloScript.fpsMisControl && ballisticSiloScript.fpsMisControl.launchComplete, 20));
+        ballisticMissileScript missile = ballisticSiloScript.fpsMisControl;
+        EngineHost.Frame();
+        Assert.Equal(missile.cameraMarker.position, silo.fpsAssembly.position);
+
+        // Looking level along -x, the missile turns to fly where the view looks.
+        AimAt(silo.accelLookInstance, silo.fpsTransform.position - 20 * Vector3.right);
+        EngineHost.Run(0.5f);
+        Assert.True(Vector3.Angle(missile.transform.TransformDirection(Vector3.forward), silo.fpsTransform.TransformDirection(Vector3.forward)) < 2);
+        Assert.InRange(Heading(missile.transform.TransformDirection(Vector3.forward)), -92, -88);
+        Assert.Equal(missile.cameraMarker.position, silo.fpsAssembly.position);
+
+        // Diving onto the board, it bursts; the view glides back to the silo and waits for the next.
+        LookUp(-60);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(shockwaveAutoDestruct)).Length > 0, 3));
+        Assert.True(EngineHost.RunUntil(() => silo.fpsAssembly.position == silo.fpsAssemblyMarker.position, 5));
+        Assert.True(sceneControllerScript.fpsView && sceneControllerScript.fpsTransitionComplete);
+        Assert.Same(silo.fpsTransform, Camera.main.transform.parent.parent);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
+    public void TheSiloViewGlidesBackOnAnArcButNotIntoARoundAfterTheOneItsMissileFlewIn()
+    {
+        PlayWithCredit(100);
+        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, MazeGenerator.Index(-2, 1));
+        // The arc's centre lies a quarter of the distance below the midpoint: between two points 4
+        // apart at height 1 it is at height 0, and halfway the view is the radius, root 5, above it.
+        Vector3 halfway = silo.SlerpAssemblyPosition(new Vector3(0, 1, 0), new Vector3(4, 1, 0), 4, 0.5f);
+        Assert.True((halfway - new Vector3(2, Mathf.Sqrt(5), 0)).magnitude < 1e-4f);
+
+        // A new round started while the missile flies (as loading a maze does): after the blast
+        // the view is neither left nor entered again.
+        Assert.True(EngineHost.RunUntil(() => ballisticSiloScript.fpsMisControl && ballisticSiloScript.fpsMisControl.launchComplete, 20));
+        sceneControllerScript.currentRound++;
+        int views = sceneControllerScript.fpsViewIndex;
+        LookUp(-60);
+        Assert.True(EngineHost.RunUntil(() => Object.FindObjectsOfType(typeof(shockwaveAutoDestruct)).Length > 0, 3));
+        EngineHost.Run(2);
+        Assert.Equal(views, sceneControllerScript.fpsViewIndex);
+        Assert.NotEqual(silo.fpsAssemblyMarker.position, silo.fpsAssembly.position);
     }
 }
