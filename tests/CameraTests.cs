@@ -5,17 +5,10 @@ using Xunit;
 
 public class CameraTests : GameTest
 {
-    // Where the game camera shows a point of the maze's ground (local to the ground).
-    static Vector3 OnScreen(Vector3 groundPoint)
+    // Clicks a point of the maze's ground (local to the ground) as the player does.
+    static void Click(Vector3 groundPoint)
     {
-        Vector3 v = sceneControllerScript.mainCamera.WorldToViewportPoint(sceneControllerScript.groundMarkTransform.parent.TransformPoint(groundPoint));
-        return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
-    }
-
-    static void Click(Vector3 screenPoint)
-    {
-        EngineHost.SetMouse(screenPoint.x, screenPoint.y);
-        EngineHost.Frame();
+        MouseOver(sceneControllerScript.groundMarkTransform.parent.TransformPoint(groundPoint));
         EngineHost.PressButton("Fire1");
         EngineHost.Frame();
         EngineHost.ReleaseButton("Fire1");
@@ -48,9 +41,9 @@ public class CameraTests : GameTest
     {
         StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        Click(OnScreen(new Vector3(-5.4f, 0, 1.5f)));
+        Click(new Vector3(-5.4f, 0, 1.5f));
         Assert.Equal(MazeGenerator.Index(-4, 1), sceneControllerScript.indexG);
-        Click(OnScreen(new Vector3(3, 0, 5.8f)));
+        Click(new Vector3(3, 0, 5.8f));
         Assert.Equal(MazeGenerator.Index(3, 4), sceneControllerScript.indexG);
     }
 
@@ -59,9 +52,7 @@ public class CameraTests : GameTest
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        Vector3 path = OnScreen(MazeGenerator.LocalPositionXZ(sceneControllerScript.mazeInfo.startIndex));
-        EngineHost.SetMouse(path.x, path.y);
-        EngineHost.Frame();
+        MouseOver(CellPosition(sceneControllerScript.mazeInfo.startIndex));
         EngineHost.PressButton("Fire1");
         EngineHost.SetAxis("Mouse X", 2);
         EngineHost.SetAxis("Mouse Y", 1);
@@ -130,9 +121,9 @@ public class CameraTests : GameTest
         Assert.True(near[0].y < -0.005f && near[near.Length / 2].magnitude > 0.01f);
     }
 
-    // A fresh engine with a camera on its holder one unit up, shaken from the origin for a second; the
-    // camera's offsets from the holder, frame by frame.
-    Vector3[] Shake(Vector3 holderPosition, float minHeight)
+    // A fresh engine with a camera on its holder, shaken from (0, 1, 0) for a second at strength 2;
+    // the camera's offsets from the holder, frame by frame.
+    static Vector3[] Shake(Vector3 holderPosition, float minHeight)
     {
         EngineHost.Reset();
         Transform holder = new GameObject("Camera holder").transform;

@@ -5,12 +5,8 @@ using Xunit;
 
 public class FirstPersonTests : GameTest
 {
-    static void Hover(int cell)
-    {
-        Vector3 view = Camera.main.WorldToViewportPoint(CellPosition(cell));
-        EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
-        EngineHost.Frame();
-    }
+    // Cells of the normal maze: (-2, 1) between two runs of the path, and (2, 1) away from it.
+    const int TowerCell = 56, EmptyCell = 60;
 
     static void Tap(string button)
     {
@@ -21,13 +17,13 @@ public class FirstPersonTests : GameTest
     }
 
     // Turns the view (with the mouse) until the ray the tower view shoots along passes through the point.
-    static void AimAt(accelLookScript look, Vector3 point)
+    static void AimAt(Vector3 point)
     {
         for (int i = 0; i < 5; i++)
         {
             Ray ray = sceneControllerScript.CameraRay();
             float yaw = Heading(point - ray.origin) - Heading(ray.direction), pitch = Elevation(point - ray.origin) - Elevation(ray.direction);
-            EngineHost.SetAxis("Mouse X", ((yaw + 540) % 360 - 180) / accelLookScript.sensitivity);
+            EngineHost.SetAxis("Mouse X", Turn(yaw) / accelLookScript.sensitivity);
             EngineHost.SetAxis("Mouse Y", pitch / accelLookScript.sensitivity);
             EngineHost.Frame();
         }
@@ -42,7 +38,7 @@ public class FirstPersonTests : GameTest
         {
             Vector3 from = fire.fpsTransform.position, want = point - from, aim = fire.aimTransform.position - from;
             float yaw = Heading(want) - Heading(fire.fpsTransform.TransformDirection(Vector3.forward));
-            EngineHost.SetAxis("Mouse X", ((yaw + 540) % 360 - 180) / accelLookScript.sensitivity);
+            EngineHost.SetAxis("Mouse X", Turn(yaw) / accelLookScript.sensitivity);
             EngineHost.SetAxis("Mouse Y", 10 * (Flat(want) - Flat(aim)) / accelLookScript.sensitivity);
             EngineHost.Frame();
         }
@@ -51,18 +47,23 @@ public class FirstPersonTests : GameTest
         EngineHost.Frame();
     }
 
+    static float Turn(float degrees) { return (degrees + 540) % 360 - 180; }
+
     static float Flat(Vector3 v) { return (float)System.Math.Sqrt(v.x * v.x + v.z * v.z); }
 
     static float Heading(Vector3 v) { return (float)(System.Math.Atan2(v.x, v.z) * 180 / System.Math.PI); }
     static float Elevation(Vector3 v) { return (float)(System.Math.Atan2(v.y, System.Math.Sqrt(v.x * v.x + v.z * v.z)) * 180 / System.Math.PI); }
 
-    // Waits for the first enemy of the wave to come within reach of a tower, and gives it hit points to spare.
+    // Waits for the first enemy of the wave to come within reach of a tower, and gives it 1000 hit
+    // points to spare; what it has lost of them since.
     static Pathwalk EnemyNear(towerInfo tower, float distance)
     {
         Assert.True(EngineHost.RunUntil(() => enemyListScript.lastEnemy && (enemyListScript.lastEnemy.thisTransform.position - tower.transform.position).magnitude < distance, 20));
         enemyListScript.lastEnemy.UpdateAmounts(1000, 0);
         return enemyListScript.lastEnemy;
     }
+
+    static int Taken(Pathwalk enemy) { return 1000 - int.Parse(enemy.healthbar.textInd.text.Replace(",", "")); }
 
     // The game at the normal maze, whose prefab grants this credit to build with and whose enemies
     // walk at this speed.
@@ -81,7 +82,7 @@ public class FirstPersonTests : GameTest
     static T EnterView<T>(int kind, int cell) where T : towerInfo
     {
         T tower = (T)BuildTower(kind, cell);
-        Hover(cell);
+        MouseOver(CellPosition(cell));
         Tap("Jump");
         Assert.True(sceneControllerScript.fpsView);
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
@@ -101,10 +102,9 @@ public class FirstPersonTests : GameTest
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        int cell = MazeGenerator.Index(-2, 1);
-        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, cell);
+        turretTowerScript turret = (turretTowerScript)BuildTower(Turret, TowerCell);
         Transform holder = Camera.main.transform.parent;
-        Hover(cell);
+        MouseOver(CellPosition(TowerCell));
         Tap("Jump");
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
         Assert.Same(turret.fpsTransform, holder.parent);
@@ -112,16 +112,14 @@ public class FirstPersonTests : GameTest
         Assert.Equal(2, turret.topCollider.layer);
 
         Pathwalk enemy = EnemyNear(turret, 3);
-        AimAt(turret.accelLookInstance, enemy.thisTransform.position);
+        AimAt(enemy.thisTransform.position);
         Tap("Fire1");
         int damage = Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + turret.attackNumber];
-        Assert.Equal((1000 - damage).ToString(), enemy.healthbar.textInd.text);
+        Assert.Equal(damage, Taken(enemy));
 
         // The frame at the top of the view lights up under the mouse.
         Renderer frame = sc.fpsHUDObjects[Turret].GetComponentInChildren(typeof(exitFirstPersonScript)).renderer;
-        Vector3 top = Camera.main.WorldToViewportPoint(frame.transform.position);
-        EngineHost.SetMouse(top.x * Screen.width, top.y * Screen.height);
-        EngineHost.Frame();
+        MouseOver(frame.transform.position);
         Assert.Equal(Color.white, frame.material.color);
 
         LookUp(90);
@@ -140,14 +138,13 @@ public class FirstPersonTests : GameTest
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        int cell = MazeGenerator.Index(-2, 1);
-        towerInfo turret = BuildTower(Turret, cell);
-        Hover(MazeGenerator.Index(2, 1));
+        towerInfo turret = BuildTower(Turret, TowerCell);
+        MouseOver(CellPosition(EmptyCell));
         Tap("Jump");
         EngineHost.Run(1);
         Assert.False(sceneControllerScript.fpsView);
 
-        Hover(cell);
+        MouseOver(CellPosition(TowerCell));
         Tap("Fire3");
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
         Assert.True(sceneControllerScript.fpsView);
@@ -155,7 +152,7 @@ public class FirstPersonTests : GameTest
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
         Assert.False(sceneControllerScript.fpsView);
 
-        SelectCell(cell);
+        SelectCell(TowerCell);
         Press(sc.sellButtons[2]);
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
         Assert.Same(turret.fpsTransform, Camera.main.transform.parent.parent);
@@ -166,12 +163,11 @@ public class FirstPersonTests : GameTest
     {
         sceneControllerScript sc = StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        int cell = MazeGenerator.Index(-2, 1);
-        towerInfo turret = BuildTower(Turret, cell);
-        Hover(cell);
+        towerInfo turret = BuildTower(Turret, TowerCell);
+        MouseOver(CellPosition(TowerCell));
         Tap("Jump");
         Assert.True(EngineHost.RunUntil(() => sceneControllerScript.fpsTransitionComplete, 2));
-        Hover(MazeGenerator.Index(2, 1));
+        MouseOver(CellPosition(EmptyCell));
         Tap("Jump");
         EngineHost.Run(0.2f);
         Assert.False(sceneControllerScript.fpsView || sceneControllerScript.fpsTransitionComplete);
@@ -190,12 +186,12 @@ public class FirstPersonTests : GameTest
     {
         StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        turretTowerScript turret = EnterView<turretTowerScript>(Turret, MazeGenerator.Index(-2, 1));
+        turretTowerScript turret = EnterView<turretTowerScript>(Turret, TowerCell);
         angleIndicatorScript ai = angleIndicatorScript.ai;
         Assert.False(ai.crosshairTexture.enabled);
 
         Pathwalk enemy = EnemyNear(turret, 3);
-        AimAt(turret.accelLookInstance, enemy.thisTransform.position);
+        AimAt(enemy.thisTransform.position);
         Vector3 onScreen = Camera.main.WorldToViewportPoint(enemy.thisTransform.position);
         Assert.True(ai.crosshairTexture.enabled);
         Assert.Equal(onScreen, ai.crosshairTransform.position);
@@ -260,12 +256,12 @@ public class FirstPersonTests : GameTest
     {
         StartGame();
         LoadMaze(MazeGenerator.normalMazeIndex);
-        iceTowerScript ice = EnterView<iceTowerScript>(Ice, MazeGenerator.Index(-2, 1));
+        iceTowerScript ice = EnterView<iceTowerScript>(Ice, TowerCell);
         Assert.Equal(2, ice.towerCollider.layer);
         // Missiles faster than the enemies, so they can lead them.
         ((missileScript)ice.missile.GetComponent(typeof(missileScript))).finalVelocity = 8;
         Pathwalk enemy = EnemyNear(ice, 3);
-        AimAt(ice.accelLookInstance, enemy.thisTransform.position);
+        AimAt(enemy.thisTransform.position);
         Tap("Fire1");
         Assert.Equal(ice.numMissiles, Object.FindObjectsOfType(typeof(missileScript)).Length);
         Assert.True(EngineHost.RunUntil(() => enemy.freezeInfo.frozen, 3));
@@ -275,20 +271,20 @@ public class FirstPersonTests : GameTest
     public void AnElectricTowerByHandZapsTheEnemyInViewWithItsChargedDamage()
     {
         PlayWithCredit(100);
-        elecTowerScript elec = EnterView<elecTowerScript>(Electric, MazeGenerator.Index(-2, 1));
+        elecTowerScript elec = EnterView<elecTowerScript>(Electric, TowerCell);
         Assert.Equal(2, elec.towerColliders[0].layer);
         Pathwalk enemy = EnemyNear(elec, 3);
-        AimAt(elec.accelLookInstance, enemy.thisTransform.position);
+        AimAt(enemy.thisTransform.position);
         Tap("Fire1");
         int damage = Mathf.RoundToInt(elec.relManualDamage * elec.relManualInterval * Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + elec.attackNumber]);
-        Assert.Equal((1000 - damage).ToString("#,##0"), enemy.healthbar.textInd.text);
+        Assert.Equal(damage, Taken(enemy));
     }
 
     [Fact]
     public void APoisonTowerByHandPuffsPoisonOnTheEnemiesAroundIt()
     {
         PlayWithCredit(100);
-        poisonTowerScript poison = EnterView<poisonTowerScript>(Poison, MazeGenerator.Index(-2, 1));
+        poisonTowerScript poison = EnterView<poisonTowerScript>(Poison, TowerCell);
         Pathwalk enemy = EnemyNear(poison, 1.5f);
         Tap("Fire1");
         Assert.True(EngineHost.RunUntil(() => enemy.poisonInfo.poisoned, 2));
@@ -298,21 +294,21 @@ public class FirstPersonTests : GameTest
     public void TheFireTowerByHandLobsAFireballOntoItsAimerAndBurnsTheEnemyThere()
     {
         PlayWithCredit(100, 0.5f);
-        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, TowerCell);
         Pathwalk enemy = EnemyNear(fire, 2);
         Lob(fire, enemy.thisTransform.position);
         Assert.True(enemy.healthbar.indicator.enabled);
 
         Tap("Fire1");
         Assert.Single(Object.FindObjectsOfType(typeof(Fireball)));
-        Assert.True(EngineHost.RunUntil(() => enemy.healthbar.textInd.text != "1,000", 1));
+        Assert.True(EngineHost.RunUntil(() => Taken(enemy) > 0, 1));
     }
 
     [Fact]
     public void AFireballLandsWhereTheAimerWorkedOutItWould()
     {
         PlayWithCredit(100);
-        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, TowerCell);
         // Looking level, the fireball leaves at 10 m/s, 10 degrees up, from the view's height.
         Vector3 from = fire.fpsTransform.position, ahead = fire.fpsTransform.TransformDirection(Vector3.forward);
         float up = 10 * Mathf.Sin(10 * Mathf.Deg2Rad), along = 10 * Mathf.Cos(10 * Mathf.Deg2Rad);
@@ -347,17 +343,17 @@ public class FirstPersonTests : GameTest
         // the square of the distance over its radius of 1.
         int hit = Mathf.RoundToInt(0.5f * fire.relManualInterval * Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + fire.attackNumber]);
         int splash = Mathf.Max(1, Mathf.RoundToInt((1 - (enemy.thisTransform.position - ball.transform.position).sqrMagnitude) * hit));
-        int taken = 1000 - int.Parse(enemy.healthbar.textInd.text.Replace(",", ""));
+        int taken = Taken(enemy);
         Assert.InRange(taken, hit + splash - 1, hit + splash + 1);
         EngineHost.Run(1);
-        Assert.Equal((1000 - taken - hit).ToString("#,##0"), enemy.healthbar.textInd.text);
+        Assert.Equal(taken + hit, Taken(enemy));
     }
 
     [Fact]
     public void TheClickThatLeavesTheFireTowerThrowsNoFireball()
     {
         PlayWithCredit(100);
-        fireTowerScript fire = EnterView<fireTowerScript>(Fire, MazeGenerator.Index(-2, 1));
+        fireTowerScript fire = EnterView<fireTowerScript>(Fire, TowerCell);
         LookUp(90);
         Tap("Fire1");
         Assert.Empty(Object.FindObjectsOfType(typeof(Fireball)));
@@ -369,14 +365,14 @@ public class FirstPersonTests : GameTest
     public void FromTheSilosViewThePlayerRidesItsMissileSteersItAndIsBackAtTheSiloAfterTheBlast()
     {
         PlayWithCredit(100);
-        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, MazeGenerator.Index(-2, 1));
+        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, TowerCell);
         Assert.True(EngineHost.RunUntil(() => ballisticSiloScript.fpsMisControl && ballisticSiloScript.fpsMisControl.launchComplete, 20));
         ballisticMissileScript missile = ballisticSiloScript.fpsMisControl;
         EngineHost.Frame();
         Assert.Equal(missile.cameraMarker.position, silo.fpsAssembly.position);
 
         // Looking level along -x, the missile turns to fly where the view looks.
-        AimAt(silo.accelLookInstance, silo.fpsTransform.position - 20 * Vector3.right);
+        AimAt(silo.fpsTransform.position - 20 * Vector3.right);
         EngineHost.Run(0.5f);
         Assert.True(Vector3.Angle(missile.transform.TransformDirection(Vector3.forward), silo.fpsTransform.TransformDirection(Vector3.forward)) < 2);
         Assert.InRange(Heading(missile.transform.TransformDirection(Vector3.forward)), -92, -88);
@@ -395,7 +391,7 @@ public class FirstPersonTests : GameTest
     public void TheSiloViewGlidesBackOnAnArcButNotIntoARoundAfterTheOneItsMissileFlewIn()
     {
         PlayWithCredit(100);
-        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, MazeGenerator.Index(-2, 1));
+        ballisticSiloScript silo = EnterView<ballisticSiloScript>(Silo, TowerCell);
         // The arc's centre lies a quarter of the distance below the midpoint: between two points 4
         // apart at height 1 it is at height 0, and halfway the view is the radius, root 5, above it.
         Vector3 halfway = silo.SlerpAssemblyPosition(new Vector3(0, 1, 0), new Vector3(4, 1, 0), 4, 0.5f);

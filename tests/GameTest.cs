@@ -695,14 +695,20 @@ public abstract class GameTest : IDisposable
     // waits until its menu (buy, or sell for a tower) has shown and takes the mouse.
     protected static void SelectCell(int cell)
     {
-        Vector3 view = Camera.main.WorldToViewportPoint(CellPosition(cell));
-        EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
-        EngineHost.Frame();
+        MouseOver(CellPosition(cell));
         EngineHost.PressButton("Fire1");
         EngineHost.Frame();
         EngineHost.ReleaseButton("Fire1");
         sceneControllerScript sc = sceneControllerScript.sc;
         Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active && buttonScript.maxAlpha == 1, 2));
+    }
+
+    // The mouse over a point of the world as the game camera shows it, for a frame.
+    protected static void MouseOver(Vector3 point)
+    {
+        Vector3 view = Camera.main.WorldToViewportPoint(point);
+        EngineHost.SetMouse(view.x * Screen.width, view.y * Screen.height);
+        EngineHost.Frame();
     }
 
     // A cell's centre on the ground, in the world.
