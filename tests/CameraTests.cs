@@ -9,10 +9,7 @@ public class CameraTests : GameTest
     static void Click(Vector3 groundPoint)
     {
         MouseOver(sceneControllerScript.groundMarkTransform.parent.TransformPoint(groundPoint));
-        EngineHost.PressButton("Fire1");
-        EngineHost.Frame();
-        EngineHost.ReleaseButton("Fire1");
-        EngineHost.Frame();
+        Click();
     }
 
     static float Yaw() { return sceneControllerScript.sc.cameraPivotX.localEulerAngles.y; }

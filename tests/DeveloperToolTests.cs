@@ -18,15 +18,8 @@ public class DeveloperToolTests : GameTest
         });
     }
 
-    // The left button pressed for one frame over the screen's centre, then released.
-    static void ClickCentre()
-    {
-        EngineHost.SetMouse(512, 384);
-        EngineHost.PressButton("Fire1");
-        EngineHost.Frame();
-        EngineHost.ReleaseButton("Fire1");
-        EngineHost.Frame();
-    }
+    // A click at the screen's centre.
+    static void ClickCentre() { ClickAt(512, 384); }
 
     static void PressOnce(string key)
     {

@@ -696,11 +696,26 @@ public abstract class GameTest : IDisposable
     protected static void SelectCell(int cell)
     {
         MouseOver(CellPosition(cell));
+        Click();
+        sceneControllerScript sc = sceneControllerScript.sc;
+        Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active && buttonScript.maxAlpha == 1, 2));
+    }
+
+    // Fire1 (the left mouse button) pressed and released where the mouse is, a frame each.
+    protected static void Click()
+    {
         EngineHost.PressButton("Fire1");
         EngineHost.Frame();
         EngineHost.ReleaseButton("Fire1");
-        sceneControllerScript sc = sceneControllerScript.sc;
-        Assert.True(EngineHost.RunUntil(() => (sceneControllerScript.gridOccupied[cell] ? sc.sellButtonRelays : sc.buyButtonRelays).active && buttonScript.maxAlpha == 1, 2));
+        EngineHost.Frame();
+    }
+
+    // The mouse at (x, y) in pixels for a frame, then a click there.
+    protected static void ClickAt(float x, float y)
+    {
+        EngineHost.SetMouse(x, y);
+        EngineHost.Frame();
+        Click();
     }
 
     // The mouse over a point of the world as the game camera shows it, for a frame.

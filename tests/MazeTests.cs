@@ -486,24 +486,14 @@ public class MazeTests : GameTest
     // A click on a cell of the ground, as the game camera shows it; the cell's buttons come up.
     static void ClickCell(int cell)
     {
-        Vector3 p = Camera.main.WorldToViewportPoint(MazeGenerator.mg.groundPlane.TransformPoint(MazeGenerator.LocalPositionXZ(cell)));
-        Click(p.x * Screen.width, p.y * Screen.height);
+        MouseOver(CellPosition(cell));
+        Click();
         EngineHost.Run(1);
     }
 
     static void ClickEditButton(int i)
     {
-        Click((0.5f + 0.1f * i) * Screen.width, 0.9f * Screen.height);
-    }
-
-    static void Click(float x, float y)
-    {
-        EngineHost.SetMouse(x, y);
-        EngineHost.Frame();
-        EngineHost.PressButton("Fire1");
-        EngineHost.Frame();
-        EngineHost.ReleaseButton("Fire1");
-        EngineHost.Frame();
+        ClickAt((0.5f + 0.1f * i) * Screen.width, 0.9f * Screen.height);
         EngineHost.Frame();
     }
 

@@ -17,17 +17,6 @@ public partial class MenuTests : GameTest
         EngineHost.Frame();
     }
 
-    // Points at (x, y) in pixels, then presses and releases the mouse button.
-    static void ClickAt(float x, float y)
-    {
-        EngineHost.SetMouse(x, y);
-        EngineHost.Frame();
-        EngineHost.PressButton("Fire1");
-        EngineHost.Frame();
-        EngineHost.ReleaseButton("Fire1");
-        EngineHost.Frame();
-    }
-
     // A button's label, as the scene gives it a GUIText.
     static GUIText Label(menuButtonScript button)
     {
