@@ -1,5 +1,6 @@
-// Test helpers: a fresh engine per test, objects built the way a scene builds them, and the
-// level-0 object of the start with the server stand-in behind the version and server URLs.
+// Test helpers: a fresh engine per test, objects built the way a scene builds them, the level-0
+// object of the start with the server stand-in behind the version and server URLs, and the game
+// level (2) as its scene holds it, with its mazes, enemies and towers, and the player's clicks.
 using System;
 using System.Collections.Generic;
 using System.IO;
