@@ -67,6 +67,25 @@ public class LicenceTrialTests : GameTest
         AssertTrialGating(mc);
     }
 
+    [Fact]
+    public void TheDialogComesBackOnEveryThirdReturnToTheMenu()
+    {
+        sceneControllerScript sc = StartGame();
+        menuControllerScript mc = menuControllerScript.mc;
+        bool[] shown = new bool[sc.licenseDialogCycleCount];
+        for (int game = 0; game < shown.Length; game++)
+        {
+            LoadMaze(MazeGenerator.normalMazeIndex);
+            mc.SendMessage("EndGame", 0);
+            Assert.True(EngineHost.RunUntil(() => LicenceDialog() != null || (mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus), 20));
+            shown[game] = LicenceDialog() != null;
+            if (shown[game]) EngineHost.Click("Play Demo");
+            Assert.True(EngineHost.RunUntil(() => mc.mainMenuButton.buttonActive && !menuControllerScript.menuFocus, 5));
+        }
+        Assert.Equal(new[] { false, false, true }, shown);
+        Assert.Empty(EngineHost.exceptions);
+    }
+
     static void AssertTrialGating(menuControllerScript mc)
     {
         Assert.Equal(new[] { false, true, false, false, true, true }, mc.mazeMenus.Select(b => b.buttonActive));
