@@ -340,9 +340,9 @@ public class FirstPersonTests : GameTest
         Assert.True(EngineHost.RunUntil(() => !ball.thisRigidbody, 1));
 
         // A hit is the damage of ten automatic attacks at half strength; the splash falls off with
-        // the square of the distance over its radius of 1.
+        // the square of the distance over its radius of 1 from the burst, where the trail was left.
         int hit = Mathf.RoundToInt(0.5f * fire.relManualInterval * Damage.damageMatrix[sceneControllerScript.numTowers * enemy.damageNumber + fire.attackNumber]);
-        int splash = Mathf.Max(1, Mathf.RoundToInt((1 - (enemy.thisTransform.position - ball.transform.position).sqrMagnitude) * hit));
+        int splash = Mathf.Max(1, Mathf.RoundToInt((1 - (enemy.thisTransform.position - ball.trail.transform.position).sqrMagnitude) * hit));
         int taken = Taken(enemy);
         Assert.InRange(taken, hit + splash - 1, hit + splash + 1);
         EngineHost.Run(1);

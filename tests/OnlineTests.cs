@@ -340,6 +340,24 @@ public class OnlineTests : GameTest
     }
 
     [Fact]
+    public void BrowserOpenedAgainstAStoppedServerShowsNoRowWhileLoadingOrAfter()
+    {
+        StartGame();
+        serverController.serverURL = StoppedServerURL();
+        mazeBrowser mb = Browser();
+        menuControllerScript.mc.SendMessage("BrowseMazeDialog", 0);
+        Assert.Equal("Loading...", mb.statusText.text);
+        Assert.Equal(new bool[6], Shown(mb.mazeButtons));
+        Assert.Equal(new bool[6], Shown(mb.unshareButtons));
+        Assert.False(mb.unshareConfirmDialog.active);
+        Assert.True(EngineHost.RunUntil(() => mb.statusText.text != "Loading...", 5));
+        Assert.Equal("Error occurred. Pl...", mb.statusText.text);
+        Assert.Equal(new bool[6], Shown(mb.mazeButtons));
+        Assert.Equal(new bool[6], Shown(mb.unshareButtons));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
     public void EditorOpensTheShareDialogWhereTheTrialSharesNothingAndCancelReturnsToTheEditor()
     {
         StartGame();

@@ -66,6 +66,23 @@ public class TowerAttackTests : TowerTest
     }
 
     [Fact]
+    public void ATowerBuiltOrUpgradedBesideEnemiesInItsRangeShootsThem()
+    {
+        sceneControllerScript sc = PlayNormalMaze(moveSpeed: 0.001f, spacing: 0.001f);
+        sceneControllerScript.credit = 65;
+        int start = sceneControllerScript.mazeInfo.startIndex;
+        Assert.True(EngineHost.RunUntil(() => Enemies().Count(p => p.gridIndex == start) == 3, 20));
+        towerInfo tower = BuildTower(Turret, PathSide);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Any(p => p.relHealth < 1), 2));
+        SelectCell(PathSide);
+        Press(sc.sellButtons[1]);
+        Assert.True(EngineHost.RunUntil(() => !tower, 1));
+        int lost = Enemies().Sum(Lost);
+        Assert.True(EngineHost.RunUntil(() => Enemies().Sum(Lost) > lost, 2));
+        Assert.Empty(EngineHost.exceptions);
+    }
+
+    [Fact]
     public void FireTowerBurnsTheEnemiesInItsCone()
     {
         PlayNormalMaze();

@@ -110,8 +110,11 @@ namespace UnityEngine
                 step++;
                 Time.time = fixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Physics.Step();
                 Send("FixedUpdate");
+                // As Unity: the physics step and its messages come after FixedUpdate, and no script
+                // gets a physics message before its Start.
+                foreach (MonoBehaviour mb in Scripts()) Start(mb);
+                Physics.Step();
                 Resume(co => co.waitFor is WaitForFixedUpdate);
             }
             Time.time = frameTime;

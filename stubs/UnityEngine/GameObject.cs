@@ -44,8 +44,9 @@ namespace UnityEngine
 
         public void SetActiveRecursively(bool state)
         {
-            active = state;
+            // As Unity 3: the children first, the object itself last.
             foreach (Transform child in transform.children.ToArray()) child.gameObject.SetActiveRecursively(state);
+            active = state;
         }
 
         internal void Activate()
