@@ -160,10 +160,9 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			int zDelta = MazeGenerator.GetZ(index) - MazeGenerator.GetZ(pw.gridIndex);
 			// Converts the grid step between the last and the current cell into a direction index:
 			// east (+1,0) gives 0, north (0,+1) gives 1, west (-1,0) gives 2, south (0,-1) gives
-			// 3. Only single orthogonal steps map onto 0..3; a diagonal or multi-cell jump yields
-			// a value that matches no direction, and a step east that is also south gives
-			// (5-1+2)%4 = 2.
-			pw.moveIndex = (5 - xDelta - 2 * zDelta) % 4;
+			// 3. Only single orthogonal steps are meant; a diagonal step is read by its x part, and a
+			// multi-cell jump yields a value that matches no direction.
+			pw.moveIndex = (xDelta != 0) ? 1 - xDelta : 2 - zDelta;
 			pw.gridIndex = index;
 		}
 		
@@ -900,7 +899,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			}
 			else
 			{
-				routeSigns[i] = i == ((int) MazeGenerator.pathDirection[sn]);
+				routeSigns[i] = ((int) MazeGenerator.pathDirection[sn]) != MazeGenerator.ReverseDirectionIndex(i);
 			}
 		}
 		

@@ -108,6 +108,7 @@ public class angleIndicatorScript : MonoBehaviour
 	{
 		this.lockOpacity = 0;
 		this.lockedOn = false;
+		this.targetWalk = null;
 		this.EnableLockOn(false);
 	}
 

@@ -117,7 +117,7 @@ public class avoidanceBehavior : MonoBehaviour
 					float tempRad=mag-((float)Boo.Lang.Runtime.RuntimeServices.Invoke(typeof(avoidanceBehavior), "EffectiveRadius", new object[]{other}));
 					// tempRad is the gap to the other's edge; it can be negative on overlap, and
 					// the clamp then caps the weight at maxEnemyWeight.
-					weight=maxEnemyWeight*Mathf.Clamp01(1-tempRad*tempRad/(thisRadius*thisRadius));
+					weight=maxEnemyWeight*Mathf.Clamp01(1-tempRad*Mathf.Abs(tempRad)/(thisRadius*thisRadius));
 					p.currentDir=p.currentDir+weight*dirVec/mag;
 					p.weightSum+=weight;
 				}

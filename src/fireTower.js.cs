@@ -657,9 +657,9 @@ public class fireTowerScript : basicTowerScript
 			ghost.eulerAngles = new Vector3(currentTiltAngle, ghost.eulerAngles.y, 0f);
 			yield return new WaitForFixedUpdate();
 		}
-		// Waits until an enemy appears, then restarts Idle without a delay, which hands over to
+		// Waits until a live enemy appears, then restarts Idle without a delay, which hands over to
 		// LockOnTarget.
-		while (enemyListScript.lastEnemy == null && !fpsControls && callIndex == idleIndex)
+		while ((enemyListScript.lastEnemy == null || !enemyListScript.lastEnemy.objectAlive) && !fpsControls && callIndex == idleIndex)
 		{
 			yield return new WaitForFixedUpdate();
 		}

@@ -12,9 +12,9 @@ public class glowEmissiveScript : MonoBehaviour
 	private Material[] vlMaterial;
 
 	/// <summary>
-	/// Reading materials gives this object its own copies, which OnDisable destroys.
+	/// Reading materials gives this object its own copies, which OnDestroy destroys.
 	/// </summary>
-	public virtual void Start() => vlMaterial = renderer.materials;
+	public virtual void Awake() => vlMaterial = renderer.materials;
 
 	public virtual void LateUpdate()
 	{
@@ -23,7 +23,7 @@ public class glowEmissiveScript : MonoBehaviour
 		vlMaterial[materialIndex].SetColor("_Emission", value);
 	}
 
-	public virtual void OnDisable()
+	public virtual void OnDestroy()
 	{
 		Material[] array = vlMaterial;
 		for (int i = 0; i < array.Length; i++)

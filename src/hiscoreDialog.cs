@@ -306,7 +306,7 @@ using Boo.Lang.Runtime;
 	// Enter first moves focus to Submit, then a second Enter on the focused button sends; with the
 	// submit area hidden it closes the dialog.
 	if(Event.current.type == EventType.KeyUp) if(Event.current.keyCode == KeyCode.Return || Event.current.keyCode == KeyCode.KeypadEnter) if(showSubmitWave){
-		if(GUI.GetNameOfFocusedControl() == "sendButton") StartCoroutine_Auto(SendButtonPressed(trimSubmitName));
+		if(GUI.GetNameOfFocusedControl() == "sendButton" && enableSendButton && enableSubmit) StartCoroutine_Auto(SendButtonPressed(trimSubmitName));
 		else if(enableSendButton) GUI.FocusControl("sendButton");
 		} else if(GUI.GetNameOfFocusedControl() == "cancelButton") CancelButtonPressed();
 	}

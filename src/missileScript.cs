@@ -150,7 +150,7 @@ public class missileScript : MonoBehaviour
         }
         // Waits for the hit sound. If the target died before being hit, no sound plays and the
         // object is removed right after the fade.
-        while (thisAudio.isPlaying)
+        while (thisAudio && thisAudio.isPlaying)
             yield return null;
         Object.Destroy((Object)gameObject);
     }

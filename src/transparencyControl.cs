@@ -58,7 +58,7 @@ public class transparencyControl : towerInfo
 	/// <summary>
 	/// The instanced materials belong to this tower and are destroyed here.
 	/// </summary>
-	public virtual void OnDisable()
+	public virtual void OnDestroy()
 	{
 		if (towerRenderers.Length > 0)
 		{

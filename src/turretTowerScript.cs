@@ -548,11 +548,11 @@ public class turretTowerScript : basicTowerScript
                         continue;
                     }
                 }
-                // Holds the entrance-facing pose until an enemy appears, then restarts Idle
+                // Holds the entrance-facing pose until a live enemy appears, then restarts Idle
                 // without delay to look at it.
                 while (true)
                 {
-                    if (!((UnityEngine.Object) enemyListScript.lastEnemy == (UnityEngine.Object) null) || fpsControls || callIndex != idleIndex)
+                    if (!((UnityEngine.Object) enemyListScript.lastEnemy == (UnityEngine.Object) null) && enemyListScript.lastEnemy.objectAlive || fpsControls || callIndex != idleIndex)
                     {
                         break;
                     }

@@ -337,9 +337,9 @@ public class ufoBastoidBehavior : MonoBehaviour{
 	}
 	
 	public virtual void SetTransparency(Material mat, float t){
-		Color tempColor = mat.color;
-		tempColor.a = t;
-		mat.color = tempColor;
+		Color tempColor = mat.GetColor(fadeColorName);
+		tempColor.a = maxAlpha * t;
+		mat.SetColor(fadeColorName, tempColor);
 	}
 	
 	public virtual void Main(){

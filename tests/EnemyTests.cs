@@ -204,6 +204,22 @@ public class EnemyTests : WaveTest
     }
 
     [Fact]
+    public void AnEnemyDeepInsideAnotherIsPushedAwayWithTheFullWeight()
+    {
+        Pathwalk first = FirstEnemyWalking();
+        Assert.True(EngineHost.RunUntil(() => Enemies("Slow").Length == 2, 5));
+        Pathwalk second = Enemies("Slow").Single(p => p != first);
+        avoidanceBehavior avoid = (avoidanceBehavior)first.GetComponentInChildren(typeof(avoidanceBehavior));
+        Collider other = second.GetComponentInChildren(typeof(avoidanceBehavior)).collider;
+        // A tenth of the other's radius from its centre.
+        first.thisTransform.position = other.transform.position + 0.1f * ((SphereCollider)other).radius * Vector3.right;
+        avoid.FixedUpdate();
+        first.weightSum = 0;
+        avoid.OnTriggerStay(other);
+        Assert.Equal(avoidanceBehavior.maxEnemyWeight, first.weightSum);
+    }
+
+    [Fact]
     public void HitPointsGrowForSlowAndSpacedEnemies()
     {
         // Fast: e^(1 - v); slow: 1 / v; spaced: 0.5 ln d + 1; close: sqrt d; none below epsilon.

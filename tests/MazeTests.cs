@@ -369,6 +369,14 @@ public class MazeTests : GameTest
         MazeGenerator.CreateMaze(Layout("bbbbbbbbb", "bbbbebbbb", "bbbepebbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb", "bspebbbbb", "bbbbbbbbb").ToCharArray());
         Assert.True(MazeGenerator.mg.AddPathMarkers(info.transform, info));
         Assert.Equal('3', MazeGenerator.pathMap[Cell(4, 7)]);
+
+        // A crossing whose north and east arms bend away from it, to a junction leading to an exit:
+        // one way in (from the west), three out, so it looks back along the way in.
+        MazeGenerator.CreateMaze(Layout("bbbbbbbbb", "bbbbbebbb", "bbbbbpbbb", "bbbbppbbb", "bsppppbbb", "bbbbpbbbb", "bbbbebbbb", "bbbbbbbbb", "bbbbbbbbb", "bbbbbbbbb").ToCharArray());
+        Assert.False(MazeGenerator.mg.AddPathMarkers(info.transform, info));
+        Assert.Equal('L', MazeGenerator.pathMap[Cell(4, 5)]);
+        Assert.Equal(1, MazeGenerator.pathDirection[Cell(4, 5)]);
+        Assert.Equal(270, MazeGenerator.pathTransforms[Cell(4, 5)].eulerAngles.y, 3);
     }
 
     // A layout drawn row by row, the top (north) row first; cells are (column, row) from the

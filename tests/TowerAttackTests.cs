@@ -293,6 +293,13 @@ public class TowerAttackTests : TowerTest
         Assert.False(lineMaterial);
         Assert.Equal(0, sparks.shotLight.intensity);
 
+        // Switched off and on again, the tower keeps its materials and their glow.
+        turret.gameObject.SetActiveRecursively(false);
+        turret.gameObject.SetActiveRecursively(true);
+        EngineHost.Frame();
+        Assert.True(body);
+        Assert.Equal(Color.Lerp(glow.startColor, glow.endColor, sceneControllerScript.colorLerpParameter), body.GetColor("_Emission"));
+
         SelectCell(PathSide);
         Press(sc.sellButtons[0]);
         Assert.False(turret);
