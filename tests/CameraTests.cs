@@ -1,4 +1,4 @@
-// F4: the game camera: cells selected with the mouse, the view turned by drag or keys and reset, the
+// The game camera: cells selected with the mouse, the view turned by drag or keys and reset, the
 // light dimmed by towers, the camera shake.
 using UnityEngine;
 using Xunit;

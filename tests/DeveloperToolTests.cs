@@ -1,4 +1,4 @@
-// D1 frame capture, D2 readouts, D3 test-scene helpers, D4 waypoint wanderer.
+// Frame capture, readouts, test-scene helpers, waypoint wanderer.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// W4, W5: each enemy kind's damage effects and death, blob and mech children; freeze, poison and
+// Each enemy kind's damage effects and death, blob and mech children; freeze, poison and
 // flash, health bars, the lead-enemy marker; the hit point rules they rest on.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// F1-F3: a tower's first-person view (entering, looking, firing by hand, the HUD, leaving), the fire
+// A tower's first-person view (entering, looking, firing by hand, the HUD, leaving), the fire
 // tower's fireballs, and riding the silo's missile.
 using UnityEngine;
 using Xunit;

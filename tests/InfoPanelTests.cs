@@ -1,4 +1,4 @@
-// M11 info panel and menu buttons: hovering a menu button, a wave start, a tower and its sell
+// Info panel and menu buttons: hovering a menu button, a wave start, a tower and its sell
 // button show their boxes typed out by typewriterText; menuButtonScript, customCursor.
 using UnityEngine;
 using Xunit;

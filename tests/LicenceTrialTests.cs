@@ -1,4 +1,4 @@
-// S6 licence dialog (first menu, licence button, keys, launch count), S7 trial limits (maze and music
+// Licence dialog (first menu, licence button, keys, launch count), trial limits (maze and music
 // buttons, the wave cap at demoWaveNum). No key is ever made, so every key here is refused.
 using System.Linq;
 using UnityEngine;

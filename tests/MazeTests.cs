@@ -1,4 +1,4 @@
-// Z1-Z4: choosing, loading, evaluating and editing mazes, from the game level's menu.
+// Choosing, loading, evaluating and editing mazes, from the game level's menu.
 using UnityEngine;
 using Xunit;
 

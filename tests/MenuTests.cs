@@ -1,4 +1,4 @@
-// M1 main menu, M6 speed and pause, M7 difficulty, M8 guide pages, M9 tutorial, M10 currency and
+// Main menu, speed and pause, difficulty, guide pages, tutorial, currency and
 // health bars: from the game level's menu, each started by its button's action (the shared helpers
 // of the menu tests are here).
 using UnityEngine;

@@ -1,4 +1,4 @@
-// O1 high waves, O2 maze browser, O3 sharing the user maze: against the server stand-in, as the trial.
+// High waves, maze browser, sharing the user maze: against the server stand-in, as the trial.
 using System;
 using System.Collections;
 using StandIns;

@@ -1,4 +1,4 @@
-// M2 audio and music volume, M3 look sensitivity, M4 resolution, M5 music tracks: the settings
+// Audio and music volume, look sensitivity, resolution, music tracks: the settings
 // panels of the game level's menu and the level-0 object's rules behind them.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// S4 splash scene, S5 quit: the trial's intro splash after the logo, and the user's quit request.
+// Splash scene, quit: the trial's intro splash after the logo, and the user's quit request.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// S1 start-up, S2 level fades, S3 logo scene: from the level-0 object as the host builds it.
+// Start-up, level fades, logo scene: from the level-0 object as the host builds it.
 using UnityEngine;
 using Xunit;
 

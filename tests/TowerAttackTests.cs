@@ -1,4 +1,4 @@
-// T2-T7: each tower kind attacking the enemies of a wave from where the player built it, and T10:
+// Each tower kind attacking the enemies of a wave from where the player built it, and
 // the shot effects and tower fades cleaning up after themselves.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// T1 build (buy buttons, availability, cost, ghosts, range indicators), T8 upgrade, T9 sell, and the
+// Build (buy buttons, availability, cost, ghosts, range indicators), upgrade, sell, and the
 // damage tables they rest on.
 using System.Linq;
 using UnityEngine;

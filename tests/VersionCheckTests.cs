@@ -1,4 +1,4 @@
-// S8 version check: the dialog at the game level's menu (SkipThisVersion, RemindLater), and CheckVersion's
+// Version check: the dialog at the game level's menu (SkipThisVersion, RemindLater), and CheckVersion's
 // reading of the "[version,url]message" reply from the server stand-in.
 using UnityEngine;
 using Xunit;

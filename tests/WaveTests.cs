@@ -1,4 +1,4 @@
-// W1-W3, W6, W7: starting waves (ordered and unlimited), enemies walking to the exit and leaking,
+// Starting waves (ordered and unlimited), enemies walking to the exit and leaking,
 // credit, finishing a maze and boss waves, spawn and leak glows; the wave rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
