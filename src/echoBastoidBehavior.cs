@@ -109,7 +109,7 @@ public class echoBastoidBehavior : MonoBehaviour
 				// Each part moves along its own local forward axis at the speed scaled by its
 				// entry in partsDirectionList, so that list must be at least as long as partsList.
 				trans.Translate(ep.partsDirectionList[i]*increment*Vector3.forward);
-				i=checked(i+1);
+				i++;
 			}
 			ep.sphere.Translate(increment*randomUnitVec);
 			p.graphicsTransform.Rotate(rotationFreq*Time.deltaTime*randomRotVec);

@@ -58,15 +58,15 @@ public class turretTowerScript : basicTowerScript
                 // replacement.
                 gun.localRotation = upgradeButtonScript.lastLocalRotation;
             }
-            fireWhenReadyIndex = (int) 0;
-            lockOnTargetIndex = (int) 0;
-            idleIndex = (int) 0;
-            manualControlIndex = (int) 0;
+            fireWhenReadyIndex = 0;
+            lockOnTargetIndex = 0;
+            idleIndex = 0;
+            manualControlIndex = 0;
             attacking = false;
             manualBool = false;
             currentRestDelay = (float) 0;
-            numShotMarkers = Mathf.Max((int) 1, Extensions.get_length(shotMarkers));
-            animateGunGraphicsIndex = (int) 0;
+            numShotMarkers = Mathf.Max(1, Extensions.get_length(shotMarkers));
+            animateGunGraphicsIndex = 0;
             {
                 UpdateTargets();
                 yield return null;
@@ -292,14 +292,14 @@ public class turretTowerScript : basicTowerScript
             accelLookInstance.MouseLook(state);
             // Both entering and leaving first person bump this index, so the ClickToExit and
             // ManualControl loops from an earlier session end even if the state toggles quickly.
-            manualControlIndex = checked(manualControlIndex + 1);
+            manualControlIndex++;
             if (state)
             {
                 // Bumping these indices stops any automatic lock, fire or idle coroutine on its
                 // next check, so only the manual coroutines started below drive the gun.
-                lockOnTargetIndex = checked(lockOnTargetIndex + 1);
-                fireWhenReadyIndex = checked(fireWhenReadyIndex + 1);
-                idleIndex = checked(idleIndex + 1);
+                lockOnTargetIndex++;
+                fireWhenReadyIndex++;
+                idleIndex++;
                 StartCoroutine_Auto(ClickToExit(manualControlIndex));
                 StartCoroutine_Auto(ManualControl(manualControlIndex));
             }
@@ -341,7 +341,7 @@ public class turretTowerScript : basicTowerScript
         int originalLayer = topCollider.layer;
         // Layer 2 is Unity's Ignore Raycast layer; this keeps the camera ray from hitting the
         // turret's own top, and the original layer is restored when the loop ends.
-        topCollider.layer = (int) 2;
+        topCollider.layer = 2;
         while (fpsControls && callIndex == manualControlIndex)
         {
             // The hit is cached every frame so that ManualAttack uses the same point for sparks
@@ -395,7 +395,7 @@ public class turretTowerScript : basicTowerScript
         angleIndicatorScript.ai.StartCoroutine_Auto(angleIndicatorScript.ai.UpdateCharge(Damage.attackInterval[attackNumber]));
         CameraShake.cs.StartCoroutine_Auto(CameraShake.cs.ShakeCamera(fpsTransform.position, shakeTime, shakeVelocity));
         // Even a missed shot plays sound and shows trails, so the player always gets feedback.
-        gameControllerScript.PlayOneShotDestroy(towerSourceClip, sceneControllerScript.GetVolumeFromPitch(towerSourcePitch), towerSourcePitch, towerSourceObject, (int) 2);
+        gameControllerScript.PlayOneShotDestroy(towerSourceClip, sceneControllerScript.GetVolumeFromPitch(towerSourcePitch), towerSourcePitch, towerSourceObject, 2);
         foreach (Transform marker in shotMarkers)
         {
             Instantiate(fpsTrail, marker.position, marker.rotation);
@@ -408,7 +408,7 @@ public class turretTowerScript : basicTowerScript
                 Vector3 forwardUnitVector = gun.TransformDirection(Vector3.forward);
                 // damageMatrix is laid out row per enemy damage type, numTowers columns per row;
                 // for example 5 towers, enemy type 2 and attack 3 give index 13.
-                int damageIndex = checked(sceneControllerScript.numTowers * manualTarget.damageNumber + attackNumber);
+                int damageIndex = sceneControllerScript.numTowers * manualTarget.damageNumber + attackNumber;
                 manualTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, manualTarget.thisTransform.position - forwardUnitVector, (float) 0, explosionDepth);
             }
         }
@@ -438,7 +438,7 @@ public class turretTowerScript : basicTowerScript
     {
         // Each new recoil bumps the index, so an older recoil animation stops instead of fighting
         // over the gun transforms.
-        animateGunGraphicsIndex = checked(animateGunGraphicsIndex + 1);
+        animateGunGraphicsIndex++;
         int callIndex = animateGunGraphicsIndex;
         float timer = 0;
         while (true)
@@ -485,13 +485,13 @@ public class turretTowerScript : basicTowerScript
             if (theTarget.objectAlive)
             {
                 attacking = true;
-                gameControllerScript.PlayOneShotDestroy(towerSourceClip, sceneControllerScript.GetVolumeFromPitch(towerSourcePitch), towerSourcePitch, towerSourceObject, (int) 128);
+                gameControllerScript.PlayOneShotDestroy(towerSourceClip, sceneControllerScript.GetVolumeFromPitch(towerSourcePitch), towerSourcePitch, towerSourceObject, 128);
                 foreach (Transform marker in shotMarkers)
                 {
                     Instantiate(trail, marker.position, marker.rotation);
                 }
                 towerInfo.PerfectSparks(sparks, hit);
-                int damageIndex = checked(sceneControllerScript.numTowers * theTarget.damageNumber + attackNumber);
+                int damageIndex = sceneControllerScript.numTowers * theTarget.damageNumber + attackNumber;
                 theTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, theTarget.thisTransform.position - forwardUnitVector, (float) 0, explosionDepth);
                 StartCoroutine_Auto(AnimateGunGraphics(recoilRelTime * Damage.attackInterval[attackNumber]));
                 yield return (object) StartCoroutine_Auto(WaitForShotTime(Damage.attackInterval[attackNumber]));
@@ -530,7 +530,7 @@ public class turretTowerScript : basicTowerScript
                     }
                 }
                 ghost.LookAt(sceneControllerScript.mazeInfo.startMarkerTransform);
-                float relAngle = (float) RenteRa.oneOverOneEighty * Quaternion.Angle(gun.localRotation, ghost.localRotation);
+                float relAngle = RenteRa.oneOverOneEighty * Quaternion.Angle(gun.localRotation, ghost.localRotation);
                 // With the minimum idle speed of 1, a full 180 degree turn takes about pi seconds.
                 float rotationTime = Mathf.PI * RenteRa.EaseOut(relAngle) / minIdleAngVel;
                 {
@@ -572,11 +572,11 @@ public class turretTowerScript : basicTowerScript
 
     public override void UpdateTargets()
     {
-        Pathwalk tempObject = null;
+        Pathwalk temp = null;
         int i = default(int);
         previousTarget = lastEnemy;
-        Pathwalk[] tempAliveList = enemyListScript.GenerateAliveList(enemyList);
-        int aliveLength = Extensions.get_length(tempAliveList);
+        Pathwalk[] aliveList = enemyListScript.GenerateAliveList(enemyList);
+        int aliveLength = Extensions.get_length(aliveList);
         {
             if (aliveLength == 0)
             {
@@ -584,57 +584,57 @@ public class turretTowerScript : basicTowerScript
             }
             else if (aliveLength == 1)
             {
-                lastEnemy = tempAliveList[(int) 0];
+                lastEnemy = aliveList[0];
             }
             else
             {
                 int j;
-                bool isUnsorted;
+                bool swapped;
                 j = aliveLength;
-                isUnsorted = true;
-                while (isUnsorted)
+                swapped = true;
+                while (swapped)
                 {
-                    j = checked(j - 1);
-                    isUnsorted = false;
-                    i = (int) 0;
-                    for (; i < j; i = checked(i + 1))
+                    j--;
+                    swapped = false;
+                    i = 0;
+                    for (; i < j; i++)
                     {
                         // Two bubble sorts give an order by path node, then by grid order among
                         // enemies on the same node; the second pass swaps only equal-node pairs,
                         // so the first ordering is kept.
-                        if (MazeGenerator.pathNodeOrder[tempAliveList[i].gridIndex] > MazeGenerator.pathNodeOrder[tempAliveList[checked(i + 1)].gridIndex])
+                        if (MazeGenerator.pathNodeOrder[aliveList[i].gridIndex] > MazeGenerator.pathNodeOrder[aliveList[i + 1].gridIndex])
                         {
-                            tempObject = tempAliveList[i];
-                            tempAliveList[i] = tempAliveList[checked(i + 1)];
-                            tempAliveList[checked(i + 1)] = tempObject;
-                            isUnsorted = true;
+                            temp = aliveList[i];
+                            aliveList[i] = aliveList[i + 1];
+                            aliveList[i + 1] = temp;
+                            swapped = true;
                         }
                     }
                 }
                 j = aliveLength;
-                isUnsorted = true;
-                while (isUnsorted)
+                swapped = true;
+                while (swapped)
                 {
-                    j = checked(j - 1);
-                    isUnsorted = false;
-                    i = (int) 0;
-                    for (; i < j; i = checked(i + 1))
+                    j--;
+                    swapped = false;
+                    i = 0;
+                    for (; i < j; i++)
                     {
-                        if (checked(MazeGenerator.pathNodeOrder[tempAliveList[i].gridIndex] == MazeGenerator.pathNodeOrder[tempAliveList[i + 1].gridIndex] && MazeGenerator.pathGridOrder[tempAliveList[i].gridIndex] > MazeGenerator.pathGridOrder[tempAliveList[i + 1].gridIndex]))
+                        if (MazeGenerator.pathNodeOrder[aliveList[i].gridIndex] == MazeGenerator.pathNodeOrder[aliveList[i + 1].gridIndex] && MazeGenerator.pathGridOrder[aliveList[i].gridIndex] > MazeGenerator.pathGridOrder[aliveList[i + 1].gridIndex])
                         {
-                            tempObject = tempAliveList[i];
-                            tempAliveList[i] = tempAliveList[checked(i + 1)];
-                            tempAliveList[checked(i + 1)] = tempObject;
-                            isUnsorted = true;
+                            temp = aliveList[i];
+                            aliveList[i] = aliveList[i + 1];
+                            aliveList[i + 1] = temp;
+                            swapped = true;
                         }
                     }
                 }
-                Pathwalk[] tempShortList = enemyListScript.GenerateShortList(tempAliveList);
+                Pathwalk[] shortList = enemyListScript.GenerateShortList(aliveList);
                 // Relative health is taken to be at most 1, so starting at 2 makes the first
                 // short-list enemy the first candidate; on ties the earliest in the list wins.
                 float minRelHealth = (float) 2;
                 // If the short list is empty, lastEnemy keeps its previous value.
-                foreach (Pathwalk shortEnemy in tempShortList)
+                foreach (Pathwalk shortEnemy in shortList)
                 {
                     if (!(shortEnemy.relHealth >= minRelHealth))
                     {
@@ -656,9 +656,9 @@ public class turretTowerScript : basicTowerScript
         {
             // A null target sends the turret to Idle and bumps every coroutine index, so any
             // running lock, fire or idle loop sees a stale callIndex and exits on its next check.
-            lockOnTargetIndex = checked(lockOnTargetIndex + 1);
-            fireWhenReadyIndex = checked(fireWhenReadyIndex + 1);
-            idleIndex = checked(idleIndex + 1);
+            lockOnTargetIndex++;
+            fireWhenReadyIndex++;
+            idleIndex++;
             StartCoroutine_Auto(Idle(delay, idleIndex));
         }
         else
@@ -668,9 +668,9 @@ public class turretTowerScript : basicTowerScript
             // false so aiming always restarts.
             if ((UnityEngine.Object) lastEnemy != (UnityEngine.Object) previousTarget || !delay)
             {
-                lockOnTargetIndex = checked(lockOnTargetIndex + 1);
-                fireWhenReadyIndex = checked(fireWhenReadyIndex + 1);
-                idleIndex = checked(idleIndex + 1);
+                lockOnTargetIndex++;
+                fireWhenReadyIndex++;
+                idleIndex++;
                 StartCoroutine_Auto(LockOnTarget(true, lockOnTargetIndex));
             }
         }
