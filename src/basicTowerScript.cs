@@ -38,14 +38,14 @@ public class basicTowerScript : transparencyControl {
 	public virtual void OnTriggerEnter(Collider other)
 	{
 		if (other.CompareTag("enemy")) {
-			var basicTowerPathwalk = other.GetComponent<Pathwalk>();
-			if (basicTowerPathwalk) {
+			var pathwalk = other.GetComponent<Pathwalk>();
+			if (pathwalk) {
 				// A duplicate enter returns before Add, so UpdateTargets is not re-run for an
 				// enemy already tracked.
 				foreach (Pathwalk p in enemyList) {
-					if (p == basicTowerPathwalk) return;
+					if (p == pathwalk) return;
 				}
-				enemyList.Add(basicTowerPathwalk);
+				enemyList.Add(pathwalk);
 				UpdateTargets();
 			}
 		}
@@ -54,8 +54,8 @@ public class basicTowerScript : transparencyControl {
 	public virtual void OnTriggerExit(Collider other)
 	{
 		if (other.CompareTag("enemy")) {
-			var basicTowerPathwalk = other.GetComponent<Pathwalk>();
-			if (basicTowerPathwalk) RemoveTarget(basicTowerPathwalk);
+			var pathwalk = other.GetComponent<Pathwalk>();
+			if (pathwalk) RemoveTarget(pathwalk);
 		}
 	}
 

@@ -37,7 +37,7 @@ public class elecTowerScript : transparencyControl {
 	int manualControlIndex;
 	Pathwalk manualTarget;
 	RaycastHit manualHit;
-	bool manualBool;
+	bool manualHitFound;
 	bool attacking;
 	float manualInterval;
 	GameObject towerSourceObject;
@@ -49,7 +49,7 @@ public class elecTowerScript : transparencyControl {
 
 		manualControlIndex = 0;
 		attacking = false;
-		manualBool = false;
+		manualHitFound = false;
 		// Manual shots wait a multiple of the tower's automatic attack interval, e.g. 10 * 0.8 = 8
 		// seconds between charged shots.
 		manualInterval = relManualInterval*Damage.attackInterval[attackNumber];
@@ -110,7 +110,7 @@ public class elecTowerScript : transparencyControl {
 				// A fresh press that also exits first-person view is not treated as a shot;
 				// holding the button or a press while exit is off fires.
 				if (!Input.GetButtonDown("Fire1") || !accelLookScript.exit) {
-					if (manualBool && !attacking && !gameControllerScript.gamePaused) {
+					if (manualHitFound && !attacking && !gameControllerScript.gamePaused) {
 						// Waiting for ManualAttack keeps the loop from starting another shot
 						// before the charge interval ends.
 						yield return StartCoroutine(ManualAttack());
@@ -183,22 +183,20 @@ public class elecTowerScript : transparencyControl {
 	/// </summary>
 	public virtual IEnumerator ClickToExit(int callIndex)
 	{
-		GameObject go = null;
 		// Only the first collider's layer is saved, and every collider is restored to it
 		// afterwards, so all of them are assumed to share one layer.
 		int originalLayer = towerColliders[0].layer;
-		foreach (GameObject go0 in towerColliders) {
-			go = go0;
+		foreach (GameObject towerCollider in towerColliders) {
 			// Layer 2 is Unity's built-in Ignore Raycast layer, so the camera ray does not hit
 			// this tower's own colliders.
-			go.layer = 2; // set to ignore raycast
+			towerCollider.layer = 2; // set to ignore raycast
 		}
 
 		while (fpsControls && callIndex == manualControlIndex) {
 			// manualHit is kept even when no enemy is hit, since ManualAttack uses it for the
 			// sparks.
-			manualBool = Physics.Raycast(sceneControllerScript.CameraRay(), out manualHit, 100f, rayMask.value);
-			if (manualBool) {
+			manualHitFound = Physics.Raycast(sceneControllerScript.CameraRay(), out manualHit, 100f, rayMask.value);
+			if (manualHitFound) {
 				if (manualHit.collider.CompareTag("enemy")) {
 					manualTarget = (Pathwalk) manualHit.collider.GetComponent(typeof(Pathwalk));
 					if (manualTarget.objectAlive) {
@@ -224,9 +222,8 @@ public class elecTowerScript : transparencyControl {
 		manualTarget = null;
 		angleIndicatorScript.ai.LockLost();
 
-		foreach (GameObject go0 in towerColliders) {
-			go = go0;
-			go.layer = originalLayer;
+		foreach (GameObject towerCollider in towerColliders) {
+			towerCollider.layer = originalLayer;
 		}
 	}
 
@@ -382,9 +379,7 @@ public class enemyListScript : MonoBehaviour {
 	public static Pathwalk[] GenerateAliveList(UnityScript.Lang.Array workList)
 	{
 		var outList = new UnityScript.Lang.Array();
-		Pathwalk p;
-		foreach (Pathwalk p0 in workList) {
-			p = p0;
+		foreach (Pathwalk p in workList) {
 			// Drops entries that Unity reports as destroyed as well as ones not flagged
 			// objectAlive.
 			if (p && p.objectAlive) outList.Add(p);

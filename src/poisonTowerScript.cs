@@ -36,7 +36,7 @@ public class poisonTowerScript : basicTowerScript
 
 	private float attackAnimLength;
 
-	private int aiIndex;
+	private int attackIntervalIndex;
 	
 	public virtual void Start()
 	{
@@ -53,7 +53,7 @@ public class poisonTowerScript : basicTowerScript
 
 		autoControlIndex = 0;
 		manualControlIndex = 0;
-		aiIndex = 0;
+		attackIntervalIndex = 0;
 
 		anim["idle"].wrapMode = WrapMode.Loop;
 		anim["idle"].layer = 0;
@@ -114,22 +114,23 @@ public class poisonTowerScript : basicTowerScript
 
 	public virtual IEnumerator AttackInterval()
 	{
-		// Bumping aiIndex stops any earlier interval, so only the newest one clears attacking.
-		aiIndex++;
-		int callIndex = aiIndex;
+		// Bumping attackIntervalIndex stops any earlier interval, so only the newest one clears
+		// attacking.
+		attackIntervalIndex++;
+		int callIndex = attackIntervalIndex;
 
 		// The timer starts at the clip length because Attack has already used that much of the
 		// interval.
 		float timer = attackAnimLength;
 		float endTime = RenteRa.RandomPause(Damage.attackInterval[attackNumber]);
 
-		while (timer < endTime && callIndex == aiIndex)
+		while (timer < endTime && callIndex == attackIntervalIndex)
 		{
 			timer += Time.deltaTime;
 			yield return new WaitForFixedUpdate();
 		}
 
-		if (callIndex == aiIndex)
+		if (callIndex == attackIntervalIndex)
 		{
 			attacking = false;
 		}
@@ -201,12 +202,12 @@ public class poisonTowerScript : basicTowerScript
 				// Index into the flattened damage matrix: one row per enemy damage type, one
 				// column per tower, so with 4 towers, damage type 2 and attack 1 the index is
 				// 4*2+1 = 9.
-				var tn = sceneControllerScript.numTowers * localEnemies[i].damageNumber + attackNumber;	
+				var damageIndex = sceneControllerScript.numTowers * localEnemies[i].damageNumber + attackNumber;	
 	
 				// Damage is spread over the poison ticks: with poisonDelay 0.2 and poisonTime 3.0
 				// there are 15 ticks, so a matrix value of 30 gives 2 per tick; Max(1, ...) below
 				// keeps small values from rounding to no damage.
-				var effectiveDamage = Mathf.RoundToInt(poisonDelay * Damage.damageMatrix[ tn ] / poisonTime);
+				var effectiveDamage = Mathf.RoundToInt(poisonDelay * Damage.damageMatrix[ damageIndex ] / poisonTime);
 	
 				localEnemies[i].StartCoroutine
 				(

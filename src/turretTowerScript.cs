@@ -39,7 +39,7 @@ public class turretTowerScript : basicTowerScript
     private float currentRestDelay;
     private Pathwalk manualTarget;
     private RaycastHit manualHit;
-    private bool manualBool;
+    private bool manualHitFound;
     private int numShotMarkers;
     private int animateGunGraphicsIndex;
     public static float minIdleAngVel = 1F;
@@ -63,7 +63,7 @@ public class turretTowerScript : basicTowerScript
             idleIndex = 0;
             manualControlIndex = 0;
             attacking = false;
-            manualBool = false;
+            manualHitFound = false;
             currentRestDelay = (float) 0;
             numShotMarkers = Mathf.Max(1, Extensions.get_length(shotMarkers));
             animateGunGraphicsIndex = 0;
@@ -325,7 +325,7 @@ public class turretTowerScript : basicTowerScript
                 // fire a shot; holding the button after that press fires repeatedly.
                 if (!Input.GetButtonDown("Fire1") || !accelLookScript.exit)
                 {
-                    if (manualBool && !attacking && !gameControllerScript.gamePaused)
+                    if (manualHitFound && !attacking && !gameControllerScript.gamePaused)
                     {
                         yield return (object) StartCoroutine_Auto(ManualAttack());
                         continue;
@@ -346,8 +346,8 @@ public class turretTowerScript : basicTowerScript
         {
             // The hit is cached every frame so that ManualAttack uses the same point for sparks
             // and damage that the indicator shows.
-            manualBool = Physics.Raycast(sceneControllerScript.CameraRay(), out manualHit, (float) 100, rayMask.value);
-            if (manualBool)
+            manualHitFound = Physics.Raycast(sceneControllerScript.CameraRay(), out manualHit, (float) 100, rayMask.value);
+            if (manualHitFound)
             {
                 if (Boo.Lang.Runtime.RuntimeServices.ToBool(Boo.Lang.Runtime.RuntimeServices.Invoke(manualHit.collider, "CompareTag", new object[]{"enemy"})))
                 {
