@@ -157,8 +157,8 @@ public class RenteRa : MonoBehaviour
 		{
 			// Step size grows with the power of ten of half the amount: 30 rounds to 30 by fives,
 			// 300 to tens, 3000 to fifties. Small positive amounts never drop below 1.
-			int res = Mathf.Max(0, Mathf.FloorToInt(Mathf.Log10(0.5f * amount)));
-			switch(res)
+			int powerOfTen = Mathf.Max(0, Mathf.FloorToInt(Mathf.Log10(0.5f * amount)));
+			switch(powerOfTen)
 			{
 			case 0:
 				result = Mathf.Max(1, Mathf.RoundToInt(amount));

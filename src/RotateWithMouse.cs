@@ -29,12 +29,12 @@ public class RotateWithMouse : MonoBehaviour
 		RaycastHit hit = default(RaycastHit);
 		// LookAt turns this transform, and cube is likely a child of it; restoring its world
 		// rotation keeps it from snapping on the first click.
-		Quaternion testRotation = cube.transform.rotation;
+		Quaternion cubeRotation = cube.transform.rotation;
 		rigidbody.angularVelocity = Vector3.zero;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
 		{
 			transform.LookAt(hit.point);
-			cube.transform.rotation = testRotation;
+			cube.transform.rotation = cubeRotation;
 			StartCoroutine_Auto(Spin());
 		}
 	}

@@ -92,8 +92,7 @@ public class ballisticMissileScript : transparencyControl
 
         // Positive while the missile is still below launchHeight. Homing and trigger hits stay
         // disabled until it rises past that height.
-        float originalDepth = launchHeight - thisTransform.position.y;
-        float currentDepth = originalDepth;
+        float currentDepth = launchHeight - thisTransform.position.y;
 
         while (currentDepth > 0)
         {
@@ -286,7 +285,7 @@ public class ballisticMissileScript : transparencyControl
     public virtual void RotateWithPrediction(float rotationSpeed)
     {
         Vector3 aimVector = theTarget.thisTransform.position - thisTransform.position;
-        float angle, v_t, p_t;
+        float discriminant, v_t, p_t;
         Vector3 targetNetVelocity;
         Vector3 aimDirection = aimVector;
 
@@ -303,9 +302,9 @@ public class ballisticMissileScript : transparencyControl
             p_t = oneOverdT * aimVector.sqrMagnitude;
             // This is the discriminant. Since p_t is negative whenever the missile is faster, the
             // root taken, (sqrt - v_t)/2, is the positive time to intercept.
-            angle = (v_t * v_t) - 4 * p_t;
-            if (angle > 0)
-                aimDirection += (0.5f * (Mathf.Sqrt(angle) - v_t) * targetNetVelocity);
+            discriminant = (v_t * v_t) - 4 * p_t;
+            if (discriminant > 0)
+                aimDirection += (0.5f * (Mathf.Sqrt(discriminant) - v_t) * targetNetVelocity);
         }	
         
         // Quaternion.LookRotation needs a non-zero direction, so a target sitting on the missile

@@ -89,7 +89,7 @@ public class gameControllerScript : MonoBehaviour {
 	bool quitInProgress;
 	bool allowQuitting;
 	int fadeMusicIndex;
-	bool wcrRunning;
+	bool windowedCorrectionRunning;
 
 	public void Awake() {
 		
@@ -102,7 +102,7 @@ public class gameControllerScript : MonoBehaviour {
 		fadeMusicIndex=0;
 		quitInProgress=false;
 		allowQuitting=false;
-		wcrRunning=false;
+		windowedCorrectionRunning=false;
 		
 		Application.runInBackground=false;
 		Application.targetFrameRate=theFrameRate;
@@ -218,8 +218,8 @@ public class gameControllerScript : MonoBehaviour {
 
 	public IEnumerator WindowedCorrectionRoutine() {
 		// Screen-change checks run every frame, so this guard keeps only one resize in flight.
-		if (!wcrRunning) {
-			wcrRunning=true;
+		if (!windowedCorrectionRunning) {
+			windowedCorrectionRunning=true;
 			yield return ScreenMethods.sm.StartCoroutine(ScreenMethods.sm.SetWindowRes());
 			SetAspectRatio();
 			//update button set...
@@ -227,7 +227,7 @@ public class gameControllerScript : MonoBehaviour {
 				ScreenMethods.Initialize();
 				menuControllerScript.mc.DisplayNewResolution();
 			}
-			wcrRunning=false;
+			windowedCorrectionRunning=false;
 		}
 	}
 
@@ -453,10 +453,10 @@ public class gameControllerScript : MonoBehaviour {
 		LevelLoadFade.FadeAndLoadLevel(2,Color.black,levelFadeInTime,levelFadeOutTime,loadingObject);
 	}
 	
-	public void OnLevelWasLoaded(int l) {
+	public void OnLevelWasLoaded(int level) {
 		// Level 0 is skipped. Every other level gets the aspect correction applied to its cameras
 		// and buttons.
-		if (l!=0) SetAspectRatio();
+		if (level!=0) SetAspectRatio();
 	}
 	
 	public IEnumerator FadeVolume(bool state, AudioListener listener) {
@@ -520,10 +520,10 @@ public class gameControllerScript : MonoBehaviour {
 		int callIndex=fadeMusicIndex;
 		
 		//fade the current source...
-		float dummyFade=musicFadeFactor;
-		while (dummyFade>0 && callIndex==fadeMusicIndex) {
-			dummyFade-=musicFadeRate*realTimeDelta;
-			AdjustMusicVolume(musicVolume,dummyFade);
+		float fadeLevel=musicFadeFactor;
+		while (fadeLevel>0 && callIndex==fadeMusicIndex) {
+			fadeLevel-=musicFadeRate*realTimeDelta;
+			AdjustMusicVolume(musicVolume,fadeLevel);
 			yield return null;
 		}
 		
@@ -535,11 +535,11 @@ public class gameControllerScript : MonoBehaviour {
 				if (fadeInTrack) {
 					AdjustMusicVolume(musicVolume,0);
 					musicSource.Play();
-					while (dummyFade<1 && callIndex==fadeMusicIndex) {
+					while (fadeLevel<1 && callIndex==fadeMusicIndex) {
 						// Fades in at half the fade-out rate. With musicFadeRate 1 the fade-out
 						// takes about 1 s and the fade-in about 2 s of scaled real time.
-						dummyFade+=0.5f*musicFadeRate*realTimeDelta;
-						AdjustMusicVolume(musicVolume,dummyFade);
+						fadeLevel+=0.5f*musicFadeRate*realTimeDelta;
+						AdjustMusicVolume(musicVolume,fadeLevel);
 						yield return null;
 					}
 				} else {

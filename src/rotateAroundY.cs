@@ -50,8 +50,7 @@ public class rotateAroundY : MonoBehaviour
 	
 	public virtual void IncrementRotation()
 	{
-		Quaternion temp = Quaternion.AngleAxis(rotationY, Vector3.up);
-		thisTransform.localRotation = originalRotationY * temp;
+		thisTransform.localRotation = originalRotationY * Quaternion.AngleAxis(rotationY, Vector3.up);
 	}
 
 }
