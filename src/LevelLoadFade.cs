@@ -17,13 +17,13 @@ public class LevelLoadFade : MonoBehaviour
 			FadeAndLoadLevel((int) level, Color.white, fadeInLength, fadeOutLength, loadingObject);
 			return;
 		}
-		GameObject FadeObject = new GameObject("Fade");
-		FadeObject.layer = buttonLayer;
-		FadeObject.AddComponent(typeof(LevelLoadFade));
-		FadeObject.AddComponent(typeof(GUITexture));
-		FadeObject.transform.position=new Vector3(0.5f, 0.5f, 100);
-		FadeObject.guiTexture.texture = fadeTexture;
-		LevelLoadFade fader = (LevelLoadFade)FadeObject.GetComponent(typeof(LevelLoadFade));
+		GameObject fadeObject = new GameObject("Fade");
+		fadeObject.layer = buttonLayer;
+		fadeObject.AddComponent(typeof(LevelLoadFade));
+		fadeObject.AddComponent(typeof(GUITexture));
+		fadeObject.transform.position=new Vector3(0.5f, 0.5f, 100);
+		fadeObject.guiTexture.texture = fadeTexture;
+		LevelLoadFade fader = (LevelLoadFade)fadeObject.GetComponent(typeof(LevelLoadFade));
 		fader.StartCoroutine(fader.DoFade((int) level, fadeInLength, fadeOutLength, false, loadingObject));
 	}
 	
@@ -32,15 +32,15 @@ public class LevelLoadFade : MonoBehaviour
 		Texture2D texture=new Texture2D(1,1,TextureFormat.ARGB32,false);
 		texture.SetPixel(0,0,color);
 		texture.Apply();
-		GameObject FadeObject = new GameObject("Fade");
-		FadeObject.layer = buttonLayer;
-		FadeObject.AddComponent(typeof(LevelLoadFade));
-		FadeObject.AddComponent(typeof(GUITexture));
-		FadeObject.transform.position=new Vector3(0.5f, 0.5f, 100);
-		FadeObject.guiTexture.texture = texture;
+		GameObject fadeObject = new GameObject("Fade");
+		fadeObject.layer = buttonLayer;
+		fadeObject.AddComponent(typeof(LevelLoadFade));
+		fadeObject.AddComponent(typeof(GUITexture));
+		fadeObject.transform.position=new Vector3(0.5f, 0.5f, 100);
+		fadeObject.guiTexture.texture = texture;
 		// The generated texture survives the level load and is destroyed at the end of the fade.
 		DontDestroyOnLoad(texture);
-		LevelLoadFade fader = (LevelLoadFade)FadeObject.GetComponent(typeof(LevelLoadFade));
+		LevelLoadFade fader = (LevelLoadFade)fadeObject.GetComponent(typeof(LevelLoadFade));
 		fader.StartCoroutine(fader.DoFade(level, fadeInLength, fadeOutLength, true, loadingObject));
 	}
 	
@@ -58,17 +58,17 @@ public class LevelLoadFade : MonoBehaviour
 			// Fades only to half opacity, so the screen dims rather than going fully black or
 			// white.
 			t = 0.5f*RenteRa.EasyEase(Mathf.InverseLerp(0,fadeInLength,timer));
-			Color temp;
-			temp = guiTexture.color;
-			temp.a = t;
-			guiTexture.color = temp;
+			Color color;
+			color = guiTexture.color;
+			color.a = t;
+			guiTexture.color = color;
 
 			yield return null;
 		}
 		if(loadingObject)
 			{
-			var instObj = (GameObject)GameObject.Instantiate(loadingObject);
-			loader = (Loading) instObj.GetComponent(typeof(Loading));
+			var loadingInstance = (GameObject)GameObject.Instantiate(loadingObject);
+			loader = (Loading) loadingInstance.GetComponent(typeof(Loading));
 			yield return loader.StartCoroutine(loader.FadeIn());
 			}
 		// Marks loading as pending; the new level must call FinishedLoading(true) or this
@@ -86,10 +86,10 @@ public class LevelLoadFade : MonoBehaviour
 			timer += gameControllerScript.realTimeDelta;
 			float t;
 			t = 0.5f*RenteRa.EasyEase(Mathf.InverseLerp(fadeLength,0,timer));
-			Color temp;
-			temp = guiTexture.color;
-			temp.a = t;
-			guiTexture.color = temp;
+			Color color;
+			color = guiTexture.color;
+			color.a = t;
+			guiTexture.color = color;
 
 			yield return null;
 		}

@@ -31,7 +31,7 @@ public class creditIndScript : MonoBehaviour
 	[HideInInspector]
 	public bool ignorePause;
 
-	private bool thisisvisible;
+	private bool isVisible;
 
 	private float timer;
 
@@ -42,7 +42,7 @@ public class creditIndScript : MonoBehaviour
 	public virtual void Start()
 	{
 		string text = null;
-		thisisvisible = true;
+		isVisible = true;
 		// Zero counts as a loss here: it shows "0" with the negative material, since only amounts
 		// above zero get a "+" and the positive material.
 		if (creditAmount > 0)
@@ -62,9 +62,9 @@ public class creditIndScript : MonoBehaviour
 		instOutline = (Material)UnityEngine.Object.Instantiate(outlineMaterial);
 		for (int i = 0; i < thisOutline.Length; i++)
 		{
-			GUIText gUIText = thisOutline[i];
-			gUIText.material = instOutline;
-			gUIText.text = text;
+			GUIText outline = thisOutline[i];
+			outline.material = instOutline;
+			outline.text = text;
 		}
 		// Lift the start point by vertOffset world units so the label begins above the spot where
 		// the credit change happened.
@@ -103,15 +103,14 @@ public class creditIndScript : MonoBehaviour
 		// than drawn mirrored.
 		if (v.z > 0f)
 		{
-			if (!thisisvisible)
+			if (!isVisible)
 			{
-				thisisvisible = true;
+				isVisible = true;
 				thisText.enabled = true;
-				GUIText[] array = thisOutline;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < thisOutline.Length; i++)
 				{
-					GUIText gUIText = array[i];
-					gUIText.enabled = true;
+					GUIText outline = thisOutline[i];
+					outline.enabled = true;
 				}
 			}
 			// Normalised progress 0..1; with fadeTime 1 and timer 0.25, t is 0.25.
@@ -126,14 +125,13 @@ public class creditIndScript : MonoBehaviour
 			outlineColor.a = a;
 			instOutline.color = outlineColor;
 		}
-		else if (thisisvisible)
+		else if (isVisible)
 		{
-			thisisvisible = false;
+			isVisible = false;
 			thisText.enabled = false;
-			GUIText[] array2 = thisOutline;
-			foreach (GUIText item in array2)
+			foreach (GUIText outline in thisOutline)
 			{
-				item.enabled = false;
+				outline.enabled = false;
 			}
 		}
 	}

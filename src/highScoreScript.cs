@@ -12,37 +12,37 @@ public class highScoreScript : MonoBehaviour
 
 	public virtual void OnEnable()
 	{
-		GUIText component = GetComponent<GUIText>();
-		component.text = string.Empty;
-		int @int = PlayerPrefs.GetInt(mazeInfo.mazeName, 0);
+		GUIText label = GetComponent<GUIText>();
+		label.text = string.Empty;
+		int saved = PlayerPrefs.GetInt(mazeInfo.mazeName, 0);
 		// A saved value of 0 means the maze was never played, so the label stays hidden.
-		component.enabled = @int != 0;
-		if (component.enabled)
+		label.enabled = saved != 0;
+		if (label.enabled)
 		{
 			int length = mazeInfo.waveList.Length;
 			// A saved value one past the wave count means every wave was cleared; with 10 waves,
 			// 11 shows "(10/10)".
-			mazeComplete[mazeNumber] = @int == length + 1;
+			mazeComplete[mazeNumber] = saved == length + 1;
 			if (mazeComplete[mazeNumber])
 			{
-				component.text += "(" + length + "/" + length + ")";
+				label.text += "(" + length + "/" + length + ")";
 			}
 			else
 			{
-				component.text += @int + "/" + length;
+				label.text += saved + "/" + length;
 			}
 		}
 		// The best score in Unlimited mode is added after a comma, or shown by itself if there is
 		// no wave progress.
-		@int = PlayerPrefs.GetInt(mazeInfo.mazeName + "Unlimited", 0);
-		if (@int != 0)
+		saved = PlayerPrefs.GetInt(mazeInfo.mazeName + "Unlimited", 0);
+		if (saved != 0)
 		{
-			if (component.enabled)
+			if (label.enabled)
 			{
-				component.text += ", ";
+				label.text += ", ";
 			}
-			component.enabled = true;
-			component.text += @int;
+			label.enabled = true;
+			label.text += saved;
 		}
 	}
 }
