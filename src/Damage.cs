@@ -78,7 +78,7 @@ public class Damage : MonoBehaviour
 							 5, 5, 5,
 							 2, 2, 2,
 							 .333f, .333f, .333f); //Bases of tower charge times		
-		float[] bas = (float[])usc.ToBuiltin(typeof(float));
+		float[] chargeBase = (float[])usc.ToBuiltin(typeof(float));
 		
 		usc = new UnityScript.Lang.Array(1, 1, 1, 1,
 							 3, 3, 3,
@@ -90,12 +90,12 @@ public class Damage : MonoBehaviour
 
 		
 		usc = new UnityScript.Lang.Array();
-			int ind = 0;
-			for (; ind < sceneControllerScript.numTowers; ind++)
+			int i = 0;
+			for (; i < sceneControllerScript.numTowers; i++)
 			{
 				// Damage grows from the base cost with a slightly sublinear power of the extra
 				// spend, scaled by attack interval over charge base.
-				float rawDmg = (towerCost[0] + Mathf.Pow(towerCost[ind]-towerCost[0], costPow))* attackInterval[ind] / bas[ind];
+				float rawDmg = (towerCost[0] + Mathf.Pow(towerCost[i]-towerCost[0], costPow))* attackInterval[i] / chargeBase[i];
 				// The first numTowers entries are base damage; each later block of numTowers is
 				// one enemy type's damage, read back from those base entries.
 				usc.Add(RenteRa.GameRounding(rawDmg));
@@ -110,36 +110,36 @@ public class Damage : MonoBehaviour
 			mult = new float[] {res, res, res, res, res, res, res,
 							 vul, vul, vul,
 							 res, res, res, res, res, res, res, res, res};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			mult = new float[] {res, res, res, res,
 							 coldVul, coldVul, coldVul,
 							 res, res, res, res, res, res, res, res, res, res, res, res};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			mult = new float[] {res, res, res, res, res, res, res, res, res, res,
 							 vul, vul, vul,
 							 res, res, res, res, res, res};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			mult = new float[] {res, res, res, res, res, res, res, res, res, res, res, res, res, res, res, res,
 							 vul, vul, vul};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			mult = new float[] {res, res, res, res, res, res, res, res, res, res, res, res, res,
 							 vul, vul, vul,
 							 res, res, res};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			mult = new float[] {vul, vul, vul, vul,
 							 res, res, res, res, res, res, res, res, res, res, res, res, res, res, res};
-			for (ind = 0; ind < sceneControllerScript.numTowers; ind++)
-				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[ind]) * mult[ind]));
+			for (i = 0; i < sceneControllerScript.numTowers; i++)
+				usc.Add(RenteRa.GameRounding(System.Convert.ToSingle(usc[i]) * mult[i]));
 			
 			damageMatrix = (int[]) usc.ToBuiltin(typeof(int));		
 	}

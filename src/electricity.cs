@@ -64,8 +64,8 @@ public class electricity : basicTowerScript
 		fireWhenReadyIndex = 0;
 		numberOfFrames = lineRenderers.Length;
 		frame = Random.Range(0, numberOfFrames);
-		for(int lIndex = 0; lIndex < numberOfFrames; lIndex++)
-			lineRenderers[lIndex].enabled = false;
+		for(int i = 0; i < numberOfFrames; i++)
+			lineRenderers[i].enabled = false;
 		
 		//sparks stuff
 		intensityFactor = sparkLight.intensity;
@@ -213,22 +213,22 @@ public class electricity : basicTowerScript
 		int callIndex = adjustAlphaIndex;
 		
 		//set color
-		float dummy = currentAlpha;
+		float alpha = currentAlpha;
 		
 		if(currentAlpha < targetAlpha)
-			while (dummy < targetAlpha && callIndex == adjustAlphaIndex)
+			while (alpha < targetAlpha && callIndex == adjustAlphaIndex)
 			{
 				// Uses the controller's real-time delta, so the fade at alphaFadeRate 2 takes
 				// about 0.15s from 0 to 0.3 regardless of game time scaling.
-				dummy += alphaFadeRate * gameControllerScript.realTimeDelta;
-				currentAlpha = Mathf.Clamp(dummy, 0.0f, targetAlpha);
+				alpha += alphaFadeRate * gameControllerScript.realTimeDelta;
+				currentAlpha = Mathf.Clamp(alpha, 0.0f, targetAlpha);
 				yield return null;
 			}
 		else
-			while (dummy > targetAlpha && callIndex == adjustAlphaIndex)
+			while (alpha > targetAlpha && callIndex == adjustAlphaIndex)
 			{
-				dummy -= alphaFadeRate * gameControllerScript.realTimeDelta;
-				currentAlpha = Mathf.Clamp(dummy, targetAlpha, 1.0f);
+				alpha -= alphaFadeRate * gameControllerScript.realTimeDelta;
+				currentAlpha = Mathf.Clamp(alpha, targetAlpha, 1.0f);
 				yield return null;
 			}
 		
