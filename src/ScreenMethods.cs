@@ -194,45 +194,45 @@ public class ScreenMethods : MonoBehaviour
 	//applies a given set of sortedResolutions that you might want to in-/decrement
 	public static int GetClosestIndex(Resolution[] sortedResolutions)
 	{
-		int heightDiff;
+		int diff;
 		int closestHeight = 0;
 		int closestWidth = 0;
 		int minDiff;   
 
 		minDiff = 1000000;
-		foreach (Resolution element2 in sortedResolutions)
+		foreach (Resolution res in sortedResolutions)
 		{
-			heightDiff = Mathf.Abs(element2.height - nextPixelRes.height);
-			if (heightDiff < minDiff)
+			diff = Mathf.Abs(res.height - nextPixelRes.height);
+			if (diff < minDiff)
 			{
-				minDiff = heightDiff;
-				closestHeight = element2.height;
+				minDiff = diff;
+				closestHeight = res.height;
 			}
 		}
 		if (nextFullScreen)
 		{
 			minDiff = 1000000;
-			foreach (Resolution element3 in sortedResolutions)
-				if (element3.height == closestHeight)
+			foreach (Resolution res in sortedResolutions)
+				if (res.height == closestHeight)
 				{
-					heightDiff = Mathf.Abs(element3.width - nextPixelRes.width);
-					if (heightDiff < minDiff)
+					diff = Mathf.Abs(res.width - nextPixelRes.width);
+					if (diff < minDiff)
 					{
-						minDiff = heightDiff;
-						closestWidth = element3.width;
+						minDiff = diff;
+						closestWidth = res.width;
 					}	
 				}
 		}
-		heightDiff = 0;
-		foreach (Resolution element1 in sortedResolutions)
+		int index = 0;
+		foreach (Resolution res in sortedResolutions)
 		{
-			if ((element1.height == closestHeight) && 
-			    (!nextFullScreen || (element1.width == closestWidth))) break;
+			if ((res.height == closestHeight) && 
+			    (!nextFullScreen || (res.width == closestWidth))) break;
 			    
-			heightDiff++;
+			index++;
 		}
 		
-		return heightDiff;
+		return index;
 }
 	
 	public virtual void Main()
