@@ -55,9 +55,9 @@ public class captureScript : MonoBehaviour {
 		
 		while (captureMovieIndex == callIndex) {
 			// Files are named by frame count, zero-padded to four digits.
-			string theName = realFolder + string.Format("/{0:D04}.png", Time.frameCount);
+			string fileName = realFolder + string.Format("/{0:D04}.png", Time.frameCount);
 			
-			Application.CaptureScreenshot(theName);
+			Application.CaptureScreenshot(fileName);
 			yield return null;
 		}
 	}

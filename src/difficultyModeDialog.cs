@@ -67,11 +67,11 @@ public class difficultyModeDialog : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		Vector3 v = new Vector3((0.5f + offsetPos.x) * (float)Screen.width, (menuControllerScript.menuScreenCenter + offsetPos.y) * (float)Screen.height, 0f);
+		Vector3 position = new Vector3((0.5f + offsetPos.x) * (float)Screen.width, (menuControllerScript.menuScreenCenter + offsetPos.y) * (float)Screen.height, 0f);
 		// Scales the GUI so layout sizes stay in native-height units; at twice the native height
 		// everything is drawn twice as large.
-		Vector3 s = (float)Screen.height * ScreenMethods.inverseNativeHeight * Vector3.one;
-		GUI.matrix = Matrix4x4.TRS(v, Quaternion.identity, s);
+		Vector3 scale = (float)Screen.height * ScreenMethods.inverseNativeHeight * Vector3.one;
+		GUI.matrix = Matrix4x4.TRS(position, Quaternion.identity, scale);
 		GUI.skin = theSkin;
 		// The group is centred on the matrix origin, which sits at the screen point computed
 		// above.

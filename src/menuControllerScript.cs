@@ -473,7 +473,7 @@ public void BackToMazeMenu() {
 
 //Hides the menu if the user clicks off of it
 public IEnumerator HideMenuOnMouseClick() {
-	bool momPrevFrame = mouseOverMenu;
+	bool mouseOverMenuLastFrame = mouseOverMenu;
 	menuFocus = true;
 	hideMenuOnMouseClickIndex++;
 	int callIndex = hideMenuOnMouseClickIndex;
@@ -483,7 +483,7 @@ public IEnumerator HideMenuOnMouseClick() {
 		// A click closes the menu only when the pointer was off the menu on this frame and the one
 		// before, no selection was made this frame, and the pointer is inside the camera rect but
 		// outside both the top and bottom GUI bars.
-		if (Input.GetButtonUp("Fire1") && !momPrevFrame && !mouseOverMenu && !madeSelection) 
+		if (Input.GetButtonUp("Fire1") && !mouseOverMenuLastFrame && !mouseOverMenu && !madeSelection) 
 			if (sceneControllerScript.mainCamera.pixelRect.Contains(Input.mousePosition) &&
 				!(sceneControllerScript.sc.topGUI.currentPixRect.Contains(Input.mousePosition)) &&
 				!(sceneControllerScript.sc.bottomGUI.currentPixRect.Contains(Input.mousePosition))
@@ -492,7 +492,7 @@ public IEnumerator HideMenuOnMouseClick() {
 		// A selection blocks the click test for one frame only, so the click that opened a menu
 		// cannot close it again at once.
 		madeSelection = false;
-		momPrevFrame = mouseOverMenu;
+		mouseOverMenuLastFrame = mouseOverMenu;
 		yield return null;
 	}
 }
@@ -592,13 +592,13 @@ public void DisplayNewResolution() {
 			acceptResButton.ButtonActive(true);
 		}
 		
-		Resolution[] theList = ScreenMethods.GetAppropriateList();
-		int closestIndex = ScreenMethods.GetClosestIndex(theList);
+		Resolution[] resolutions = ScreenMethods.GetAppropriateList();
+		int closestIndex = ScreenMethods.GetClosestIndex(resolutions);
 		
 		// Index 0 is the top of the list, so "up" is disabled there and "down" is disabled at the
 		// last entry.
 		incrementResUpButton.ButtonActive(closestIndex!=0);
-		incrementResDownButton.ButtonActive(closestIndex!=theList.Length-1);
+		incrementResDownButton.ButtonActive(closestIndex!=resolutions.Length-1);
 	}
 }
 

@@ -20,10 +20,10 @@ public class sellBox : MonoBehaviour
 			float sellTotal = Damage.towerCost[attackNumber] * sceneControllerScript.mazeInfo.towerSaleRatio;
 			
 			//send text messages
-			string tempText = "Sell tower for " + currencyScript.currSymbol + RenteRa.GameRounding(sellTotal);
-			string tempText2 = "This is " + ratioP + "% of its total value";
+			string sellText = "Sell tower for " + currencyScript.currSymbol + RenteRa.GameRounding(sellTotal);
+			string ratioText = "This is " + ratioP + "% of its total value";
 			
-			typewriterText.tt.DisplayGeneralInfo(tempText, tempText2, "");
+			typewriterText.tt.DisplayGeneralInfo(sellText, ratioText, "");
 		}
 		else
 			typewriterText.tt.DisplayGeneralInfo("Could not retrieve tower data", "" ,"");
