@@ -41,40 +41,39 @@ public class currencyScript : MonoBehaviour
 
 	public virtual void CharacterReturn(int n)
 	{
-		int num = n;
-		if (num == 0)
+		if (n == 0)
 		{
 			currSymbol = "$";
 		}
-		else if (num == 1)
+		else if (n == 1)
 		{
 			currSymbol = "˘";
 		}
-		else if (num == 2)
+		else if (n == 2)
 		{
 			currSymbol = "ã";
 		}
-		else if (num == 3)
+		else if (n == 3)
 		{
 			currSymbol = "~";
 		}
-		else if (num == 4)
+		else if (n == 4)
 		{
 			currSymbol = "å";
 		}
-		else if (num == 5)
+		else if (n == 5)
 		{
 			currSymbol = "ç";
 		}
-		else if (num == 6)
+		else if (n == 6)
 		{
 			currSymbol = "√";
 		}
-		else if (num == 7)
+		else if (n == 7)
 		{
 			currSymbol = "|";
 		}
-		else if (num == 8)
+		else if (n == 8)
 		{
 			currSymbol = "{";
 		}

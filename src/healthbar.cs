@@ -52,7 +52,7 @@ public class Healthbar:MonoBehaviour
 		this.originalWidth = Mathf.RoundToInt(Healthbar.relWidth * Mathf.Log10(hitPoints));
 		Rect barInset = this.healthBar.pixelInset;
 		// Centres the bar on the anchor by starting it half its width to the left.
-		barInset.xMin = checked(0 - Mathf.RoundToInt(0.5f * this.originalWidth));
+		barInset.xMin = 0 - Mathf.RoundToInt(0.5f * this.originalWidth);
 		this.healthBar.pixelInset = barInset;
 		Rect bkgInset = this.bkgBar.pixelInset;
 		// The background extends one pixel past each side of the bar, hence the xMin - 1 and width
@@ -60,17 +60,15 @@ public class Healthbar:MonoBehaviour
 		bkgInset.xMin = this.healthBar.pixelInset.xMin - 1;
 		this.bkgBar.pixelInset = bkgInset;
 		bkgInset = this.bkgBar.pixelInset;
-		bkgInset.width = checked(this.originalWidth + 2);
+		bkgInset.width = this.originalWidth + 2;
 		this.bkgBar.pixelInset = bkgInset;
 		this.thisTransform = this.transform;
 		this.indicatorInstObject = (GameObject)UnityEngine.Object.Instantiate(this.indicatorObject, Vector3.zero, Quaternion.identity);
 		this.indicatorTransform = this.indicatorInstObject.transform;
 		this.indicator = this.indicatorInstObject.guiTexture;
-		GUIText[] array = this.textOutline;
-		int length = array.Length;
-		for (int num = 0; num < length; num = checked(num + 1))
+		for (int i = 0; i < this.textOutline.Length; i++)
 		{
-			array[num].material = menuControllerScript.outlineMaterial;
+			this.textOutline[i].material = menuControllerScript.outlineMaterial;
 		}
 		// ToggleHealth does nothing unless visible is set, so it is forced true briefly to hide
 		// everything at start.
@@ -121,11 +119,9 @@ public class Healthbar:MonoBehaviour
 	public virtual void ShowTextInd(bool state)
 	{
 		this.textInd.enabled = state;
-		GUIText[] array = this.textOutline;
-		int length = array.Length;
-		for (int num = 0; num < length; num = checked(num + 1))
+		for (int i = 0; i < this.textOutline.Length; i++)
 		{
-			array[num].enabled = state;
+			this.textOutline[i].enabled = state;
 		}
 	}
 
@@ -153,19 +149,17 @@ public class Healthbar:MonoBehaviour
 	{
 		// Clamped to at least 1 px so a nearly dead unit still shows a sliver; relHealth above 1
 		// cannot widen past the full bar.
-		int num = Mathf.Clamp(Mathf.RoundToInt(relHealth * this.originalWidth), 1, this.originalWidth);
+		int barWidth = Mathf.Clamp(Mathf.RoundToInt(relHealth * this.originalWidth), 1, this.originalWidth);
 		Rect inset = this.healthBar.pixelInset;
-		inset.width = num;
+		inset.width = barWidth;
 		this.healthBar.pixelInset = inset;
 		// relHealth 0 gives the damaged colour, 1 the original colour.
 		this.healthBar.color = Color.Lerp(Healthbar.damagedBarColor, Healthbar.originalBarColor, relHealth);
 		string text = hp.ToString("#,##0");
 		this.textInd.text = text;
-		GUIText[] array = this.textOutline;
-		int length = array.Length;
-		for (int num2 = 0; num2 < length; num2 = checked(num2 + 1))
+		for (int i = 0; i < this.textOutline.Length; i++)
 		{
-			array[num2].text = text;
+			this.textOutline[i].text = text;
 		}
 	}
 
@@ -173,7 +167,7 @@ public class Healthbar:MonoBehaviour
 	{
 		// Each call takes a new index; an older running fade sees the mismatch and stops, so only
 		// the latest call drives the alpha.
-		this.showIndicatorIndex = checked(this.showIndicatorIndex + 1);
+		this.showIndicatorIndex++;
 		int callIndex = this.showIndicatorIndex;
 		if (state)
 		{
@@ -214,9 +208,9 @@ public class Healthbar:MonoBehaviour
 
 	public virtual void UpdateIndicator()
 	{
-		float num = RenteRa.EasyEase(this.indicatorAlpha) * this.maxOpacity;
+		float alpha = RenteRa.EasyEase(this.indicatorAlpha) * this.maxOpacity;
 		Color color = this.indicator.color;
-		color.a = num;
+		color.a = alpha;
 		this.indicator.color = color;
 	}
 
