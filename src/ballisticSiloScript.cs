@@ -57,11 +57,11 @@ public virtual void Start()
 	// Initialize the new tower animation.
 	openingAnim = (Animation)GetComponentInChildren(typeof(Animation));
 	// Calculate the timing values for the animation and the main routine.
-	float animPoints = openingAnim.clip.length;
+	float clipLength = openingAnim.clip.length;
 	// A higher speed plays the same clip in proportionally less time. A 2-second clip at speed 2
 	// takes 1 second.
-	openingAnimLength = animPoints / openingSpeed;
-	closingAnimLength = animPoints / closingSpeed;
+	openingAnimLength = clipLength / openingSpeed;
+	closingAnimLength = clipLength / closingSpeed;
 	// netInterval is the time left in one attack cycle after opening and closing. The pre-launch,
 	// open and post-launch fractions scale it, and their defaults of 0.12, 0.29 and 0.59 sum to 1.
 	// For example, an interval of 5 with 1-second animations gives netInterval 3.
@@ -127,7 +127,7 @@ public virtual IEnumerator AnimationControl(float animSpeed, float animLength)
 public virtual IEnumerator LaunchMissiles()
 {
 	// Declare the local variables.
-	GameObject currentMis;
+	GameObject missileObject;
 
 	float timer = 0;
 	float endTime;
@@ -162,8 +162,8 @@ public virtual IEnumerator LaunchMissiles()
 					launchSuccessful = true;
 					
 					// Launch the missile.
-					currentMis = (GameObject)Instantiate(missile, thisTransform.position, Quaternion.identity);
-					currFpsMisControl = (ballisticMissileScript)currentMis.GetComponent(typeof(ballisticMissileScript));
+					missileObject = (GameObject)Instantiate(missile, thisTransform.position, Quaternion.identity);
+					currFpsMisControl = (ballisticMissileScript)missileObject.GetComponent(typeof(ballisticMissileScript));
 					currFpsMisControl.InitializeMissile();
 					// The silo spawns the missile with identity rotation. Pitching it by -90
 					// degrees about the x axis points its forward axis up, and the translate then
@@ -420,16 +420,16 @@ public virtual IEnumerator ResetFPSAssembly()
 // This routine calculates the slerp transition to the plane.
 ////////////////////////////////////////////////////////////
 public virtual Vector3 SlerpAssemblyPosition(
-	Vector3 sunrise, Vector3 sunset, float dia, float t)
+	Vector3 startPos, Vector3 endPos, float arcDiameter, float t)
 {
 	// Calculate the vector relative to the center.
-	Vector3 center = (sunrise+sunset)*0.5f;
+	Vector3 center = (startPos+endPos)*0.5f;
 	// Dropping the centre below the chord by a quarter of the distance makes the slerp swing the
 	// assembly along an arc instead of the straight line between the two points. For a 4-unit
 	// distance, the centre sits 1 unit below the midpoint.
-	center.y -= relArcDepth*dia;
-	Vector3 relStart = sunrise - center;
-	Vector3 relEnd = sunset - center;
+	center.y -= relArcDepth*arcDiameter;
+	Vector3 relStart = startPos - center;
+	Vector3 relEnd = endPos - center;
 	// Now calculate the position of the vehicle.
 	return Vector3.Slerp(relStart, relEnd, t) + center;
 }

@@ -52,7 +52,7 @@ using System.Collections;
 		// With no MazeGenerator.mg the arrays stay null and leakLights is not rebuilt, so
 		// ChangeAtIndex would throw on the unassigned arrays.
 		if (MazeGenerator.mg) {
-			UnityScript.Lang.Array lilist = new UnityScript.Lang.Array();
+			UnityScript.Lang.Array lightList = new UnityScript.Lang.Array();
 			int mazeDataLength = mazeData.Length;
 			grfxTransforms = new Transform[mazeDataLength];
 			lightTransforms = new Transform[mazeDataLength];
@@ -93,14 +93,14 @@ using System.Collections;
 					lightTransforms[l] = MazeGenerator.mg.InstantiateAtXZ(thisTransform, endLight, lightHeight, l, Quaternion.identity);
 					Light lightComp = lightTransforms[l].GetComponent(typeof(Light)) as Light;
 					if (lightComp) {
-						lilist.Add(lightComp);
+						lightList.Add(lightComp);
 					}
 				}				
 				
 			}
 			// The leak lights are rebuilt from the end cells, replacing anything assigned in the
 			// inspector.
-			leakLights = lilist.ToBuiltin(typeof(Light)) as Light[];
+			leakLights = lightList.ToBuiltin(typeof(Light)) as Light[];
 			if (generateGraphics) {
 				SetMaterialColors(colorCode);
 			}
@@ -182,18 +182,18 @@ using System.Collections;
 		
 		// rebuild leakLights Array
 		if (oldLightComp || newLightComp) {
-			UnityScript.Lang.Array lilist = new UnityScript.Lang.Array();
+			UnityScript.Lang.Array lightList = new UnityScript.Lang.Array();
 			foreach (Light lightComp in leakLights) {
 				// Lights destroyed earlier compare equal to null, and those still in the list are
 				// kept. UpdateLights and EnableGraphics skip them.
 				if (lightComp != oldLightComp)
-					lilist.Add(lightComp);
+					lightList.Add(lightComp);
 			}
 			
 			if (newLightComp)
-				lilist.Add(newLightComp);
+				lightList.Add(newLightComp);
 			
-			leakLights = lilist.ToBuiltin(typeof(Light)) as Light[];
+			leakLights = lightList.ToBuiltin(typeof(Light)) as Light[];
 		}
 	}
 	
@@ -337,9 +337,9 @@ using System.Collections;
 				while (timer < durationTime && callIndex == fadeBackgroundIndex) {
 					timer = timer + Time.deltaTime;
 					t = Mathf.InverseLerp(0, durationTime, timer);
-					float eatVal = RenteRa.EasyEase(t);
+					float alpha = RenteRa.EasyEase(t);
 					Color col = bkgMaterial.color;
-					col.a = eatVal;
+					col.a = alpha;
 					bkgMaterial.color = col;
 					yield return null;
 				}
@@ -348,9 +348,9 @@ using System.Collections;
 				while (timer > 0 && callIndex == fadeBackgroundIndex) {
 					timer = timer - Time.deltaTime;
 					t = Mathf.InverseLerp(0, durationTime, timer);
-					float eatVal = RenteRa.EasyEase(t);
+					float alpha = RenteRa.EasyEase(t);
 					Color col = bkgMaterial.color;
-					col.a = eatVal;
+					col.a = alpha;
 					bkgMaterial.color = col;
 					yield return null;
 				}
@@ -384,17 +384,15 @@ using System.Collections;
 		if (levelMaterials.Length > 1) {
 			alpha = levelMaterials[0].color.a;
 			levelMaterials[0].color = pathColor;
-			float alph = alpha;
-			Color col = levelMaterials[0].color;
-			col.a = alph;
-			levelMaterials[0].color = col;
+			Color pathCol = levelMaterials[0].color;
+			pathCol.a = alpha;
+			levelMaterials[0].color = pathCol;
 		
 			alpha = levelMaterials[1].color.a;
 			levelMaterials[1].color = meleePathColor;
-			float alp = alpha;
-			Color cog = levelMaterials[1].color;
-			cog.a = alp;
-			levelMaterials[1].color = cog;
+			Color meleeCol = levelMaterials[1].color;
+			meleeCol.a = alpha;
+			levelMaterials[1].color = meleeCol;
 		}
 	}
 	

@@ -80,23 +80,23 @@ public class transparencyControl : towerInfo
 		{
 			transparencyState = fadeOut;
 	
-			string name;
+			string shaderName;
 			
 			for (var i = 0; i < towerMaterials.Length; i++)
 			{
 				if (towerMaterials[i])
 				{
-					name = towerMaterials[i].shader.name;
+					shaderName = towerMaterials[i].shader.name;
 					
 					if (fadeOut)
 					{
-						towerMaterials[i].shader = Shader.Find("Transparent/" + name);
+						towerMaterials[i].shader = Shader.Find("Transparent/" + shaderName);
 					}
 					else
 					{
 						// 12 is the length of "Transparent/", which is cut to get back the opaque
 						// shader's name.
-						towerMaterials[i].shader = Shader.Find(name.Substring(12));
+						towerMaterials[i].shader = Shader.Find(shaderName.Substring(12));
 					}
 				}
 			}
