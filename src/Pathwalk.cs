@@ -268,8 +268,7 @@ public class Pathwalk : MonoBehaviour
 		originalHitPoints = intOrigHP;
 		Array jsInstRenderers = (Array)instGraphicsObj.GetComponentsInChildren(typeof(Renderer));
 		instRenderers = (Renderer[])jsInstRenderers.ToBuiltin(typeof(Renderer));
-		Renderer[] renderers = instRenderers;
-		foreach (Renderer renderer in renderers)
+		foreach (Renderer renderer in instRenderers)
 		{
 			renderer.material = currentMaterial;
 		}
@@ -316,9 +315,9 @@ public class Pathwalk : MonoBehaviour
 		SetAnimationSpeed();
 		if ((bool)instAnimation)
 		{
-			foreach (AnimationState item in instAnimation)
+			foreach (AnimationState state in instAnimation)
 			{
-				item.enabled = true;
+				state.enabled = true;
 			}
 			instAnimation.Sample();
 		}
@@ -392,10 +391,10 @@ public class Pathwalk : MonoBehaviour
 		// the collider is kept.
 		Vector3 checkPos = pos + step + colliderOffset;
 		int index = 0;
-		foreach (Collider item in walls)
+		foreach (Collider wall in walls)
 		{
-			Vector3 wallUnit = (Vector3)(object)wallUnits[index];
-			if (item.bounds.Contains(checkPos + wallMargin * wallUnit))
+			Vector3 wallUnit = (Vector3)wallUnits[index];
+			if (wall.bounds.Contains(checkPos + wallMargin * wallUnit))
 			{
 				// The new step keeps only the part of the step that runs along the wall, then
 				// pushes back from wallPoints[index] by wallSafetyMargin. This margin is slightly
@@ -410,12 +409,12 @@ public class Pathwalk : MonoBehaviour
 		{
 			checkPos = pos + result + colliderOffset;
 			index = 0;
-			foreach (Collider item2 in walls)
+			foreach (Collider wall in walls)
 			{
-				if (item2.bounds.Contains((Vector3)RuntimeServices.InvokeBinaryOperator("op_Addition", checkPos, RuntimeServices.InvokeBinaryOperator("op_Multiply", wallMargin, wallUnits[index]))))
+				if (wall.bounds.Contains((Vector3)RuntimeServices.InvokeBinaryOperator("op_Addition", checkPos, RuntimeServices.InvokeBinaryOperator("op_Multiply", wallMargin, wallUnits[index]))))
 				{
 					result = Vector3.zero;
-					Debug.Log((object)RuntimeServices.op_Addition("oh, no! the corrected step goes into wall ", item2.name));
+					Debug.Log((object)RuntimeServices.op_Addition("oh, no! the corrected step goes into wall ", wall.name));
 					break;
 				}
 				index++;
@@ -483,8 +482,8 @@ public class Pathwalk : MonoBehaviour
 		// only ends by cancellation.
 		if (instEffect == null && (bool)sceneControllerScript.sc)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(sceneControllerScript.sc.spawnOutObject, thisTransform.position, thisTransform.rotation) as GameObject;
-			instEffect = (spawnEffectScript)obj.GetComponent(typeof(spawnEffectScript));
+			GameObject effectObj = UnityEngine.Object.Instantiate(sceneControllerScript.sc.spawnOutObject, thisTransform.position, thisTransform.rotation) as GameObject;
+			instEffect = (spawnEffectScript)effectObj.GetComponent(typeof(spawnEffectScript));
 			Vector3 endVector = endMarker.position - thisTransform.position;
 			timeRemaining = endVector.magnitude / currentSpeed;
 			if ((bool)instEffect)
@@ -618,9 +617,9 @@ public class Pathwalk : MonoBehaviour
 
 	public virtual void Explosion(int damage, float xForce, Vector3 xOrigin, float xRadius, float xDepth)
 	{
-		float sqrMagnitude = (thisTransform.position - xOrigin).sqrMagnitude;
+		float sqrDistance = (thisTransform.position - xOrigin).sqrMagnitude;
 		float sqrRadius = xRadius * xRadius;
-		float falloff = sqrRadius - sqrMagnitude;
+		float falloff = sqrRadius - sqrDistance;
 		if (!(falloff <= 0f))
 		{
 			// Damage falls off with squared distance. For example, half the radius away gives
@@ -698,9 +697,9 @@ public class Pathwalk : MonoBehaviour
 	{
 		if ((bool)instAnimation)
 		{
-			foreach (AnimationState item in instAnimation)
+			foreach (AnimationState state in instAnimation)
 			{
-				item.speed = animToSpeedRatio * freezeRelSpeed * moveSpeed;
+				state.speed = animToSpeedRatio * freezeRelSpeed * moveSpeed;
 			}
 		}
 	}

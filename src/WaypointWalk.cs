@@ -46,10 +46,10 @@ public class waypointWalk : MonoBehaviour {
 
 			//update position
 			Rotate(waypointPosition,-1,moveRotationSpeed);
-			// 5.5555557e-3 is 1/180, so facing the waypoint (0 degrees) gives full speed 0.5, 90
+			// The factor is (90 - angle)/180, so facing the waypoint (0 degrees) gives full speed 0.5, 90
 			// degrees gives zero, and anything beyond 90 gives a negative factor that backs the
 			// walker up.
-			speedFactor = 5.5555557e-3f*(90-Angle(waypointPosition,-1));
+			speedFactor = RenteRa.oneOverOneEighty*(90-Angle(waypointPosition,-1));
 
 			
 			moveVelocity = speedFactor*moveSpeed*Vector3.forward;
@@ -110,7 +110,7 @@ public class waypointWalk : MonoBehaviour {
 		// Falls back to the current waypoint when it has no other connection.
 		Autowaypoint found = currentWaypoint;
 		// Dot products lie in [-1, 1], so -10 lets any connected waypoint win on the first pass.
-		float bestAngle = -10.0f;
+		float bestDot = -10.0f;
 		
 
 		foreach (Autowaypoint aWaypoint in currentWaypoint.connected) {
@@ -120,8 +120,8 @@ public class waypointWalk : MonoBehaviour {
 			
 			
 			float aDot = Vector3.Dot(direction, fwd);
-			if (aDot > bestAngle && aWaypoint != currentWaypoint) {
-				bestAngle = aDot;
+			if (aDot > bestDot && aWaypoint != currentWaypoint) {
+				bestDot = aDot;
 				found = aWaypoint;
 			}
 		}

@@ -103,9 +103,9 @@ public class menuButtonScript : MonoBehaviour
         if (highlightTexture) if (buttonActive) StartCoroutine(FadeHighlightRenderer(state));
         else {
             shrIndex++;
-            Color clr_ = highlightTexture.color;
-            clr_.a = 0;
-            highlightTexture.color = clr_;
+            Color clr = highlightTexture.color;
+            clr.a = 0;
+            highlightTexture.color = clr;
             highlightTexture.enabled = false;
         }
     }

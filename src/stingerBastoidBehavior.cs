@@ -39,8 +39,8 @@ public class stingerBastoidBehavior : MonoBehaviour{
 			(System.Array) p.instGraphicsObj.GetComponentsInChildren(typeof(ParticleEmitter)));
 		maxEmissionList = new UnityScript.Lang.Array();
 		ParticleEmitter pe;
-		foreach(Object tempPe in emitterList){
-			pe = (ParticleEmitter) tempPe;
+		foreach(Object entry in emitterList){
+			pe = (ParticleEmitter) entry;
 			// Each emitter's configured maxEmission is saved in the same order as emitterList, so
 			// DamageEffects can index both lists by one counter.
 			maxEmissionList.Add(pe.maxEmission);
@@ -56,8 +56,8 @@ public class stingerBastoidBehavior : MonoBehaviour{
 	
 	public virtual void ActivateDamageEffects(bool state){
 		ParticleEmitter pe;
-		foreach(Object tempPe in emitterList){
-			pe = (ParticleEmitter) tempPe;
+		foreach(Object entry in emitterList){
+			pe = (ParticleEmitter) entry;
 			pe.gameObject.active = state;
 		}
 		p.StartCoroutine_Auto(p.FadeInLight(p.childLight.intensity));
@@ -69,8 +69,8 @@ public class stingerBastoidBehavior : MonoBehaviour{
 		
 		int i = 0;
 		ParticleEmitter pe;
-		foreach(Object tempPe in emitterList){
-			pe = (ParticleEmitter) tempPe;
+		foreach(Object entry in emitterList){
+			pe = (ParticleEmitter) entry;
 			pe.maxEmission = (float) maxEmissionList[i] * mult;
 			i++;
 		}
@@ -146,13 +146,13 @@ public class stingerBastoidBehavior : MonoBehaviour{
 			yield return new WaitForFixedUpdate();
 		}
 		
-		ParticleEmitter tempPe;
+		ParticleEmitter pe;
 		
-		foreach(Object pe in emitterList){
-			tempPe = (ParticleEmitter) pe;
-			((ParticleAnimator) tempPe.GetComponent(typeof(ParticleAnimator))).autodestruct = true;
-			tempPe.transform.parent = null;
-			tempPe.emit = false;
+		foreach(Object entry in emitterList){
+			pe = (ParticleEmitter) entry;
+			((ParticleAnimator) pe.GetComponent(typeof(ParticleAnimator))).autodestruct = true;
+			pe.transform.parent = null;
+			pe.emit = false;
 		}
 		
 		while(p.freezeInfo.frozen || p.flashing) yield return null;
