@@ -168,7 +168,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		
 		if (MazeGenerator.gridPath[index])
 		{
-			char vCode = ((char) MazeGenerator.pathMap[index]);
+			char vCode = MazeGenerator.pathMap[index];
 			
 			if (vCode == MazeGenerator.path1Way)
 			{
@@ -325,7 +325,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				// arriving along the perpendicular axis has its local frame mirrored about the
 				// cell diagonal, and the result is mirrored back below, so one field formula
 				// serves both axes.
-				bool rotateFrame = (pw.moveIndex != ((int) MazeGenerator.pathDirection[index])) ? (pw.moveIndex != ((int) MazeGenerator.ReverseDirectionIndex(((int) MazeGenerator.pathDirection[index])))) : false;
+				bool rotateFrame = (pw.moveIndex != MazeGenerator.pathDirection[index]) ? (pw.moveIndex != MazeGenerator.ReverseDirectionIndex(MazeGenerator.pathDirection[index])) : false;
 				
 				if (rotateFrame)
 				{
@@ -389,7 +389,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual float BoundaryCurve (float xPos, float scale)
 	{
-		return ((float) (scale * UnityEngine.Mathf.Sqrt(1.0F - xPos * xPos)));
+		return scale * UnityEngine.Mathf.Sqrt(1.0F - xPos * xPos);
 	}
 	
 	public virtual void AddWalls (UnityEngine.Transform mazeTransform)
@@ -615,7 +615,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	{
 		for (int s = 0; s < MazeGenerator.gridSize; s++)
 		{
-			if (((char) MazeGenerator.pathMap[s]) == MazeGenerator.pathStart)
+			if (MazeGenerator.pathMap[s] == MazeGenerator.pathStart)
 			{
 				MazeGenerator.pathNodeOrder[s] = nOrder;
 				MazeGenerator.pathGridOrder[s] = 0;
@@ -629,7 +629,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				{
 					// Only neighbours already given a code count as routes out of the start. Path
 					// cells that were never reached from an end stay '0' and are excluded.
-					if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]) && (((char) MazeGenerator.pathMap[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])]) != MazeGenerator.pathUnevaluated))
+					if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]) && (MazeGenerator.pathMap[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])] != MazeGenerator.pathUnevaluated))
 					{
 						routeList.Add(i);
 					}
@@ -651,7 +651,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		
 		for (int s = 0; s < MazeGenerator.gridSize; s++)
 		{
-			if (((char) MazeGenerator.pathMap[s]) == MazeGenerator.pathEnd)
+			if (MazeGenerator.pathMap[s] == MazeGenerator.pathEnd)
 			{
 				MazeGenerator.numEndPoints = MazeGenerator.numEndPoints + 1;
 				MazeGenerator.pathNodeOrder[s] = 0;
@@ -689,7 +689,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		
 		for (s = 0; s < MazeGenerator.gridSize; s++)
 		{
-			if (((char) MazeGenerator.pathMap[s]) != junctionType)
+			if (MazeGenerator.pathMap[s] != junctionType)
 			{
 				continue;
 			}
@@ -708,17 +708,17 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 					// A start neighbour counts as flow into the junction. Ends and resolved
 					// three-way markers count as outlets. Corridor cells count as in only if their
 					// stored direction points back at this junction.
-					if (((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.pathStart)
+					if (MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathStart)
 					{
 						numInOn = numInOn + 1;
 					}
-					else if ((((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.pathEnd) || (((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.path3WayL) || (((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.path3WayT))
+					else if ((MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathEnd) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path3WayL) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path3WayT))
 					{
 						numOutOn = numOutOn + 1;
 					}
-					else if ((((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.path1Way) || (((char) MazeGenerator.pathMap[nextIndex]) == MazeGenerator.path2Way))
+					else if ((MazeGenerator.pathMap[nextIndex] == MazeGenerator.path1Way) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path2Way))
 					{
-						if (((int) MazeGenerator.pathDirection[nextIndex]) == MazeGenerator.ReverseDirectionIndex(i))
+						if (MazeGenerator.pathDirection[nextIndex] == MazeGenerator.ReverseDirectionIndex(i))
 						{
 							numInOn = numInOn + 1;
 						}
@@ -760,11 +760,11 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		// since resolving one junction can change their counts.
 		int sIndex = (int) indices[0];
 		
-		if (((char) MazeGenerator.pathMap[sIndex]) == MazeGenerator.path3Way)
+		if (MazeGenerator.pathMap[sIndex] == MazeGenerator.path3Way)
 		{
 			this.EvaluateCompleted3Way(sIndex, nOrder, indicesTransformPar);
 		}
-		else if (((char) MazeGenerator.pathMap[sIndex]) == MazeGenerator.path4Way)
+		else if (MazeGenerator.pathMap[sIndex] == MazeGenerator.path4Way)
 		{
 			this.EvaluateCompleted4Way(sIndex, nOrder, indicesTransformPar);
 		}
@@ -788,17 +788,17 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				this.SetupRoute(mazeTrans, xClue, zClue, i, nOrder);
 				int j = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
 				
-				if ((((char) MazeGenerator.pathMap[j]) == MazeGenerator.pathStart) || (((char) MazeGenerator.pathMap[j]) == MazeGenerator.path3Way))
+				if ((MazeGenerator.pathMap[j] == MazeGenerator.pathStart) || (MazeGenerator.pathMap[j] == MazeGenerator.path3Way))
 				{
 					routeSigns[i] = false;
 				}
-				else if ((((char) MazeGenerator.pathMap[j]) == MazeGenerator.pathEnd) || (((char) MazeGenerator.pathMap[j]) == MazeGenerator.path3WayL) || (((char) MazeGenerator.pathMap[j]) == MazeGenerator.path3WayT))
+				else if ((MazeGenerator.pathMap[j] == MazeGenerator.pathEnd) || (MazeGenerator.pathMap[j] == MazeGenerator.path3WayL) || (MazeGenerator.pathMap[j] == MazeGenerator.path3WayT))
 				{
 					routeSigns[i] = true;
 				}
-				else if ((((char) MazeGenerator.pathMap[j]) == MazeGenerator.path1Way) || (((char) MazeGenerator.pathMap[j]) == MazeGenerator.path2Way))
+				else if ((MazeGenerator.pathMap[j] == MazeGenerator.path1Way) || (MazeGenerator.pathMap[j] == MazeGenerator.path2Way))
 				{
-					routeSigns[i] = (((int) MazeGenerator.pathDirection[j]) != MazeGenerator.ReverseDirectionIndex(i));
+					routeSigns[i] = (MazeGenerator.pathDirection[j] != MazeGenerator.ReverseDirectionIndex(i));
 				}
 			}
 		}
@@ -889,17 +889,17 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			this.SetupRoute(mazeTrans, xClue, zClue, i, nOrder);
 			int sn = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
 			
-			if (((char) MazeGenerator.pathMap[sn]) == MazeGenerator.pathStart)
+			if (MazeGenerator.pathMap[sn] == MazeGenerator.pathStart)
 			{
 				routeSigns[i] = false;
 			}
-			else if (((char) MazeGenerator.pathMap[sn]) == MazeGenerator.pathEnd)
+			else if (MazeGenerator.pathMap[sn] == MazeGenerator.pathEnd)
 			{
 				routeSigns[i] = true;
 			}
 			else
 			{
-				routeSigns[i] = ((int) MazeGenerator.pathDirection[sn]) != MazeGenerator.ReverseDirectionIndex(i);
+				routeSigns[i] = MazeGenerator.pathDirection[sn] != MazeGenerator.ReverseDirectionIndex(i);
 			}
 		}
 		
@@ -1045,7 +1045,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				UnityEngine.TextMesh infoMesh = ((UnityEngine.TextMesh) newInfo.GetComponentInChildren(typeof(UnityEngine.TextMesh)));
 				// Debug label: node order, grid order, then the path code and direction of each
 				// path cell.
-				infoMesh.text = MazeGenerator.pathNodeOrder[i] + "," + MazeGenerator.pathGridOrder[i] + "\n" + ((char) MazeGenerator.pathMap[i]) + "," + MazeGenerator.pathDirection[i];
+				infoMesh.text = MazeGenerator.pathNodeOrder[i] + "," + MazeGenerator.pathGridOrder[i] + "\n" + MazeGenerator.pathMap[i] + "," + MazeGenerator.pathDirection[i];
 			}
 		}
 		
@@ -1080,7 +1080,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			
 			// The walk stops on any cell that already has a code, including ends, start, junctions
 			// and cells from an earlier walk. This prevents loops from being walked twice.
-			if (((char) MazeGenerator.pathMap[index]) == MazeGenerator.pathUnevaluated)
+			if (MazeGenerator.pathMap[index] == MazeGenerator.pathUnevaluated)
 			{
 				MazeGenerator.numPathSquares = MazeGenerator.numPathSquares + 1;
 				numOutPath = 0;
@@ -1143,7 +1143,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				else
 				{
 					// A dead end keeps its '0' code but still receives node and grid order.
-					toMap = ((char) MazeGenerator.pathMap[index]);
+					toMap = MazeGenerator.pathMap[index];
 					toDir = MazeGenerator.pathDirection[index];
 				}
 				
@@ -1163,8 +1163,8 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		MazeGenerator.gridSize = MazeGenerator.gridSizeX * MazeGenerator.gridSizeZ;
 		// X uses floor and Z uses round of half the size. For 9×10 this gives shifts 4 and 5, so x
 		// runs −4..4 and z runs −5..4.
-		MazeGenerator.gridShiftX = ((int) UnityEngine.Mathf.FloorToInt(0.5F * MazeGenerator.gridSizeX));
-		MazeGenerator.gridShiftZ = ((int) UnityEngine.Mathf.RoundToInt(0.5F * MazeGenerator.gridSizeZ));
+		MazeGenerator.gridShiftX = UnityEngine.Mathf.FloorToInt(0.5F * MazeGenerator.gridSizeX);
+		MazeGenerator.gridShiftZ = UnityEngine.Mathf.RoundToInt(0.5F * MazeGenerator.gridSizeZ);
 		// pos marks the far corner of the playfield; the span 2·pos is divided into gridSize−1
 		// intervals.
 		MazeGenerator.localGridSpacingX = 2 * pos.x / (MazeGenerator.gridSizeX - 1.0F);
@@ -1216,13 +1216,13 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	{
 		for (int i = 0; i < MazeGenerator.gridSize; i++)
 		{
-			MazeGenerator.gridPath[i] = (((char) mazeData[i]) == MazeGenerator.pathPath) || (((char) mazeData[i]) == MazeGenerator.pathStart) || (((char) mazeData[i]) == MazeGenerator.pathEnd);
-			MazeGenerator.gridEmpty[i] = ((char) mazeData[i]) == MazeGenerator.mazeEmpty;
+			MazeGenerator.gridPath[i] = (mazeData[i] == MazeGenerator.pathPath) || (mazeData[i] == MazeGenerator.pathStart) || (mazeData[i] == MazeGenerator.pathEnd);
+			MazeGenerator.gridEmpty[i] = mazeData[i] == MazeGenerator.mazeEmpty;
 			MazeGenerator.pathDirection[i] = 0;
 			
-			if ((((char) mazeData[i]) == MazeGenerator.pathStart) || (((char) mazeData[i]) == MazeGenerator.pathEnd))
+			if ((mazeData[i] == MazeGenerator.pathStart) || (mazeData[i] == MazeGenerator.pathEnd))
 			{
-				MazeGenerator.pathMap[i] = ((char) mazeData[i]);
+				MazeGenerator.pathMap[i] = mazeData[i];
 			}
 			else
 			{
@@ -1274,7 +1274,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			
 			if (samePath[i])
 			{
-				char tempChar = ((char) MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])]);
+				char tempChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
 				samePath[i] = (tempChar == MazeGenerator.pathPath) || (tempChar == MazeGenerator.pathStart) || (tempChar == MazeGenerator.pathEnd);
 			}
 		}
@@ -1293,7 +1293,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		{
 			if (MazeGenerator.InBounds(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]))
 			{
-				char tempChar = ((char) MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])]);
+				char tempChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
 				
 				if ((tempChar == MazeGenerator.pathPath) || (tempChar == MazeGenerator.pathStart) || (tempChar == MazeGenerator.pathEnd))
 				{
@@ -1312,7 +1312,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			// Only one start may exist; any previous start is first turned back into plain path.
 			for (int i = 0; i < MazeGenerator.gridSize; i++)
 			{
-				if (((char) MazeGenerator.editorMazeData[i]) == MazeGenerator.pathStart)
+				if (MazeGenerator.editorMazeData[i] == MazeGenerator.pathStart)
 				{
 					MazeGenerator.editorMazeData[i] = MazeGenerator.pathPath;
 					MazeGenerator.editorGraphics.ChangeAtIndex(i, MazeGenerator.pathPath);
@@ -1324,7 +1324,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		{
 			// Sticky flag: once any cell changes it stays true until reset elsewhere, and it makes
 			// SaveEditorMaze drop the name and shared flag.
-			MazeGenerator.mazeWasEdited = ((char) MazeGenerator.editorMazeData[l]) != gridType;
+			MazeGenerator.mazeWasEdited = MazeGenerator.editorMazeData[l] != gridType;
 		}
 		
 		MazeGenerator.editorMazeData[l] = gridType;
@@ -1337,7 +1337,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		for (int i = 0; i < MazeGenerator.gridSize; i++)
 		{
 			// The start is kept when clearing so the layout always retains one start.
-			if ((((char) MazeGenerator.editorMazeData[i]) != MazeGenerator.pathStart) && ((((char) MazeGenerator.editorMazeData[i]) != gridType)))
+			if ((MazeGenerator.editorMazeData[i] != MazeGenerator.pathStart) && ((MazeGenerator.editorMazeData[i] != gridType)))
 			{
 				MazeGenerator.EditorApplyChange(i, gridType);
 			}
@@ -1356,9 +1356,9 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		
 		for (int i = 0; i < MazeGenerator.gridSize; i++)
 		{
-			char reloadChar = ((char) reloadData[i]);
+			char reloadChar = reloadData[i];
 			
-			if (((char) MazeGenerator.editorMazeData[i]) != reloadChar)
+			if (MazeGenerator.editorMazeData[i] != reloadChar)
 			{
 				MazeGenerator.EditorApplyChange(i, reloadChar);
 			}
@@ -1377,18 +1377,18 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	
 	public static int GetX (UnityEngine.Vector3 pos)
 	{
-		int colInd = ((int) UnityEngine.Mathf.RoundToInt(pos.x * MazeGenerator.inverseLocalGridSpacingX));
+		int colInd = UnityEngine.Mathf.RoundToInt(pos.x * MazeGenerator.inverseLocalGridSpacingX);
 		// Clamps to the grid so positions off the playfield map to the nearest edge column rather
 		// than an invalid index.
-		return ((int) UnityEngine.Mathf.Clamp(colInd, 0 - MazeGenerator.gridShiftX, MazeGenerator.gridSizeX - MazeGenerator.gridShiftX - 1));
+		return UnityEngine.Mathf.Clamp(colInd, 0 - MazeGenerator.gridShiftX, MazeGenerator.gridSizeX - MazeGenerator.gridShiftX - 1);
 	}
 	
 	public static int GetZ (UnityEngine.Vector3 pos)
 	{
 		// Z uses floor but X uses round because LocalPositionXZ centres rows at (z+0.5)·spacing
 		// and columns at x·spacing.
-		int rowInd = ((int) UnityEngine.Mathf.FloorToInt(pos.z * MazeGenerator.inverseLocalGridSpacingZ));
-		return ((int) UnityEngine.Mathf.Clamp(rowInd, 0 - MazeGenerator.gridShiftZ, MazeGenerator.gridSizeZ - MazeGenerator.gridShiftZ - 1));
+		int rowInd = UnityEngine.Mathf.FloorToInt(pos.z * MazeGenerator.inverseLocalGridSpacingZ);
+		return UnityEngine.Mathf.Clamp(rowInd, 0 - MazeGenerator.gridShiftZ, MazeGenerator.gridSizeZ - MazeGenerator.gridShiftZ - 1);
 	}
 	
 	public static int GetX (int index)
@@ -1721,7 +1721,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	{
 		for (int i = 0; i < MazeGenerator.gridSize; i++)
 		{
-			if (((char) MazeGenerator.editorMazeData[i]) == MazeGenerator.pathPath)
+			if (MazeGenerator.editorMazeData[i] == MazeGenerator.pathPath)
 			{
 				int xClue = MazeGenerator.GetX(i);
 				int zClue = MazeGenerator.GetZ(i);
@@ -1732,7 +1732,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				{
 					if (MazeGenerator.InBounds(xClue + MazeGenerator.xSteps[nPath], zClue + MazeGenerator.zSteps[nPath]))
 					{
-						char pChar = ((char) MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[nPath], zClue + MazeGenerator.zSteps[nPath])]);
+						char pChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[nPath], zClue + MazeGenerator.zSteps[nPath])];
 						
 						if ((pChar == MazeGenerator.pathPath) || (pChar == MazeGenerator.pathStart))
 						{

@@ -13,7 +13,7 @@ public class customButtonScript : MonoBehaviour {
 	public virtual void OnEnable () {
 		// Only the first character is used, so buildTypeChar must be non-empty.
 		char buildType = buildTypeChar[0];	//the tile type this button places
-		char currentType = (char)MazeGenerator.editorMazeData[sceneControllerScript.indexG];	//look up the char from the master array at the current location
+		char currentType = MazeGenerator.editorMazeData[sceneControllerScript.indexG];	//look up the char from the master array at the current location
 		
 		// Placing the same tile again, or overwriting a start tile, is always refused.
 		if (currentType == buildType || currentType == MazeGenerator.pathStart) {	//can't put the same thing in the same place... can't put a new path in the start locations...
