@@ -98,9 +98,9 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	
 	public virtual void Start ()
 	{
-		int matIndex = this.mazeColors.Length;
+		int numColors = this.mazeColors.Length;
 		
-		for (int i = 0; i < matIndex; i++)
+		for (int i = 0; i < numColors; i++)
 		{
 			this.colorPathButtons[i].mainColor = this.mazeColors[i];
 			this.colorBuildButtons[i].mainColor = this.mazeColors[i];
@@ -122,14 +122,13 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static void DisableButtonInList (menuButtonScript[] theButtons, int indexToDisable)
 	{
 		{
-			menuButtonScript[] buttons = theButtons;
 			int buttonIndex = 0;
 			
-			for (int buttonCount = buttons.Length; buttonIndex < buttonCount; buttonIndex++)
+			for (int buttonCount = theButtons.Length; buttonIndex < buttonCount; buttonIndex++)
 			{
-				if (!buttons[buttonIndex].buttonActive)
+				if (!theButtons[buttonIndex].buttonActive)
 				{
-					buttons[buttonIndex].ButtonActive(true);
+					theButtons[buttonIndex].ButtonActive(true);
 				}
 			}
 		}
@@ -786,19 +785,19 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]))
 			{
 				this.SetupRoute(mazeTrans, xClue, zClue, i, nOrder);
-				int j = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
+				int nextIndex = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
 				
-				if ((MazeGenerator.pathMap[j] == MazeGenerator.pathStart) || (MazeGenerator.pathMap[j] == MazeGenerator.path3Way))
+				if ((MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathStart) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path3Way))
 				{
 					routeSigns[i] = false;
 				}
-				else if ((MazeGenerator.pathMap[j] == MazeGenerator.pathEnd) || (MazeGenerator.pathMap[j] == MazeGenerator.path3WayL) || (MazeGenerator.pathMap[j] == MazeGenerator.path3WayT))
+				else if ((MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathEnd) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path3WayL) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path3WayT))
 				{
 					routeSigns[i] = true;
 				}
-				else if ((MazeGenerator.pathMap[j] == MazeGenerator.path1Way) || (MazeGenerator.pathMap[j] == MazeGenerator.path2Way))
+				else if ((MazeGenerator.pathMap[nextIndex] == MazeGenerator.path1Way) || (MazeGenerator.pathMap[nextIndex] == MazeGenerator.path2Way))
 				{
-					routeSigns[i] = (MazeGenerator.pathDirection[j] != MazeGenerator.ReverseDirectionIndex(i));
+					routeSigns[i] = (MazeGenerator.pathDirection[nextIndex] != MazeGenerator.ReverseDirectionIndex(i));
 				}
 			}
 		}
@@ -820,15 +819,15 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			}
 		}
 		
-		// va is true when incoming routes dominate. The marker then looks along the first route
-		// whose sign equals va, which is the single odd route out.
-		bool va = MazeGenerator.pathDirection[l] < 0;
+		// True when incoming routes dominate. The marker then looks along the first route whose
+		// sign equals incomingDominates, which is the single odd route out.
+		bool incomingDominates = MazeGenerator.pathDirection[l] < 0;
 		UnityEngine.Vector3 looks = default(UnityEngine.Vector3);
 		UnityEngine.Vector3 ups = default(UnityEngine.Vector3);
 		
 		for (i = 0; i < 4; i++)
 		{
-			if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]) && va == routeSigns[i])
+			if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]) && incomingDominates == routeSigns[i])
 			{
 				looks = new UnityEngine.Vector3(MazeGenerator.xSteps[i], 0, MazeGenerator.zSteps[i]);
 				
@@ -887,19 +886,19 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			// bounds check, so such a junction on the grid edge would read an out-of-range or
 			// wrapped cell.
 			this.SetupRoute(mazeTrans, xClue, zClue, i, nOrder);
-			int sn = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
+			int nextIndex = MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]);
 			
-			if (MazeGenerator.pathMap[sn] == MazeGenerator.pathStart)
+			if (MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathStart)
 			{
 				routeSigns[i] = false;
 			}
-			else if (MazeGenerator.pathMap[sn] == MazeGenerator.pathEnd)
+			else if (MazeGenerator.pathMap[nextIndex] == MazeGenerator.pathEnd)
 			{
 				routeSigns[i] = true;
 			}
 			else
 			{
-				routeSigns[i] = MazeGenerator.pathDirection[sn] != MazeGenerator.ReverseDirectionIndex(i);
+				routeSigns[i] = MazeGenerator.pathDirection[nextIndex] != MazeGenerator.ReverseDirectionIndex(i);
 			}
 		}
 		
@@ -1068,7 +1067,7 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		int index;
 		int numOutPath;
 		int testDir = default(int);
-		int i2;
+		int i;
 		
 		while (curGo)
 		{
@@ -1085,21 +1084,19 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				MazeGenerator.numPathSquares = MazeGenerator.numPathSquares + 1;
 				numOutPath = 0;
 
-				for (i2 = 0; i2 < 4; i2++)
+				for (i = 0; i < 4; i++)
 				{
-					if (!(i2 == MazeGenerator.ReverseDirectionIndex(dirIndex)))
+					if (!(i == MazeGenerator.ReverseDirectionIndex(dirIndex)))
 					{
-						if (MazeGenerator.OnPath(theX + MazeGenerator.xSteps[i2], theZ + MazeGenerator.zSteps[i2]))
+						if (MazeGenerator.OnPath(theX + MazeGenerator.xSteps[i], theZ + MazeGenerator.zSteps[i]))
 						{
 							numOutPath = numOutPath + 1;
-							testDir = i2;
+							testDir = i;
 						}
 					}
 				}
 				
-				int tryOuts = numOutPath;
-
-				if (tryOuts == 1)
+				if (numOutPath == 1)
 				{
 					// Leaving in the same direction as arrival makes a straight cell; otherwise it
 					// is a bend, and the walk turns to follow it.
@@ -1128,14 +1125,14 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 					MazeGenerator.pathTransforms[MazeGenerator.Index(theX, theZ)].Translate(-0.5F, 0, -0.5F);
 					curGo = true;
 				}
-				else if (tryOuts == 2)
+				else if (numOutPath == 2)
 				{
 					// A cell with two or more further exits becomes a pending junction; the walk
 					// stops so AddPathMarkers can resolve it once its neighbours are known.
 					toMap = MazeGenerator.path3Way;
 					toDir = MazeGenerator.pathDirection[index];
 				}
-				else if (tryOuts == 3)
+				else if (numOutPath == 3)
 				{
 					toMap = MazeGenerator.path4Way;
 					toDir = MazeGenerator.pathDirection[index];
@@ -1235,24 +1232,24 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		MazeGenerator.numEndPoints = 0;
 		MazeGenerator.gridMelee = new bool[MazeGenerator.gridSize];
 		
-		for (int i2 = 0; i2 < MazeGenerator.gridSize; i2++)
+		for (int i = 0; i < MazeGenerator.gridSize; i++)
 		{
-			if (MazeGenerator.gridPath[i2] || MazeGenerator.gridEmpty[i2])
+			if (MazeGenerator.gridPath[i] || MazeGenerator.gridEmpty[i])
 			{
-				MazeGenerator.gridMelee[i2] = false;
+				MazeGenerator.gridMelee[i] = false;
 			}
 			else
 			{
-				int xClue = MazeGenerator.GetX(i2);
-				int zClue = MazeGenerator.GetZ(i2);
+				int xClue = MazeGenerator.GetX(i);
+				int zClue = MazeGenerator.GetZ(i);
 				
 				// Non-path, non-empty cells touching a path cell, including diagonally, are marked
 				// melee.
-				for (int i3 = 0; i3 < 8; i3++)
+				for (int j = 0; j < 8; j++)
 				{
-					if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[i3], zClue + MazeGenerator.zSteps[i3]))
+					if (MazeGenerator.OnPath(xClue + MazeGenerator.xSteps[j], zClue + MazeGenerator.zSteps[j]))
 					{
-						MazeGenerator.gridMelee[i2] = true;
+						MazeGenerator.gridMelee[i] = true;
 						break;
 					}
 				}
@@ -1274,8 +1271,8 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 			
 			if (samePath[i])
 			{
-				char tempChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
-				samePath[i] = (tempChar == MazeGenerator.pathPath) || (tempChar == MazeGenerator.pathStart) || (tempChar == MazeGenerator.pathEnd);
+				char neighborType = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
+				samePath[i] = (neighborType == MazeGenerator.pathPath) || (neighborType == MazeGenerator.pathStart) || (neighborType == MazeGenerator.pathEnd);
 			}
 		}
 
@@ -1293,9 +1290,9 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		{
 			if (MazeGenerator.InBounds(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i]))
 			{
-				char tempChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
+				char neighborType = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[i], zClue + MazeGenerator.zSteps[i])];
 				
-				if ((tempChar == MazeGenerator.pathPath) || (tempChar == MazeGenerator.pathStart) || (tempChar == MazeGenerator.pathEnd))
+				if ((neighborType == MazeGenerator.pathPath) || (neighborType == MazeGenerator.pathStart) || (neighborType == MazeGenerator.pathEnd))
 				{
 					return true;
 				}
@@ -1432,11 +1429,10 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static UnityEngine.Quaternion StartRotations (int dirIndex)
 	{
 		UnityEngine.Quaternion startRot = default(UnityEngine.Quaternion);
-		int i = dirIndex;
 
 		// Each direction maps to a facing opposite to it, e.g. east faces −right. Unknown indices
 		// fall back to the east case.
-		startRot = i == MazeGenerator.pathEast ? UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.right) : (i == MazeGenerator.pathNorth ? UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.forward) : (i == MazeGenerator.pathWest ? UnityEngine.Quaternion.LookRotation(UnityEngine.Vector3.right) : (i == MazeGenerator.pathSouth ? UnityEngine.Quaternion.LookRotation(UnityEngine.Vector3.forward) : UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.right))));
+		startRot = dirIndex == MazeGenerator.pathEast ? UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.right) : (dirIndex == MazeGenerator.pathNorth ? UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.forward) : (dirIndex == MazeGenerator.pathWest ? UnityEngine.Quaternion.LookRotation(UnityEngine.Vector3.right) : (dirIndex == MazeGenerator.pathSouth ? UnityEngine.Quaternion.LookRotation(UnityEngine.Vector3.forward) : UnityEngine.Quaternion.LookRotation(-UnityEngine.Vector3.right))));
 		return startRot;
 	}
 	
@@ -1447,24 +1443,24 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	
 	public static bool InBounds (int xIndex, int zIndex)
 	{
-		bool x = MazeGenerator.EastInBounds(xIndex);
+		bool inBounds = MazeGenerator.EastInBounds(xIndex);
 		
-		if (x)
+		if (inBounds)
 		{
-			x = MazeGenerator.WestInBounds(xIndex);
+			inBounds = MazeGenerator.WestInBounds(xIndex);
 		}
 		
-		if (x)
+		if (inBounds)
 		{
-			x = MazeGenerator.NorthInBounds(zIndex);
+			inBounds = MazeGenerator.NorthInBounds(zIndex);
 		}
 		
-		if (x)
+		if (inBounds)
 		{
-			x = MazeGenerator.SouthInBounds(zIndex);
+			inBounds = MazeGenerator.SouthInBounds(zIndex);
 		}
 		
-		return x;
+		return inBounds;
 	}
 	
 	public static bool NorthInBounds (int n)
@@ -1495,29 +1491,28 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static string GetMazeString (int n)
 	{
 		string mazeString = null;
-		int i = n;
 		
-		if (i == MazeGenerator.easyMazeIndex)
+		if (n == MazeGenerator.easyMazeIndex)
 		{
 			mazeString = "bbbbbbbbbbpppbpppbbpbpbpbpbbpbpbpbpbbebpppbpbbbbbbbbpbbsbpppbpbbpbpbpbpbbpppbpppbbbbbbbbbb";
 		}
-		else if (i == MazeGenerator.normalMazeIndex)
+		else if (n == MazeGenerator.normalMazeIndex)
 		{
 			mazeString = "bbbbbbbbbbpppbbbebbpbpbbbpbbpbpbpppbbpbpbpbbbbpbpbpppbbpbpbbbpbbpbpbbbpbbsbpppppbbbbbbbbbb";
 		}
-		else if (i == MazeGenerator.hardMazeIndex)
+		else if (n == MazeGenerator.hardMazeIndex)
 		{
 			mazeString = "bbbbbbbbbbbppppebbbbpbbbbbbbbpbpppbbbbpbpbpbbbbpbpbpbbbbpppbpbbbbbbbbpbbbbsppppbbbbbbbbbbb";
 		}
-		else if (i == MazeGenerator.impossibleMazeIndex)
+		else if (n == MazeGenerator.impossibleMazeIndex)
 		{
 			mazeString = "nnnbbbbbbnnnbpppebnnnbpbbbbnnnbpbnnnnbnbpbnnnnnnbpbnbnnnnbpbnnnbbbbpbnnnbspppbnnnbbbbbbnnn";
 		}
-		else if (i == MazeGenerator.tutorialMazeIndex)
+		else if (n == MazeGenerator.tutorialMazeIndex)
 		{
 			mazeString = "bbbbbbbbbbpppbpppbbpbpbpbpbbpbpbpbpbbebpppbpbbbbbbbbpbbsbpppbpbbpbpbpbpbbpppbpppbbbbbbbbbb";
 		}
-		else if (i == MazeGenerator.userMazeIndex)
+		else if (n == MazeGenerator.userMazeIndex)
 		{
 			mazeString = MazeGenerator.editorMazeString;
 		}
@@ -1532,29 +1527,28 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static string GetMazeName (int n)
 	{
 		string mazeName = null;
-		int i = n;
 		
-		if (i == MazeGenerator.easyMazeIndex)
+		if (n == MazeGenerator.easyMazeIndex)
 		{
 			mazeName = "Easy Maze";
 		}
-		else if (i == MazeGenerator.normalMazeIndex)
+		else if (n == MazeGenerator.normalMazeIndex)
 		{
 			mazeName = "Normal Maze";
 		}
-		else if (i == MazeGenerator.hardMazeIndex)
+		else if (n == MazeGenerator.hardMazeIndex)
 		{
 			mazeName = "Hard Maze";
 		}
-		else if (i == MazeGenerator.impossibleMazeIndex)
+		else if (n == MazeGenerator.impossibleMazeIndex)
 		{
 			mazeName = "Impossible Maze";
 		}
-		else if (i == MazeGenerator.tutorialMazeIndex)
+		else if (n == MazeGenerator.tutorialMazeIndex)
 		{
 			mazeName = "Tutorial Maze";
 		}
-		else if (i == MazeGenerator.userMazeIndex)
+		else if (n == MazeGenerator.userMazeIndex)
 		{
 			mazeName = MazeGenerator.editorMazeName;
 		}
@@ -1728,17 +1722,17 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 				int numPath = 0;
 				int numEnd = 0;
 				
-				for (int nPath = 0; nPath < 4; nPath++)
+				for (int j = 0; j < 4; j++)
 				{
-					if (MazeGenerator.InBounds(xClue + MazeGenerator.xSteps[nPath], zClue + MazeGenerator.zSteps[nPath]))
+					if (MazeGenerator.InBounds(xClue + MazeGenerator.xSteps[j], zClue + MazeGenerator.zSteps[j]))
 					{
-						char pChar = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[nPath], zClue + MazeGenerator.zSteps[nPath])];
+						char neighborType = MazeGenerator.editorMazeData[MazeGenerator.Index(xClue + MazeGenerator.xSteps[j], zClue + MazeGenerator.zSteps[j])];
 						
-						if ((pChar == MazeGenerator.pathPath) || (pChar == MazeGenerator.pathStart))
+						if ((neighborType == MazeGenerator.pathPath) || (neighborType == MazeGenerator.pathStart))
 						{
 							numPath = numPath + 1;
 						}
-						else if (pChar == MazeGenerator.pathEnd)
+						else if (neighborType == MazeGenerator.pathEnd)
 						{
 							numEnd = numEnd + 1;
 						}
@@ -1778,37 +1772,36 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static string ColorCodeIntToStr (int intCol)
 	{
 		string theStr = null;
-		int i = intCol;
 		
-		if (i == 0)
+		if (intCol == 0)
 		{
 			theStr = "a";
 		}
-		else if (i == 1)
+		else if (intCol == 1)
 		{
 			theStr = "b";
 		}
-		else if (i == 2)
+		else if (intCol == 2)
 		{
 			theStr = "c";
 		}
-		else if (i == 3)
+		else if (intCol == 3)
 		{
 			theStr = "d";
 		}
-		else if (i == 4)
+		else if (intCol == 4)
 		{
 			theStr = "e";
 		}
-		else if (i == 5)
+		else if (intCol == 5)
 		{
 			theStr = "f";
 		}
-		else if (i == 6)
+		else if (intCol == 6)
 		{
 			theStr = "g";
 		}
-		else if (i == 7)
+		else if (intCol == 7)
 		{
 			theStr = "h";
 		}
@@ -1823,37 +1816,36 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 	public static int ColorCodeCharToInt (char colCode)
 	{
 		int retVal = default(int);
-		char ci = colCode;
 		
-		if (ci == "a"[0])
+		if (colCode == "a"[0])
 		{
 			retVal = 0;
 		}
-		else if (ci == "b"[0])
+		else if (colCode == "b"[0])
 		{
 			retVal = 1;
 		}
-		else if (ci == "c"[0])
+		else if (colCode == "c"[0])
 		{
 			retVal = 2;
 		}
-		else if (ci == "d"[0])
+		else if (colCode == "d"[0])
 		{
 			retVal = 3;
 		}
-		else if (ci == "e"[0])
+		else if (colCode == "e"[0])
 		{
 			retVal = 4;
 		}
-		else if (ci == "f"[0])
+		else if (colCode == "f"[0])
 		{
 			retVal = 5;
 		}
-		else if (ci == "g"[0])
+		else if (colCode == "g"[0])
 		{
 			retVal = 6;
 		}
-		else if (ci == "h"[0])
+		else if (colCode == "h"[0])
 		{
 			retVal = 7;
 		}
@@ -1873,11 +1865,11 @@ public class MazeGenerator : UnityEngine.MonoBehaviour
 		{
 			if (MazeGenerator.numEndPoints != 0)
 			{
-				float npsqInt = MazeGenerator.numPathSquares;
-				float neInt = MazeGenerator.numEndPoints;
+				float pathSquareCount = MazeGenerator.numPathSquares;
+				float endPointCount = MazeGenerator.numEndPoints;
 				// Example: 40 path squares, 2 ends, m = 0.6695, n = 0.262: 0.6695·20^0.262 ≈ 1.46.
 				// m and n are the inspector values set in Awake.
-				lengthScale = MazeGenerator.mazeDiff_m * UnityEngine.Mathf.Pow(npsqInt / neInt, MazeGenerator.mazeDiff_n);
+				lengthScale = MazeGenerator.mazeDiff_m * UnityEngine.Mathf.Pow(pathSquareCount / endPointCount, MazeGenerator.mazeDiff_n);
 			}
 		}
 		
