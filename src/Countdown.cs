@@ -164,15 +164,15 @@ public class Countdown : MonoBehaviour {
 		UpdateCountInd(countTimer, staticText, flashingText);
 	}
 	
-	public static void UpdateCountInd (float theTime, GUIText text1, GUIText text2) {
+	public static void UpdateCountInd (float theTime, GUIText staticLabel, GUIText flashingLabel) {
 	// Update text for each second that passes
 
 		// round the time up to the nearest second
 		var sTime = Mathf.CeilToInt(theTime).ToString();
 		
 		// update both countdown texts (static and flashing)
-		text1.text = sTime;
-		text2.text = sTime;
+		staticLabel.text = sTime;
+		flashingLabel.text = sTime;
 	}
 	
 	public void StaticTextColor (Color currentColor) {

@@ -72,8 +72,8 @@ public class logoSceneController : MonoBehaviour
 		while(timer < logoFadeInTime)
 		{
 			timer += Time.deltaTime;
-	    		float amount2 = Mathf.InverseLerp(0, logoFadeInTime, timer);
-	    		SetLogoAlpha(amount2);
+	    		float amount = Mathf.InverseLerp(0, logoFadeInTime, timer);
+	    		SetLogoAlpha(amount);
 			yield return null;
 		}
 		
