@@ -113,7 +113,7 @@ public class blobBastoidBehavior : MonoBehaviour
 				}
 			}
 
-			for(int i=0; i<numOffspring; i=checked(i+1))
+			for(int i=0; i<numOffspring; i++)
 			{
 				Vector2 step2D=UnityEngine.Random.insideUnitCircle*Time.fixedDeltaTime*p.moveSpeed;
 				// Each offspring gets a random step of up to one physics step's travel, corrected

@@ -117,18 +117,18 @@ public class fpsMissileScript : MonoBehaviour
         }
         else
         {
-            Pathwalk script = (Pathwalk)other.GetComponent(typeof(Pathwalk));
-            if (script)
+            Pathwalk enemy = (Pathwalk)other.GetComponent(typeof(Pathwalk));
+            if (enemy)
             {
                 Object.Instantiate(coldSparks, thisTransform.position, thisTransform.rotation);
                 // The index is numTowers * damageNumber + attackNumber, so rows are enemy damage
                 // types and columns are attack types. For example, 3 towers, damageNumber 2 and
-                // attackNumber 1 give index 7. checked throws on overflow instead of wrapping.
-                int num = checked(sceneControllerScript.numTowers * script.damageNumber + attackNumber);
-                script.ApplyDamage(Damage.damageMatrix[num], explosionForce, thisTransform.position, explosionRadius, explosionDepth);
+                // attackNumber 1 give index 7.
+                int damageIndex = sceneControllerScript.numTowers * enemy.damageNumber + attackNumber;
+                enemy.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, thisTransform.position, explosionRadius, explosionDepth);
                 // The enemy runs the freeze coroutine, so the freeze keeps going after this
                 // missile is destroyed.
-                script.StartCoroutine_Auto(script.Freeze(freezeFrac, freezeTime, defrostTime, 0, script.freezeInfo.freezeT));
+                enemy.StartCoroutine_Auto(enemy.Freeze(freezeFrac, freezeTime, defrostTime, 0, enemy.freezeInfo.freezeT));
                 audio.Play();
                 alive = false;
                 return;
@@ -190,7 +190,7 @@ public class fpsMissileScript : MonoBehaviour
         // The object is destroyed only after the hit sound ends, so the sound is not cut off.
         while (audio.isPlaying)
             yield return null;
-        Object.Destroy((Object)gameObject);
+        Object.Destroy(gameObject);
     }
 
     public virtual System.Collections.IEnumerator DistanceCheck()

@@ -29,10 +29,10 @@ public class lineAutoDestruct : MonoBehaviour
 
     public virtual System.Collections.IEnumerator Start()
     {
-        int thisNumber = UnityEngine.Random.Range(0, thisMaterials.Length);
+        int materialIndex = UnityEngine.Random.Range(0, thisMaterials.Length);
         // The material is copied so that changing its tint does not affect other lines sharing it.
         // The copy is destroyed at the end to avoid leaking it.
-        Material thisMaterial = (Material)Object.Instantiate(thisMaterials[thisNumber]);
+        Material thisMaterial = (Material)Object.Instantiate(thisMaterials[materialIndex]);
         thisRenderer.material = thisMaterial;
         float initIntensity = shotLight.intensity;
         float timer = 0f;
@@ -46,8 +46,8 @@ public class lineAutoDestruct : MonoBehaviour
             shotLight.intensity = initIntensity * t;
             yield return null;
         }
-        Object.Destroy((Object)thisMaterial);
-        Object.Destroy((Object)gameObject);
+        Object.Destroy(thisMaterial);
+        Object.Destroy(gameObject);
         yield break;
     }
 

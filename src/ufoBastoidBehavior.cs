@@ -81,7 +81,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 		
 		// set up emitters
 		
-		UnityScript.Lang.Array tempArr = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array rendererList = new UnityScript.Lang.Array();
 		
 		emitterList = new UnityScript.Lang.Array();
 		
@@ -90,7 +90,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 		
 		foreach(Rigidbody fragment in instFragments){
 			
-			tempArr.Add((Renderer) fragment.GetComponentInChildren(typeof(Renderer)));
+			rendererList.Add((Renderer) fragment.GetComponentInChildren(typeof(Renderer)));
 			
 			fragT = fragment.transform;
 			
@@ -121,7 +121,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 			fragment.gameObject.SetActiveRecursively(false);
 		}
 		
-		fragmentRenderers = (Renderer[]) tempArr.ToBuiltin(typeof(Renderer));
+		fragmentRenderers = (Renderer[]) rendererList.ToBuiltin(typeof(Renderer));
 		
 		DamageEffects(1.0f);
 		// Materials without _Color are faded through _TintColor, whose full value is taken as 0.5
@@ -247,20 +247,20 @@ public class ufoBastoidBehavior : MonoBehaviour{
 		// if the fragment should also have emitters, fade them out as well.
 			
 		float timer;
-		Material temp;
+		Material fragmentMaterial;
 		float t;
 		
 		threadRunning[i] = true;
 		
-		temp = (Material) Object.Instantiate(p.currentMaterial);
-		fragmentRenderers[i].material = temp;
+		fragmentMaterial = (Material) Object.Instantiate(p.currentMaterial);
+		fragmentRenderers[i].material = fragmentMaterial;
 		
 		timer = 0;
 		
 		// Until its delay ends the fragment copies the ship's live material each frame, so flash
 		// and freeze changes still show on it.
 		while(timer < fragDelay){
-			temp.CopyPropertiesFromMaterial(p.currentMaterial);
+			fragmentMaterial.CopyPropertiesFromMaterial(p.currentMaterial);
 			
 			timer += Time.deltaTime;
 			yield return null;
@@ -275,7 +275,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 		timer = 0;
 		
 		while(timer < fadeDelta){
-			temp.CopyPropertiesFromMaterial(p.currentMaterial);
+			fragmentMaterial.CopyPropertiesFromMaterial(p.currentMaterial);
 			
 			timer += Time.deltaTime;
 			
@@ -283,7 +283,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 			// Transparency is set through whatever behavior Pathwalk holds, found by reflection,
 			// so that behavior must expose a public SetTransparency(Material, float).
 			p.bastoidBehavior.GetType().GetMethod("SetTransparency").Invoke(
-				p.bastoidBehavior, new object[]{temp, t});
+				p.bastoidBehavior, new object[]{fragmentMaterial, t});
 			if(fadeEmit){
 				((ParticleEmitter) smokeEmitterList[emitIndex]).maxEmission = smokeMaxEmission * t;
 				((ParticleEmitter) sparkEmitterList[emitIndex]).maxEmission = sparkMaxEmission * t;
@@ -308,7 +308,7 @@ public class ufoBastoidBehavior : MonoBehaviour{
 		}
 		
 		Object.Destroy(fragment.gameObject);
-		Object.Destroy(temp);
+		Object.Destroy(fragmentMaterial);
 		
 		threadRunning[i] = false;
 		
