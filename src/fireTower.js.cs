@@ -505,31 +505,30 @@ public class fireTowerScript : basicTowerScript
 
 	public override void SetTransparency(float t, float tFPS, bool theFPSTower)
 	{
-		float a = default(float);
+		float alpha = default(float);
 		if (theFPSTower)
 		{
-			a = tFPS;
+			alpha = tFPS;
 		}
 		else
 		{
-			a = t;
+			alpha = t;
 		}
-		int b = 0;
+		int i = 0;
 		// Alpha chosen for every tower material: tFPS for the tower being piloted, t for the rest.
-		Material[] obj = towerMaterials;
-		int num = obj.Length;
-		while (b < num)
+		int count = towerMaterials.Length;
+		while (i < count)
 		{
-			Color color = obj[b].color;
-			color.a = a;
-			obj[b].color = color;
-			b++;
+			Color color = towerMaterials[i].color;
+			color.a = alpha;
+			towerMaterials[i].color = color;
+			i++;
 		}
 		if ((bool)aimMaterial)
 		{
-			// The aim marker fades inversely to the tower: at a = 0 it shows at full maxAlpha, at
-			// a = 1 it is hidden.
-			aimColor.a = maxAlpha * RenteRa.EaseIn(1f - a);
+			// The aim marker fades inversely to the tower: at alpha = 0 it shows at full maxAlpha, at
+			// alpha = 1 it is hidden.
+			aimColor.a = maxAlpha * RenteRa.EaseIn(1f - alpha);
 			aimMaterial.SetColor("_TintColor", aimColor);
 		}
 	}
@@ -544,21 +543,20 @@ public class fireTowerScript : basicTowerScript
 		}
 		transparencyState = fadeOut;
 		int i = 0;
-		Material[] obj = towerMaterials;
-		int num = obj.Length;
-		while (i < num)
+		int count = towerMaterials.Length;
+		while (i < count)
 		{
-			string shaderName = obj[i].shader.name;
+			string shaderName = towerMaterials[i].shader.name;
 			if (fadeOut)
 			{
-				obj[i].shader = Shader.Find("Transparent/" + shaderName);
+				towerMaterials[i].shader = Shader.Find("Transparent/" + shaderName);
 			}
 			else
 			{
 				// Removes the first 12 characters of the shader name, the length of the
 				// "Transparent/" prefix added above; it relies on each name having gained that
 				// prefix on fade-out.
-				obj[i].shader = Shader.Find(shaderName.Substring(12));
+				towerMaterials[i].shader = Shader.Find(shaderName.Substring(12));
 			}
 			i++;
 		}
@@ -742,15 +740,13 @@ public class fireTowerScript : basicTowerScript
 			float minSqrDistance = 1000000f;
 			float sqrDistance = default(float);
 			int i = 0;
-			Pathwalk[] obj = targetsInRange;
-			int num = obj.Length;
-			while (i < num)
+			while (i < targetCount)
 			{
-				sqrDistance = (obj[i].thisTransform.position - gun.position).sqrMagnitude;
+				sqrDistance = (targetsInRange[i].thisTransform.position - gun.position).sqrMagnitude;
 				if (!(sqrDistance >= minSqrDistance))
 				{
 					minSqrDistance = sqrDistance;
-					lastEnemy = obj[i];
+					lastEnemy = targetsInRange[i];
 				}
 				i++;
 			}

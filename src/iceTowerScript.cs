@@ -119,13 +119,13 @@ public class iceTowerScript : basicTowerScript
         towerCollider.layer = 2;
         while (fpsControls && callIndex == manualControlIndex)
         {
-            if ((UnityEngine.Physics.Raycast(sceneControllerScript.CameraRay(), out hit, 100, (int)rayMask.value)))
+            if ((UnityEngine.Physics.Raycast(sceneControllerScript.CameraRay(), out hit, 100, rayMask.value)))
             {
                 // Any hit that is not a live enemy clears the lock, so manualTarget is either a
                 // live enemy or null.
-                if ((((bool)(hit.collider.CompareTag("enemy")))))
+                if (hit.collider.CompareTag("enemy"))
                 {
-                    manualTarget = ((Pathwalk)((Pathwalk)((UnityEngine.MonoBehaviour)(hit.collider.GetComponent(typeof(Pathwalk))))));
+                    manualTarget = (Pathwalk)((UnityEngine.MonoBehaviour)(hit.collider.GetComponent(typeof(Pathwalk))));
                     if ((manualTarget.objectAlive))
                     {
                         angleIndicatorScript.ai.LockOnTarget(manualTarget);
@@ -343,8 +343,8 @@ public class iceTowerScript : basicTowerScript
                 }
                 for (int j = 0; j < numThisEnemy; j++)
                 {
-                    UnityEngine.GameObject instMis = (UnityEngine.GameObject)((UnityEngine.GameObject)UnityEngine.Object.Instantiate(missile, instPosition, UnityEngine.Quaternion.identity));
-                    missileScript instControl = (missileScript)((missileScript)instMis.GetComponent(typeof(missileScript)));
+                    UnityEngine.GameObject instMissile = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(missile, instPosition, UnityEngine.Quaternion.identity);
+                    missileScript instControl = (missileScript)instMissile.GetComponent(typeof(missileScript));
                     instControl.Initialize(sortedEnemies[i], attackNumber);
                     // Yaw first, then pitch in the missile's rotated frame, then push it out along
                     // its new forward. Changing this order changes where it spawns.
@@ -387,8 +387,8 @@ public class iceTowerScript : basicTowerScript
         // automatic ring.
         for (int i = 0; i < numMissiles; i++)
         {
-            UnityEngine.GameObject instMissile = (UnityEngine.GameObject)((UnityEngine.GameObject)UnityEngine.Object.Instantiate(missile, instPosition, UnityEngine.Quaternion.identity));
-            missileScript instControl = (missileScript)((missileScript)instMissile.GetComponent(typeof(missileScript)));
+            UnityEngine.GameObject instMissile = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(missile, instPosition, UnityEngine.Quaternion.identity);
+            missileScript instControl = (missileScript)instMissile.GetComponent(typeof(missileScript));
             instControl.Initialize(manualTarget, attackNumber);
             instControl.thisTransform.Rotate(shotAngle * UnityEngine.Vector3.up);
             instControl.thisTransform.Rotate(initialAngle * UnityEngine.Vector3.right);
