@@ -120,9 +120,9 @@ public class angleIndicatorScript : MonoBehaviour
 		}
 		this.exitChargeTexture.enabled = accelLookScript.exit;
 		this.chargeTexture.enabled = !accelLookScript.exit;
-		float single = Mathf.Lerp(this.minY, this.maxY, accelLookScript.relAngle);
+		float indicatorY = Mathf.Lerp(this.minY, this.maxY, accelLookScript.relAngle);
 		Vector3 position = this.indTransform.position;
-		position.y = single;
+		position.y = indicatorY;
 		this.indTransform.position = position;
 	}
 
@@ -130,11 +130,11 @@ public class angleIndicatorScript : MonoBehaviour
 	{
 		// Bumping this ends any attack oscillation already running, so the bar holds steady while
 		// it fills.
-		this.oscillateAttackChargeIndex = checked(this.oscillateAttackChargeIndex + 1);
-		this.updateChargeIndex = checked(this.updateChargeIndex + 1);
+		this.oscillateAttackChargeIndex++;
+		this.updateChargeIndex++;
 		// Each call snapshots the counter; a newer call changes it and makes this loop exit on its
 		// next frame.
-		int updateChargeIndex0 = this.updateChargeIndex;
+		int callIndex = this.updateChargeIndex;
 		if (!(chargeTime >= float.Epsilon))
 		{
 			// A zero or negative time would give an empty interpolation range, so one second is
@@ -143,17 +143,17 @@ public class angleIndicatorScript : MonoBehaviour
 		}
 		// The ramp-out segment is capped at half the charge time, so for a 0.3 s charge it lasts
 		// 0.15 s, not 0.2 s.
-		float[] singleArray = RenteRa.PiecewiseParameters(0, 1f, Mathf.Min(this.chargeOutTime, 0.5f * chargeTime), 0, chargeTime, 1f);
-		float single = 0f;
-		while (!(single >= chargeTime) && updateChargeIndex0 == this.updateChargeIndex)
+		float[] chargeCurve = RenteRa.PiecewiseParameters(0, 1f, Mathf.Min(this.chargeOutTime, 0.5f * chargeTime), 0, chargeTime, 1f);
+		float timer = 0f;
+		while (!(timer >= chargeTime) && callIndex == this.updateChargeIndex)
 		{
-			single = single + Time.deltaTime;
-			angleIndicatorScript.chargeLevel = Mathf.Clamp01(RenteRa.InterpolatePiecewise(singleArray, single));
+			timer = timer + Time.deltaTime;
+			angleIndicatorScript.chargeLevel = Mathf.Clamp01(RenteRa.InterpolatePiecewise(chargeCurve, timer));
 			this.currentInterpolationStart = RenteRa.interpolationStart;
 			yield return null;
 		}
 		// Oscillation starts only when this charge ran to completion without being superseded.
-		if (updateChargeIndex0 == this.updateChargeIndex)
+		if (callIndex == this.updateChargeIndex)
 		{
 			this.StartCoroutine_Auto(this.OscillateAttackCharge(this.oscillateAttackChargeIndex));
 		}
@@ -162,32 +162,32 @@ public class angleIndicatorScript : MonoBehaviour
 	public virtual void StartOscillateCharge()
 	{
 		this.StartCoroutine_Auto(this.OscillateExitCharge());
-		this.oscillateAttackChargeIndex = checked(this.oscillateAttackChargeIndex + 1);
+		this.oscillateAttackChargeIndex++;
 		this.StartCoroutine_Auto(this.OscillateAttackCharge(this.oscillateAttackChargeIndex));
 	}
 
 	public virtual System.Collections.IEnumerator OscillateExitCharge()
 	{
-		this.oscillateExitChargeIndex = checked(this.oscillateExitChargeIndex + 1);
-		int oscillateExitChargeIndex0 = this.oscillateExitChargeIndex;
-		float single = 0f;
-		while (sceneControllerScript.fpsView && oscillateExitChargeIndex0 == this.oscillateExitChargeIndex)
+		this.oscillateExitChargeIndex++;
+		int callIndex = this.oscillateExitChargeIndex;
+		float timer = 0f;
+		while (sceneControllerScript.fpsView && callIndex == this.oscillateExitChargeIndex)
 		{
-			single = single + gameControllerScript.realTimeDelta;
+			timer = timer + gameControllerScript.realTimeDelta;
 			// Uses real time rather than Time.deltaTime, so the flashing keeps its pace when game
 			// time is scaled.
-			this.exitChargeOsc = 1f + this.flashingAmplitude * Mathf.Sin(this.flashingOmega * single);
+			this.exitChargeOsc = 1f + this.flashingAmplitude * Mathf.Sin(this.flashingOmega * timer);
 			yield return null;
 		}
 	}
 
 	public virtual System.Collections.IEnumerator OscillateAttackCharge(int callIndex)
 	{
-		float single = 0f;
+		float timer = 0f;
 		while (sceneControllerScript.fpsView && callIndex == this.oscillateAttackChargeIndex)
 		{
-			single = single + gameControllerScript.realTimeDelta;
-			this.attackChargeOsc = 1f + this.flashingAmplitude * Mathf.Sin(this.flashingOmega * single);
+			timer = timer + gameControllerScript.realTimeDelta;
+			this.attackChargeOsc = 1f + this.flashingAmplitude * Mathf.Sin(this.flashingOmega * timer);
 			yield return null;
 		}
 		// After the loop stops, the value drifts back to 1 from whichever side it ended on instead
@@ -214,12 +214,12 @@ public class angleIndicatorScript : MonoBehaviour
 
 	public virtual void SetTextureOpacity(float t)
 	{
-		Color color = this.frameTex.color;
-		color.@a = t * this.maxOpacity;
-		this.frameTex.color = color;
-		Color color1 = this.indTex.color;
-		color1.@a = t * this.maxOpacity;
-		this.indTex.color = color1;
+		Color frameColor = this.frameTex.color;
+		frameColor.@a = t * this.maxOpacity;
+		this.frameTex.color = frameColor;
+		Color indColor = this.indTex.color;
+		indColor.@a = t * this.maxOpacity;
+		this.indTex.color = indColor;
 		// The indicator shows only while view state and transition state agree, which hides it
 		// mid-transition.
 		this.indTex.enabled = sceneControllerScript.fpsView && sceneControllerScript.fpsTransitionComplete || !sceneControllerScript.fpsView && !sceneControllerScript.fpsTransitionComplete;
@@ -233,16 +233,16 @@ public class angleIndicatorScript : MonoBehaviour
 
 	public virtual void SetAttackChargeColor(Color col)
 	{
-		float single = col.@a * this.attackChargeOsc * this.maxOpacity;
+		float alpha = col.@a * this.attackChargeOsc * this.maxOpacity;
 		// This reads the shared flag at draw time, whereas the bar geometry below uses the copy
 		// saved during the last charge frame.
 		if (RenteRa.interpolationStart)
 		{
-			col.@a = angleIndicatorScript.chargeLevel * single;
+			col.@a = angleIndicatorScript.chargeLevel * alpha;
 		}
 		else
 		{
-			col.@a = single;
+			col.@a = alpha;
 		}
 		this.chargeTexture.color = col;
 		if (this.chargeTransform)
@@ -257,22 +257,21 @@ public class angleIndicatorScript : MonoBehaviour
 				this.chargeTransform.localPosition = localPosition;
 				return;
 			}
-			float single3 = this.maxChargeYScale * RenteRa.EasyEase(angleIndicatorScript.chargeLevel);
-			Vector3 vector3 = this.chargeTransform.localScale;
-			vector3.y = single3;
-			this.chargeTransform.localScale = vector3;
-			Vector3 localPosition1 = this.chargeTransform.localPosition;
+			float barYScale = this.maxChargeYScale * RenteRa.EasyEase(angleIndicatorScript.chargeLevel);
+			Vector3 barScale = this.chargeTransform.localScale;
+			barScale.y = barYScale;
+			this.chargeTransform.localScale = barScale;
+			Vector3 barPosition = this.chargeTransform.localPosition;
 			// Shifting by half the scale change keeps the bar's top edge fixed at maxChargePos +
 			// maxChargeYScale / 2 while it grows from below.
-			localPosition1.y = this.maxChargePos + 0.5f * (single3 - this.maxChargeYScale);
-			this.chargeTransform.localPosition = localPosition1;
+			barPosition.y = this.maxChargePos + 0.5f * (barYScale - this.maxChargeYScale);
+			this.chargeTransform.localPosition = barPosition;
 		}
 	}
 
 	public virtual void SetExitChargeColor(Color col)
 	{
-		float single = col.@a * this.exitChargeOsc * this.maxOpacity;
-		col.@a = single;
+		col.@a = col.@a * this.exitChargeOsc * this.maxOpacity;
 		this.exitChargeTexture.color = col;
 	}
 
@@ -311,13 +310,13 @@ public class angleIndicatorScript : MonoBehaviour
 
 	public virtual System.Collections.IEnumerator FadeLock(object state)
 	{
-		this.fadeLockIndex = checked(this.fadeLockIndex + 1);
-		int fadeLockIndex0 = this.fadeLockIndex;
+		this.fadeLockIndex++;
+		int callIndex = this.fadeLockIndex;
 		this.lockedOn = Boo.Lang.Runtime.RuntimeServices.UnboxBoolean(state);
 		if (this.lockedOn)
 		{
 			this.EnableLockOn(true);
-			while (!(this.lockOpacity >= 1f) && fadeLockIndex0 == this.fadeLockIndex)
+			while (!(this.lockOpacity >= 1f) && callIndex == this.fadeLockIndex)
 			{
 				this.lockOpacity = this.lockOpacity + this.lockFadeInRate * gameControllerScript.realTimeDelta;
 				yield return null;
@@ -325,14 +324,14 @@ public class angleIndicatorScript : MonoBehaviour
 		}
 		else
 		{
-			while (!(this.lockOpacity <= 0f) && fadeLockIndex0 == this.fadeLockIndex)
+			while (!(this.lockOpacity <= 0f) && callIndex == this.fadeLockIndex)
 			{
 				this.lockOpacity = this.lockOpacity - this.lockFadeOutRate * gameControllerScript.realTimeDelta;
 				yield return null;
 			}
 			// Only the latest fade clears the target and hides the crosshair; a newer fade-in may
 			// have taken over.
-			if (fadeLockIndex0 == this.fadeLockIndex)
+			if (callIndex == this.fadeLockIndex)
 			{
 				this.targetWalk = null;
 				this.EnableLockOn(false);
@@ -342,9 +341,9 @@ public class angleIndicatorScript : MonoBehaviour
 
 	public virtual System.Collections.IEnumerator TrackTarget()
 	{
-		this.trackTargetIndex = checked(this.trackTargetIndex + 1);
-		int trackTargetIndex0 = this.trackTargetIndex;
-		while (this.targetWalk && trackTargetIndex0 == this.trackTargetIndex)
+		this.trackTargetIndex++;
+		int callIndex = this.trackTargetIndex;
+		while (this.targetWalk && callIndex == this.trackTargetIndex)
 		{
 			if (!this.targetWalk.objectAlive)
 			{

@@ -31,28 +31,28 @@ public class ghostScript : MonoBehaviour
 
 	public virtual void Start()
 	{
-		int num;
+		int i;
 		Material[] materials;
-		int num2;
+		int count;
 		Renderer renderer = null;
 		routineIndex = 0;
 		ZeroFade();
 		instanceColor = ghostColor;
 		instanceColor.a = 0;
-		UnityScript.Lang.Array array2 = new UnityScript.Lang.Array();
+		UnityScript.Lang.Array materialList = new UnityScript.Lang.Array();
 		foreach (var item in ghostRenderers)
 		{
 			renderer = ((Renderer)RuntimeServices.Coerce(item, typeof(Renderer)));
-			num = 0;
+			i = 0;
 			materials = renderer.materials;
-			num2 = materials.Length;
-			while (num < num2)
+			count = materials.Length;
+			while (i < count)
 			{
-				array2.Add(materials[num]);
-				num = checked(num + 1);
+				materialList.Add(materials[i]);
+				i++;
 			}
 		}
-		towerMaterials = (Material[])array2.ToBuiltin(typeof(Material));
+		towerMaterials = (Material[])materialList.ToBuiltin(typeof(Material));
 		// Copies the first range material so tinting it leaves the shared asset alone;
 		// rangeRenderers must not be empty.
 		rangeMaterial = (Material)Instantiate(rangeRenderers[0].sharedMaterial);
@@ -85,16 +85,16 @@ public class ghostScript : MonoBehaviour
 
 	public virtual IEnumerator ShowHideRoutine(bool state)
 	{
-		int _callIndex;
-		_callIndex = default(int);
+		int callIndex;
+		callIndex = default(int);
 		routineIndex++;
-		_callIndex = routineIndex;
+		callIndex = routineIndex;
 		if (state)
 		{
 			ShowRenderers(state: true);
 			// Each call bumps routineIndex, so any older running routine sees the mismatch and
 			// stops at its next step.
-			while (fadeT < 1f && _callIndex == routineIndex)
+			while (fadeT < 1f && callIndex == routineIndex)
 			{
 				// Uses real time delta, so the fade runs at the same speed even when game time is
 				// scaled or paused. At rate 4, a full fade takes about a quarter second.
@@ -104,7 +104,7 @@ public class ghostScript : MonoBehaviour
 			}
 
 			float timer = 0;
-			while (_callIndex == routineIndex)
+			while (callIndex == routineIndex)
 			{
 				timer += ghostPulsateRate * gameControllerScript.realTimeDelta;
 				// Pulses fadeT between 1 and 1 - 2*oscAmp, so with 0.08 it ranges 0.84 to 1 and
@@ -116,7 +116,7 @@ public class ghostScript : MonoBehaviour
 		}
 		else
 		{
-			while (fadeT > 0 && _callIndex == routineIndex)
+			while (fadeT > 0 && callIndex == routineIndex)
 			{
 				fadeT -= ghostFadeRate * gameControllerScript.realTimeDelta;
 				GraphicsColor();
@@ -125,7 +125,7 @@ public class ghostScript : MonoBehaviour
 
 			// Only the latest call hides the renderers, so a show started during the fade-out is
 			// not cut off.
-			if (_callIndex == routineIndex)
+			if (callIndex == routineIndex)
 			{
 				fadeT = 0;
 				ShowRenderers(state: false);
@@ -141,10 +141,9 @@ public class ghostScript : MonoBehaviour
 	public virtual void GraphicsColor()
 	{
 		instanceColor.a = Mathf.Lerp(0, ghostMaxAlpha, fadeT);
-		Material[] array = towerMaterials;
-		foreach (var item in array)
+		foreach (var material in towerMaterials)
 		{
-			item.SetColor(colorType, instanceColor);
+			material.SetColor(colorType, instanceColor);
 		}
 
 		Color color = Color.Lerp(Color.black, rangeColor, fadeT);
