@@ -158,11 +158,11 @@ public class Fireball : MonoBehaviour
 								Pathwalk walk = (Pathwalk)coll.GetComponent(typeof(Pathwalk));
 								if( walk.objectAlive )
 								{
-									int dam = EffectiveDamage( walk );
-									walk.Explosion( dam, fragmentForce, h.point, explosionRadius, explosionDepth );
-									GameObject go = (GameObject)Instantiate(fireCritObject,walk.thisTransform.position,Quaternion.identity);
-									fireCriticalScript fcs = (fireCriticalScript)go.GetComponent(typeof(fireCriticalScript));
-									fcs.Initialize( walk, dam );
+									int damage = EffectiveDamage( walk );
+									walk.Explosion( damage, fragmentForce, h.point, explosionRadius, explosionDepth );
+									GameObject instObj = (GameObject)Instantiate(fireCritObject,walk.thisTransform.position,Quaternion.identity);
+									fireCriticalScript instCritFire = (fireCriticalScript)instObj.GetComponent(typeof(fireCriticalScript));
+									instCritFire.Initialize( walk, damage );
 								}
 							}
 							else if( RuntimeServices.ToBool( coll.rigidbody ) && (!coll.rigidbody.isKinematic ) )
@@ -186,8 +186,8 @@ public class Fireball : MonoBehaviour
 	{
 		// The matrix has numTowers entries per damageNumber, so with 4 towers, damageNumber 2 and
 		// attack 1 the index is 9.
-		int damIndex = sceneControllerScript.numTowers * walk.damageNumber + theAttackNumber;
+		int damageIndex = sceneControllerScript.numTowers * walk.damageNumber + theAttackNumber;
 		// Every hit deals at least 1 damage, even when rounding gives 0.
-		return Mathf.Max( 1, Mathf.RoundToInt( theInterval * Damage.damageMatrix[damIndex] ) );	
+		return Mathf.Max( 1, Mathf.RoundToInt( theInterval * Damage.damageMatrix[damageIndex] ) );	
 	}
 }

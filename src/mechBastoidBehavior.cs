@@ -21,14 +21,14 @@ public class mechBastoidBehavior : MonoBehaviour{
 		smokeMaxEmission = emitter.maxEmission;
 		emitter = (ParticleEmitter)sparkObject.GetComponent(typeof(ParticleEmitter));
 		sparkMaxEmission = emitter.maxEmission;
-		Array tempArray = (Array)p.instGraphicsObj.GetComponentsInChildren(typeof(Rigidbody));
-		instFragments = (Rigidbody[])tempArray.ToBuiltin(typeof(Rigidbody));
+		Array fragmentArray = (Array)p.instGraphicsObj.GetComponentsInChildren(typeof(Rigidbody));
+		instFragments = (Rigidbody[])fragmentArray.ToBuiltin(typeof(Rigidbody));
 		smokeEmitterList = new Array();
 		sparkEmitterList = new Array();
 		Array instTrailList = new Array();
-		Array instMatList = new Array();
+		Array instRendererList = new Array();
 		Transform spawnTransform;
-		GameObject smokeObj;
+		GameObject emitterObj;
 		// fragment instantiation
 		bool firstTrail = true;
 		foreach(Rigidbody instObject in instFragments){
@@ -48,9 +48,9 @@ public class mechBastoidBehavior : MonoBehaviour{
 				}
 				
 			// renderer setting
-			Renderer instMat;
-			instMat = (Renderer)instObject.GetComponentInChildren(typeof(Renderer));
-			instMatList.Add(instMat);
+			Renderer instRenderer;
+			instRenderer = (Renderer)instObject.GetComponentInChildren(typeof(Renderer));
+			instRendererList.Add(instRenderer);
 
 			// emitter setting
 			spawnTransform = instObject.transform;
@@ -58,14 +58,14 @@ public class mechBastoidBehavior : MonoBehaviour{
 			// emitterProbability, for example 0.25 gives about one in four.
 			if(emitterProbability > Random.value){
 				// smoke emitter
-				smokeObj = (GameObject)Instantiate(smokeObject,spawnTransform.position,spawnTransform.rotation);
-				smokeObj.transform.parent = spawnTransform;
-				emitter = (ParticleEmitter)smokeObj.GetComponent(typeof(ParticleEmitter));
+				emitterObj = (GameObject)Instantiate(smokeObject,spawnTransform.position,spawnTransform.rotation);
+				emitterObj.transform.parent = spawnTransform;
+				emitter = (ParticleEmitter)emitterObj.GetComponent(typeof(ParticleEmitter));
 				smokeEmitterList.Add(emitter);
 				// spark emitter
-				smokeObj = (GameObject)Instantiate(sparkObject,spawnTransform.position,spawnTransform.rotation);
-				smokeObj.transform.parent = spawnTransform;
-				emitter = (ParticleEmitter)smokeObj.GetComponent(typeof(ParticleEmitter));
+				emitterObj = (GameObject)Instantiate(sparkObject,spawnTransform.position,spawnTransform.rotation);
+				emitterObj.transform.parent = spawnTransform;
+				emitter = (ParticleEmitter)emitterObj.GetComponent(typeof(ParticleEmitter));
 				sparkEmitterList.Add(emitter);
 				}
 
@@ -73,7 +73,7 @@ public class mechBastoidBehavior : MonoBehaviour{
 			instObject.gameObject.SetActiveRecursively(false);
 			}
 		trailRenderers = (TrailRenderer[])instTrailList.ToBuiltin(typeof(TrailRenderer));
-		fragmentRenderers = (Renderer[])instMatList.ToBuiltin(typeof(Renderer));
+		fragmentRenderers = (Renderer[])instRendererList.ToBuiltin(typeof(Renderer));
 
 		// set the initial health of the container
 		DamageEffects(1);
@@ -99,8 +99,8 @@ public class mechBastoidBehavior : MonoBehaviour{
 			emit.gameObject.active = state;
 			}
 // comment this out if you don't want the trail renderers to be activated
-		foreach(TrailRenderer child in trailRenderers){
-			child.gameObject.active=state;
+		foreach(TrailRenderer trail in trailRenderers){
+			trail.gameObject.active=state;
 			}
 		p.StartCoroutine(p.FadeInLight(p.childLight.intensity));
 	}
@@ -288,9 +288,8 @@ public class mechBastoidBehavior : MonoBehaviour{
 		mat.SetFloat("_Shininess",flashShine);
 	}
 	public virtual void SetTransparency(Material mat,float t){
-		float newAlpha = t;
 		Color col = mat.color;
-		col.a = newAlpha;
+		col.a = t;
 		mat.color = col;
 	}
 	public virtual void Main(){}
