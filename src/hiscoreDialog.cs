@@ -127,8 +127,8 @@ using Boo.Lang.Runtime;
 		// GUIStyles are shared assets and a previous collapse left them shifted, so restore the
 		// expanded layout before drawing.
 		scoreGuiStyle.padding.top = scoreTopPad;
-		Vector2 temp = pageGuiStyle.contentOffset;
-		pageGuiStyle.contentOffset = temp = new Vector2(temp.x, pageVertOffset);
+		Vector2 pageOffset = pageGuiStyle.contentOffset;
+		pageGuiStyle.contentOffset = pageOffset = new Vector2(pageOffset.x, pageVertOffset);
 		
 		// Negative when the collapsed height is smaller; e.g. 314 - 400 = -86, the distance the
 		// lower controls move up when the submit area hides.
@@ -159,24 +159,24 @@ using Boo.Lang.Runtime;
 		scoreNameText = "Name" + "\n" + "\n";
 		scoreWaveText = "Wave" + "\n" + "\n";
 		
-		var spotterString = "-";
-		var tieScoreCounter = 0;
+		var rankString = "-";
+		var entryCount = 0;
 		var previousScore = string.Empty;
        
 		for( int i = 0; i < numLines; i++ ) {
 			// convert incoming score strings into manageable format
 			var scoreArray = lines[i+1].Split("\t"[0]);
 			if(scoreArray.Length == 2){
-				tieScoreCounter++;
+				entryCount++;
 				// Ranks are only computed on page 1; other pages show "-" because the rank of the
 				// first entry on a later page is not known. Tied waves share a rank, e.g. waves
 				// 9,9,7 give ranks 1,1,3.
 				if(pageNum == 1 && scoreArray[1] != previousScore){
 					previousScore = scoreArray[1];
-					spotterString = tieScoreCounter.ToString();
+					rankString = entryCount.ToString();
 				}
 				
-				scoreRankText += "    " + spotterString + "\n";
+				scoreRankText += "    " + rankString + "\n";
 				scoreNameText += scoreArray[0] + "\n";
 				scoreWaveText += "    " + scoreArray[1] + "\n";
 			}
@@ -191,32 +191,32 @@ using Boo.Lang.Runtime;
 		GUI.skin = theSkin;
 		GUI.BeginGroup(new Rect(-0.5f * curBkgSize.x, -0.5f * curBkgSize.y + curBkgPos, curBkgSize.x, curBkgSize.y));
 			GUI.backgroundColor = Color.white;
-			Rect temp1 = new Rect(0, 0, curBkgSize.x, curBkgSize.y);
+			Rect bkgRect = new Rect(0, 0, curBkgSize.x, curBkgSize.y);
 		
-			GUI.Label(temp1, messageTitle, bkgGuiStyle);
-			GUI.Label(temp1, mazeNameText, mazeNameGUIStyle);
+			GUI.Label(bkgRect, messageTitle, bkgGuiStyle);
+			GUI.Label(bkgRect, mazeNameText, mazeNameGUIStyle);
 
 			if(showSubmitWave){
-				GUI.Label(temp1, messageText, textGuiStyle);
-				GUI.Label(temp1, warningText, warningGuiStyle);
+				GUI.Label(bkgRect, messageText, textGuiStyle);
+				GUI.Label(bkgRect, warningText, warningGuiStyle);
 				
 				GUI.Label(lineRect1, string.Empty, line1GuiStyle);
 				
 				GUI.enabled = enableSubmit;
-				GUI.Label(temp1, "Wave " + waveStr, waveGUIStyle);
+				GUI.Label(bkgRect, "Wave " + waveStr, waveGUIStyle);
 			}
 			
 			GUI.enabled = true;
-			GUI.Label(temp1, logoTexture, logoGuiStyle);
+			GUI.Label(bkgRect, logoTexture, logoGuiStyle);
 			
 			GUI.Label(curLine2, string.Empty, line2GuiStyle);
 		
-			GUI.Label(temp1, scoreRankText, scoreGuiStyle);
-			GUI.Label(temp1, pageNumText, pageGuiStyle);
-			temp1.x += nameHSpacing;
-			GUI.Label(temp1, scoreNameText, scoreGuiStyle);
-			temp1.x += waveHSpacing;
-			GUI.Label(temp1, scoreWaveText, scoreGuiStyle);
+			GUI.Label(bkgRect, scoreRankText, scoreGuiStyle);
+			GUI.Label(bkgRect, pageNumText, pageGuiStyle);
+			bkgRect.x += nameHSpacing;
+			GUI.Label(bkgRect, scoreNameText, scoreGuiStyle);
+			bkgRect.x += waveHSpacing;
+			GUI.Label(bkgRect, scoreWaveText, scoreGuiStyle);
 		
 			if(showSubmitWave){
 				GUI.enabled = enableSubmit;
@@ -406,19 +406,19 @@ using Boo.Lang.Runtime;
 		curBkgSize.y = Mathf.Lerp(bkgSize.y, bkgCollapse.y, t);
 		curBkgPos = Mathf.Lerp(bkgSizePos, bkgCollapsePos, t);
 		
-		var modifer = Mathf.Lerp(0, collapseDistance, t);
+		var collapseOffset = Mathf.Lerp(0, collapseDistance, t);
       
 		//reposition buttons
-		curOkButton.y = okButton.y + modifer;
-		curPrevButton.y = leftButton.y + modifer;
-		curNextButton.y = rightButton.y + modifer;
-		curLine2.y = lineRect2.y + modifer;
+		curOkButton.y = okButton.y + collapseOffset;
+		curPrevButton.y = leftButton.y + collapseOffset;
+		curNextButton.y = rightButton.y + collapseOffset;
+		curLine2.y = lineRect2.y + collapseOffset;
 		
 		// Padding is an int, so the offset is truncated here; the shared style is mutated, which
 		// is why OnEnable resets it.
-		scoreGuiStyle.padding.top = (int)(scoreTopPad + modifer);
-		Vector2 temp = pageGuiStyle.contentOffset;
-		pageGuiStyle.contentOffset = temp = new Vector2(temp.x, pageVertOffset + modifer);
+		scoreGuiStyle.padding.top = (int)(scoreTopPad + collapseOffset);
+		Vector2 pageOffset = pageGuiStyle.contentOffset;
+		pageGuiStyle.contentOffset = pageOffset = new Vector2(pageOffset.x, pageVertOffset + collapseOffset);
 	}
 	
 	public virtual System.Collections.IEnumerator LoadHighWaves ( bool updateStats  ){
@@ -427,7 +427,7 @@ using Boo.Lang.Runtime;
 		prevButtonActive = false;
 		nextButtonActive = false;
 		
-		var incompleteScore = -1;
+		var totalEntries = -1;
 		var numPages = 0;
 		var numEntries = 0;
 		var wipePageNumText = true;
@@ -444,23 +444,23 @@ using Boo.Lang.Runtime;
 				var lines = serverController.responseData.Split("\n"[0]);
 				// A negative count means the response did not start with a number and is treated
 				// as a server error.
-				incompleteScore = stringHelper.TryParseInt(lines[0]);
+				totalEntries = stringHelper.TryParseInt(lines[0]);
 				
-				if(incompleteScore > -1){
-					if(incompleteScore == 0){
+				if(totalEntries > -1){
+					if(totalEntries == 0){
 						ReportProblemWaves("No entries found for this maze", "Server response: " + serverController.responseData);
 						pageNum = 1;
 						numPages = 1;
 					}else{
 						// Pages round up: 23 entries with 10 per page gives 3 pages, the last
 						// holding 23 - 10*2 = 3 entries.
-						numPages = Mathf.CeilToInt(incompleteScore * (1f/maxPerPage));
+						numPages = Mathf.CeilToInt(totalEntries * (1f/maxPerPage));
 					
 						pageNumText = pageNum.ToString() + " of " + numPages;
 						wipePageNumText = false;
 					
-						if(pageNum < numPages) numEntries = incompleteScore;
-						else numEntries = incompleteScore - (maxPerPage * (numPages - 1));
+						if(pageNum < numPages) numEntries = totalEntries;
+						else numEntries = totalEntries - (maxPerPage * (numPages - 1));
 					
 						numEntries = Mathf.Min(numEntries, maxPerPage);
 						// Never read past the lines actually received, even if the count says more
@@ -473,7 +473,7 @@ using Boo.Lang.Runtime;
 							var firstPlaceNameAndScore = lines[1].Split("\t"[0]);
 							
 							if(firstPlaceNameAndScore.Length == 2){
-								serverController.sc.UpdateStats(incompleteScore, firstPlaceNameAndScore[0], firstPlaceNameAndScore[1], mapString, menuControllerScript.difficultyMode);
+								serverController.sc.UpdateStats(totalEntries, firstPlaceNameAndScore[0], firstPlaceNameAndScore[1], mapString, menuControllerScript.difficultyMode);
 							}
 						}
 					}
@@ -503,11 +503,11 @@ using Boo.Lang.Runtime;
 		if(Application.isEditor) Debug.Log(logText);
 	}
 	
-	public virtual void StatusMessage ( string str  ){
+	public virtual void StatusMessage ( string message  ){
 		// Rebuilds only the headers, then appends the message in the rank column; lines is not
 		// read when the count is zero.
 		FormatLeaderboard(null, 0);
-		scoreRankText += str;
+		scoreRankText += message;
 	}
 
 	public virtual void Main (){}

@@ -48,9 +48,9 @@ public class menuSliderScript : MonoBehaviour
 		// Lerp clamps, so a stored value outside the range pins the slider to an end.
 		float xPos = Mathf.Lerp(centerPos - slideRange, centerPos + slideRange, normalValue);
 		
-		Vector3 temp = thisTransform.position;
-		temp.x = xPos;
-		thisTransform.position = temp;
+		Vector3 position = thisTransform.position;
+		position.x = xPos;
+		thisTransform.position = position;
 		
 		ButtonActive(true);
 	}
@@ -95,9 +95,9 @@ public class menuSliderScript : MonoBehaviour
 			// range 0.1 on a full-width rect gives 0.75 to 0.95.
 			float xClamp = Mathf.Clamp(xPos, centerPos - slideRange, centerPos + slideRange);
 			
-			Vector3 temp = thisTransform.position;
-			temp.x = xClamp;
-			thisTransform.position = temp;
+			Vector3 position = thisTransform.position;
+			position.x = xClamp;
+			thisTransform.position = position;
 			
 			//compute normalized value
 			float xValue = Mathf.InverseLerp(centerPos - slideRange, centerPos + slideRange, thisTransform.position.x);
@@ -122,8 +122,8 @@ public class menuSliderScript : MonoBehaviour
 	{
 		//compute values using current screen size information
 		slideRange = relRange * gameControllerScript.newRect.width;
-		float temp = relOriginalCenter * gameControllerScript.newRect.width;
-		centerPos = gameControllerScript.newRect.x + temp;
+		float centerOffset = relOriginalCenter * gameControllerScript.newRect.width;
+		centerPos = gameControllerScript.newRect.x + centerOffset;
 	}
 	
 	public virtual void HighlightButton()
