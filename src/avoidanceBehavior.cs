@@ -26,7 +26,7 @@ public class avoidanceBehavior : MonoBehaviour
 	
 		// EffectiveRadius is chosen by the collider's runtime type, so this object's collider must
 		// be a sphere, capsule or box collider.
-		thisRadius=((float)UnityScript.Lang.UnityRuntimeServices.Invoke(typeof(avoidanceBehavior), "EffectiveRadius", (object[]) new object[]{thisCol}, typeof(MonoBehaviour)));
+		thisRadius=((float)UnityScript.Lang.UnityRuntimeServices.Invoke(typeof(avoidanceBehavior), "EffectiveRadius", new object[]{thisCol}, typeof(MonoBehaviour)));
 	}
 
 	static public float EffectiveRadius(SphereCollider col)
@@ -114,10 +114,10 @@ public class avoidanceBehavior : MonoBehaviour
 				// skipped.
 				if (!Mathf.Approximately(mag,0))
 				{
-					float tempRad=mag-((float)Boo.Lang.Runtime.RuntimeServices.Invoke(typeof(avoidanceBehavior), "EffectiveRadius", new object[]{other}));
-					// tempRad is the gap to the other's edge; it can be negative on overlap, and
+					float edgeGap=mag-((float)Boo.Lang.Runtime.RuntimeServices.Invoke(typeof(avoidanceBehavior), "EffectiveRadius", new object[]{other}));
+					// edgeGap is the gap to the other's edge; it can be negative on overlap, and
 					// the clamp then caps the weight at maxEnemyWeight.
-					weight=maxEnemyWeight*Mathf.Clamp01(1-tempRad*Mathf.Abs(tempRad)/(thisRadius*thisRadius));
+					weight=maxEnemyWeight*Mathf.Clamp01(1-edgeGap*Mathf.Abs(edgeGap)/(thisRadius*thisRadius));
 					p.currentDir=p.currentDir+weight*dirVec/mag;
 					p.weightSum+=weight;
 				}

@@ -94,7 +94,7 @@ public class circleBastoidBehavior : MonoBehaviour
 		{	
 			StartCoroutine_Auto(ShrinkTransform(trans, trans.localScale, timer, i));
 			timer+=timeInterval;
-			i=checked(i+1);
+			i++;
 		}
 		StartCoroutine_Auto(ShrinkLightRange(p.childLight.range));
 		Vector3 lastMoveVel=p.WorldVelocity();

@@ -67,10 +67,10 @@ public class missileScript : MonoBehaviour
         trailTime = 1f;
     }
 
-    public virtual void Initialize(Pathwalk newTarget, int num)
+    public virtual void Initialize(Pathwalk newTarget, int newAttackNumber)
     {
         theTarget = newTarget;
-        attackNumber = num;
+        attackNumber = newAttackNumber;
         thisTransform = transform;
     }
 
@@ -80,11 +80,11 @@ public class missileScript : MonoBehaviour
         thisLight = light;
         originalIntensity = thisLight.intensity;
         thisLight.intensity = 0f;
-        GameObject obj = (GameObject)Object.Instantiate(missileGraphics, Vector3.zero, Quaternion.identity);
-        Transform objTransform = obj.transform;
-        objTransform.parent = thisTransform;
-        objTransform.localPosition = Vector3.zero;
-        objTransform.localRotation = Quaternion.identity;
+        GameObject graphics = (GameObject)Object.Instantiate(missileGraphics, Vector3.zero, Quaternion.identity);
+        Transform graphicsTransform = graphics.transform;
+        graphicsTransform.parent = thisTransform;
+        graphicsTransform.localPosition = Vector3.zero;
+        graphicsTransform.localRotation = Quaternion.identity;
         StartCoroutine_Auto(Launch());
         StartCoroutine_Auto(SeekTarget());
     }
@@ -97,9 +97,9 @@ public class missileScript : MonoBehaviour
         {
             Object.Instantiate(coldSparks, thisTransform.position, thisTransform.rotation);
             theTarget.StartCoroutine_Auto(theTarget.Freeze(freezeFrac, freezeTime, defrostTime, 0, theTarget.freezeInfo.freezeT));
-            int num = checked(sceneControllerScript.numTowers * theTarget.damageNumber + attackNumber);
+            int damageIndex = sceneControllerScript.numTowers * theTarget.damageNumber + attackNumber;
             // The radius is passed as 0, unlike in fpsMissileScript.
-            theTarget.ApplyDamage(Damage.damageMatrix[num], explosionForce, thisTransform.position, 0, explosionDepth);
+            theTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, thisTransform.position, 0, explosionDepth);
             theTarget = null;
             if ((bool)thisAudio)
                 thisAudio.Play();
@@ -158,7 +158,7 @@ public class missileScript : MonoBehaviour
     public virtual void RotateWithPrediction(float rotationSpeed)
     {
         Vector3 refVec = default(Vector3);
-        Vector3 posError = default(Vector3);
+        Vector3 targetVelocity = default(Vector3);
         float discriminant = default(float);
         float denom = default(float);
         float linearCoeff = default(float);
@@ -173,13 +173,13 @@ public class missileScript : MonoBehaviour
             // This sets up a quadratic in the intercept time from refVec, the target's velocity
             // and the missile's speed. denom is negative here because the target is slower.
             denom = 1f / (theTarget.currentSpeed * theTarget.currentSpeed - finalVelocity * finalVelocity);
-            posError = theTarget.WorldVelocity();
-            linearCoeff = 2f * denom * Vector3.Dot(refVec, posError);
+            targetVelocity = theTarget.WorldVelocity();
+            linearCoeff = 2f * denom * Vector3.Dot(refVec, targetVelocity);
             constCoeff = denom * refVec.sqrMagnitude;
             discriminant = linearCoeff * linearCoeff - 4 * constCoeff;
             // Without a positive discriminant no lead is added and the plain direction is used.
             if (!(discriminant <= 0))
-                targetedDirection += 0.5f * (Mathf.Sqrt(discriminant) - linearCoeff) * posError;
+                targetedDirection += 0.5f * (Mathf.Sqrt(discriminant) - linearCoeff) * targetVelocity;
         }
         // Skips the turn for a near-zero aim vector, where LookRotation would be undefined.
         if (!(targetedDirection.sqrMagnitude >= 0.001f))

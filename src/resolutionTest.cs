@@ -41,10 +41,9 @@ public class resolutionTest : MonoBehaviour
     {
         Debug.Log(message);
         Resolution res;
-        Resolution[] tmp1 = curResolutions;
-        for (int i1 = 0; (i1 < tmp1.Length); ++i1)
+        for (int i = 0; (i < curResolutions.Length); ++i)
         {
-            res = tmp1[i1];
+            res = curResolutions[i];
             Debug.Log((((((("width = " + res.width) + ", height = ") + res.height) + ", rate = ") + res.refreshRate)));
         }
     }

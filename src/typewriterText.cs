@@ -39,8 +39,8 @@ public class typewriterText : MonoBehaviour
 		tt = this;
 		updateStatus = false;
 		displayInfoIndex = new int[5];
-		for (int FieldInIndex = 0; FieldInIndex < 5; FieldInIndex++)
-			displayInfoIndex[FieldInIndex] = 0;
+		for (int i = 0; i < 5; i++)
+			displayInfoIndex[i] = 0;
 		// Half the title width spread over maxNameLength characters.
 		charWidth = 0.5f / maxNameLength;
 	}
@@ -108,10 +108,10 @@ public class typewriterText : MonoBehaviour
 	{
 		// The outgoing title takes the incoming title's current width before the new width is set,
 		// so the old text fades out at the size it was shown with.
-		Vector3 title = nameTransformIn.localScale;
-		Vector3 temp = nameTransformOut.localScale;
-		temp.x = title.x;
-		nameTransformOut.localScale = temp;
+		Vector3 inScale = nameTransformIn.localScale;
+		Vector3 outScale = nameTransformOut.localScale;
+		outScale.x = inScale.x;
+		nameTransformOut.localScale = outScale;
 		// Titles up to maxNameLength characters keep full width; each extra character shrinks x by
 		// charWidth, e.g. 20 characters give 1 - 5*(0.5/15) ≈ 0.833.
 		float newLength = 1.0f - (Mathf.Max(0, numChar - maxNameLength) * charWidth);
