@@ -252,11 +252,11 @@ public class sceneControllerScript : MonoBehaviour
         originalMarkLiteAlpha = groundMarkLiteColor.a;
         groundMarkLiteRenderer.enabled = false;
         fadeLiteMarkState = false;
-        GameObject ghtimp = new GameObject("ground mark helper");
-        groundMarkHelperTransform = ghtimp.transform;
+        GameObject helperObject = new GameObject("ground mark helper");
+        groundMarkHelperTransform = helperObject.transform;
         groundMarkHelperTransform.parent = gmLiteTransform.parent;
-        ghtimp = new GameObject("ground mark position");
-        groundPosTransform = ghtimp.transform;
+        helperObject = new GameObject("ground mark position");
+        groundPosTransform = helperObject.transform;
         groundPosTransform.parent = gmLiteTransform.parent;
         mainCamera = Camera.main;
         mainCameraTransform = mainCamera.transform;
@@ -308,8 +308,8 @@ public class sceneControllerScript : MonoBehaviour
         // The pitch is stored negated because SetRotation rotates about -right.
         pivotYAngle = -1 * cameraPivotY.localEulerAngles.x;
         rotationY = pivotYAngle;
-        GameObject cpimp = new GameObject("cam ghost object");
-        ghostPivot = cpimp.transform;
+        GameObject ghostObject = new GameObject("cam ghost object");
+        ghostPivot = ghostObject.transform;
         ghostPivot.position = cameraPivotY.position;
         ghostPivot.rotation = cameraPivotY.rotation;
         foreach (GameObject ob in fpsHUDObjects)
@@ -503,27 +503,27 @@ public class sceneControllerScript : MonoBehaviour
         {
             if (!gameControllerScript.IsTrackPlaying(gameControllerScript.muteTrack))
                 menuController.SelectTrack(gameControllerScript.muteTrack);
-            float theTime = 0;
-            float theMax = 0;
+            float longestFadeTime = 0;
+            float count = 0;
             Pathwalk[] pws = (Pathwalk[])GameObject.FindObjectsOfType(typeof(Pathwalk));
             i = pws.Length-1;
             while(i>-1)
             {
                 if (pws[i] && pws[i].objectAlive)
                 {
-                    if (pws[i].fadeTime > theTime)
-                        theTime = pws[i].fadeTime;
+                    if (pws[i].fadeTime > longestFadeTime)
+                        longestFadeTime = pws[i].fadeTime;
                     pws[i].UpdateAmounts(0,0);
                     pws[i].afterEvent = false;
                     pws[i].ApplyDamage(0,0,pws[i].thisTransform.position,0,0);
-                    theMax++;
+                    count++;
                     // Enemies are cleared one by one with shrinking gaps,
                     // transitionTime/sqrt(count), so large waves finish quickly.
-                    yield return new WaitForSeconds(transitionTime/Mathf.Sqrt(theMax));
+                    yield return new WaitForSeconds(transitionTime/Mathf.Sqrt(count));
                 }
                 i--;
             }
-            yield return new WaitForSeconds(theTime);
+            yield return new WaitForSeconds(longestFadeTime);
             yield return StartCoroutine(ResetPivot(false));
             if (gameControllerScript.mouseDoubleTime)
                 menuController.ToggleTimeScale();
@@ -549,16 +549,16 @@ public class sceneControllerScript : MonoBehaviour
                     yield return menuController.StartCoroutine(menuController.GameCompleteScreen());
                 }
             }
-            theMax = 0;
+            count = 0;
             i = MazeGenerator.gridSize-1;
             while(i>-1)
             {
                 if (gridOccupied[i])
                 {
-                    theMax++;
+                    count++;
                     // Towers are sold with delays of transitionTime/count, so the total time grows
                     // only logarithmically with the number of towers.
-                    yield return new WaitForSeconds(transitionTime/theMax);
+                    yield return new WaitForSeconds(transitionTime/count);
                     UnityRuntimeServices.Invoke(gridTower[i],"SellTower", new object[] {false}, typeof(MonoBehaviour));
                     StartCoroutine(AdjustLevelLight(-1));
                 }
@@ -747,12 +747,12 @@ public class sceneControllerScript : MonoBehaviour
         }
     }
 
-    public virtual void MazeSelect(int num)
+    public virtual void MazeSelect(int mazeIndex)
     {
-        if (num != currentMazeIndex)
+        if (mazeIndex != currentMazeIndex)
         {
             instantiatedMazes[currentMazeIndex].StartCoroutine(instantiatedMazes[currentMazeIndex].Select(false));
-            currentMazeIndex = num;
+            currentMazeIndex = mazeIndex;
             instantiatedMazes[currentMazeIndex].StartCoroutine(instantiatedMazes[currentMazeIndex].Select(true));
         }
     }
@@ -1156,11 +1156,10 @@ public class sceneControllerScript : MonoBehaviour
 		else if (Physics.Raycast(mainCamera.ScreenPointToRay(Input.mousePosition), out hit, mainCamera.farClipPlane, castMask.value))
         {
 			clTransform.position = hit.point;
-			float tempHeight = lightHeight;
 			Vector3 tempPos = clTransform.position;
-			tempPos.y = tempHeight;
+			tempPos.y = lightHeight;
 			clTransform.position = tempPos;
-			if (hit.collider == ground || Boo.Lang.Runtime.RuntimeServices.ToBool(Boo.Lang.Runtime.RuntimeServices.Invoke(((GameObject)(hit.collider.gameObject)),"CompareTag",new object[] {(object)"tower"})))
+			if (hit.collider == ground || Boo.Lang.Runtime.RuntimeServices.ToBool(Boo.Lang.Runtime.RuntimeServices.Invoke(hit.collider.gameObject,"CompareTag",new object[] {(object)"tower"})))
             {
 				groundPosTransform.position = hit.point;
 				indexC = MazeGenerator.Index(groundPosTransform.localPosition); // current grid position
@@ -1461,8 +1460,7 @@ public class sceneControllerScript : MonoBehaviour
         markerMaterial.SetColor("_TintColor", groundMarkColor);
         buttonGraphics.color = Color.Lerp(Color.black, Color.gray, t);
         Color tempColor = buttonGraphics.color;
-        float combo = 0.5f * RenteRa.EaseIn(t);
-        tempColor.a = combo;
+        tempColor.a = 0.5f * RenteRa.EaseIn(t);
         buttonGraphics.color = tempColor;
         buttonScript.maxAlpha = RenteRa.EaseIn(t);
         foreach (buttonScript theButton in currentButtons)
@@ -1732,7 +1730,7 @@ public class sceneControllerScript : MonoBehaviour
             // Per-enemy credit divides the kill share by the group count and by this group's size.
             // The whole wave therefore sums to the kill share when every group has the same count.
             float baseCredit = creditSplitRatio * wave.creditFactor * CreditDerivative(waveNum,initCredit)/(bastoidTotal*numberBastoids[bastoidIndex]);
-            for (int bast_num=0; bast_num < numberBastoids[bastoidIndex]; bast_num++)
+            for (int i=0; i < numberBastoids[bastoidIndex]; i++)
             {
                 randomPath = UnityEngine.Random.Range(-0.5f, 0.5f);
                 if (currentBastoid.scattered)
@@ -1770,9 +1768,9 @@ public class sceneControllerScript : MonoBehaviour
     public virtual void SetTowerShaders(bool state)
     {
         int gi = 0;
-        foreach(bool go in gridOccupied)
+        foreach(bool occupied in gridOccupied)
         {
-            if(go)
+            if(occupied)
                 UnityRuntimeServices.Invoke(gridTower[gi],"SetShader", new object[] {state}, typeof(MonoBehaviour));
             gi++;
         }     
@@ -1910,9 +1908,9 @@ public class sceneControllerScript : MonoBehaviour
 		float towerAlpha = Mathf.Lerp(1, towerTransparency, combTime);
 		float towerClarity = Mathf.Clamp01(1 - towerFadeRate * combTime);
 		int gi = 0;
-		foreach (bool go in gridOccupied)
+		foreach (bool occupied in gridOccupied)
         {
-			if (go)
+			if (occupied)
 				UnityRuntimeServices.Invoke(gridTower[gi],"SetTransparency", new object[] {towerAlpha,towerClarity, gi==indexG}, typeof(MonoBehaviour));
 			gi += 1;
 		}
@@ -1933,22 +1931,22 @@ public class sceneControllerScript : MonoBehaviour
     public virtual IEnumerator FadeHUDOnPause(int callIndex)
     {
 		// The fade starts from the current opacity, so toggling pause midway reverses smoothly.
-		float dummy = maxHUDOpacity;
+		float opacity = maxHUDOpacity;
         if(gameControllerScript.gamePaused)
         {
-            while(dummy > 0 && callIndex == fadeHUDOnPauseIndex)
+            while(opacity > 0 && callIndex == fadeHUDOnPauseIndex)
             {
-			    dummy -= pauseHUDFadeRate * gameControllerScript.realTimeDelta;
-			    maxHUDOpacity = Mathf.Clamp01(dummy);
+			    opacity -= pauseHUDFadeRate * gameControllerScript.realTimeDelta;
+			    maxHUDOpacity = Mathf.Clamp01(opacity);
 			    yield return null;
 		    }
 	    } 
         else 
         {
-		    while(dummy < 1 && callIndex == fadeHUDOnPauseIndex)
+		    while(opacity < 1 && callIndex == fadeHUDOnPauseIndex)
             {
-			    dummy += pauseHUDFadeRate * gameControllerScript.realTimeDelta;
-			    maxHUDOpacity = Mathf.Clamp01(dummy);
+			    opacity += pauseHUDFadeRate * gameControllerScript.realTimeDelta;
+			    maxHUDOpacity = Mathf.Clamp01(opacity);
 			    yield return null;
 		    }
 	    }
@@ -2010,18 +2008,17 @@ public class sceneControllerScript : MonoBehaviour
 	    return Mathf.InverseLerp(minTowerHUDOpacity,1.0f,towerMaxAimerOpacity);
     }
     
-    public virtual void EnemyLeak(int num)
+    public virtual void EnemyLeak(int livesLost)
     {
-        int substrate = lives - num;
-        // Lives never go below zero, and the upper bound stops a negative num from adding lives.
-        lives = Mathf.Clamp(substrate, 0, lives);
+        // Lives never go below zero, and the upper bound stops a negative livesLost from adding lives.
+        lives = Mathf.Clamp(lives - livesLost, 0, lives);
         if (lives > -1 && notTutorial)
             livesIndicator.text = lives.ToString();
         if (playing)
         {
             // A call with 0 outside the tutorial only refreshes the display. In the tutorial every
             // call plays the leak sound.
-            if (!(num == 0 && notTutorial))
+            if (!(livesLost == 0 && notTutorial))
             {
                 reachedEndOfMaze = true;
                 PlayOneShotScene(lifeLostSound);
@@ -2475,11 +2472,11 @@ public class sceneControllerScript : MonoBehaviour
     {
 	    if (theClip)
         {
-		    GameObject obj = InitializeAudioSourceObject(theClip,audioPosition,audioVolume,1.0f,audioMaxDistance,thePriority);
+		    GameObject audioObject = InitializeAudioSourceObject(theClip,audioPosition,audioVolume,1.0f,audioMaxDistance,thePriority);
 		    // The lifetime is scaled by fastTimeScale so the clip is not destroyed early at
 		    // sped-up time.
 		    float deathTime = gameControllerScript.fastTimeScale * theClip.length;
-		    UnityEngine.Object.Destroy(obj, deathTime);
+		    UnityEngine.Object.Destroy(audioObject, deathTime);
 	    }
     }
 
@@ -2488,37 +2485,36 @@ public class sceneControllerScript : MonoBehaviour
         float deathTime = 0f;
         if (theClip)
         {
-            GameObject obj = InitializeAudioSourceObject(theClip,audioPosition,audioVolume,audioPitch,audioMaxDistance,thePriority);
+            GameObject audioObject = InitializeAudioSourceObject(theClip,audioPosition,audioVolume,audioPitch,audioMaxDistance,thePriority);
             // A pitch near zero would make the lifetime infinite, so the plain clip length is used
             // instead.
             if (Mathf.Approximately(audioPitch, 0.0f))
                 deathTime = gameControllerScript.fastTimeScale * theClip.length;
             else
                 deathTime = gameControllerScript.fastTimeScale * theClip.length / audioPitch;
-        	UnityEngine.Object.Destroy(obj, deathTime);
+        	UnityEngine.Object.Destroy(audioObject, deathTime);
         }
     }
 
     public static GameObject InitializeAudioSourceObject(AudioClip cl, Vector3 pos, float vol, float pit, float maxDist, int pri)
     {
-        GameObject dummy = new GameObject("One shot audio");
-        dummy.transform.position = pos;
-        AudioSource dams = (AudioSource)dummy.AddComponent(typeof(AudioSource));
-        dams.clip = cl;
-        dams.volume = vol;
-        dams.rolloffMode = AudioRolloffMode.Linear;
-        dams.minDistance = 0;
-        dams.maxDistance = maxDist;
-        dams.priority = pri;
-        dams.pitch = pit;
-        dams.Play();
-        return dummy;
+        GameObject audioObject = new GameObject("One shot audio");
+        audioObject.transform.position = pos;
+        AudioSource source = (AudioSource)audioObject.AddComponent(typeof(AudioSource));
+        source.clip = cl;
+        source.volume = vol;
+        source.rolloffMode = AudioRolloffMode.Linear;
+        source.minDistance = 0;
+        source.maxDistance = maxDist;
+        source.priority = pri;
+        source.pitch = pit;
+        source.Play();
+        return audioObject;
     }
     
     public static float GetVolumeFromPitch(float pit)
     {
-        float test = volFromPitchA*pit + volFromPitchB;
-        return Mathf.Clamp(test,minVolFromPitch,1.0f);
+        return Mathf.Clamp(volFromPitchA*pit + volFromPitchB,minVolFromPitch,1.0f);
     }
     
     public static Ray CameraRay()
