@@ -136,12 +136,12 @@ public class accelLookScript : MonoBehaviour
     /// </summary>
     public IEnumerator MouseControl()
     {
-        bool horizButtonDown = new bool();
-        bool vertButtonDown = new bool();
-        float previousTime = new float();
-        float realTimeDelta = new float();
-        float dX = new float();
-        float dY = new float();
+        bool horizButtonDown = false;
+        bool vertButtonDown = false;
+        float previousTime = 0f;
+        float realTimeDelta = 0f;
+        float dX = 0f;
+        float dY = 0f;
         xAxis = 0;
         yAxis = 0;
         keyboardXRotation = false;
@@ -230,8 +230,8 @@ public class accelLookScript : MonoBehaviour
     /// </summary>
     public IEnumerator AccelerateHorizontalAxis(int callIndex)
     {
-        float rawX = new float();
-        float axisDelta = new float();
+        float rawX = 0f;
+        float axisDelta = 0f;
         keyboardXRotation = true;
         while (callIndex == accelHorizIndex)
         {
@@ -273,8 +273,8 @@ public class accelLookScript : MonoBehaviour
     
     public IEnumerator AccelerateVerticalAxis(int callIndex)
     {
-        float rawY = new float();
-        float axisDelta = new float();
+        float rawY = 0f;
+        float axisDelta = 0f;
         keyboardYRotation = true;
         while (callIndex == accelVertIndex)
         {

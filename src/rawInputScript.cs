@@ -97,8 +97,8 @@ public class rawInputScript : MonoBehaviour
     /// </summary>
     public IEnumerator AccelerateHorizontalAxis(int callIndex)
     {
-        float previousTime = new float();
-        float realTimeDelta = new float();
+        float previousTime = 0f;
+        float realTimeDelta = 0f;
         keyboardXRotation = true;
         while (callIndex == accelHorizIndex)
         {
@@ -150,8 +150,8 @@ public class rawInputScript : MonoBehaviour
     /// </summary>
     public IEnumerator AccelerateVerticalAxis(int callIndex)
     {
-        float previousTime = new float();
-        float realTimeDelta = new float();
+        float previousTime = 0f;
+        float realTimeDelta = 0f;
         keyboardYRotation = true;
         while (callIndex == accelVertIndex)
         {
