@@ -313,7 +313,7 @@ public class Pathwalk : MonoBehaviour
 	{
 		UpdateAnimation(false);
 		SetAnimationSpeed();
-		if ((bool)instAnimation)
+		if (instAnimation)
 		{
 			foreach (AnimationState state in instAnimation)
 			{
@@ -443,7 +443,7 @@ public class Pathwalk : MonoBehaviour
 	{
 		// Implicit bool conversion catches destroyed Unity objects; healthbar is set to null in
 		// CleanUp.
-		if ((bool)thisTransform && (bool)healthbar)
+		if (thisTransform && healthbar)
 		{
 			Vector3 localUp = thisTransform.InverseTransformDirection(cameraUnitVecUp);
 			Vector3 localUpSquared = Vector3.Scale(localUp, localUp);
@@ -480,13 +480,13 @@ public class Pathwalk : MonoBehaviour
 		// timeRemaining stays 0 when an effect already exists, so the leak then happens on the
 		// next check without waiting. A currentSpeed of 0 makes the time infinite, and the loop
 		// only ends by cancellation.
-		if (instEffect == null && (bool)sceneControllerScript.sc)
+		if (instEffect == null && sceneControllerScript.sc)
 		{
 			GameObject effectObj = UnityEngine.Object.Instantiate(sceneControllerScript.sc.spawnOutObject, thisTransform.position, thisTransform.rotation) as GameObject;
 			instEffect = (spawnEffectScript)effectObj.GetComponent(typeof(spawnEffectScript));
 			Vector3 endVector = endMarker.position - thisTransform.position;
 			timeRemaining = endVector.magnitude / currentSpeed;
-			if ((bool)instEffect)
+			if (instEffect)
 			{
 				instEffect.StartCoroutine_Auto(instEffect.LeakEffectIntro(this, timeRemaining));
 			}
@@ -505,14 +505,14 @@ public class Pathwalk : MonoBehaviour
 		{
 			yield break;
 		}
-		if ((bool)instEffect)
+		if (instEffect)
 		{
 			instEffect.StartCoroutine_Auto(instEffect.LeakEffectOutro(WorldVelocity(), effectSize));
 			instEffect = null;
 		}
 		// The leak gives no credit, no after-destroyed event and no kill sound.
 		Destroyed(0, false, false);
-		if ((bool)sceneControllerScript.sc)
+		if (sceneControllerScript.sc)
 		{
 			sceneControllerScript.sc.EnemyLeak(leakValue);
 		}
@@ -680,7 +680,7 @@ public class Pathwalk : MonoBehaviour
 
 	public virtual void UpdateAnimation(bool state)
 	{
-		if ((bool)instAnimation)
+		if (instAnimation)
 		{
 			if (state)
 			{
@@ -695,7 +695,7 @@ public class Pathwalk : MonoBehaviour
 
 	public virtual void SetAnimationSpeed()
 	{
-		if ((bool)instAnimation)
+		if (instAnimation)
 		{
 			foreach (AnimationState state in instAnimation)
 			{
@@ -767,7 +767,7 @@ public class Pathwalk : MonoBehaviour
 		// the fade runs.
 		childLight.transform.parent = graphicsTransform;
 		StartCoroutine_Auto(FadeOutLight(childLight.intensity));
-		if (playKillSound && (bool)killSound)
+		if (playKillSound && killSound)
 		{
 			sceneControllerScript.PlayAudioClip(killSound, thisTransform.position, sceneControllerScript.GetVolumeFromPitch(killPitch), killPitch, gameControllerScript.maxAudioDistance, priorityAudio);
 		}
@@ -893,7 +893,7 @@ public class Pathwalk : MonoBehaviour
 
 	public virtual void ShowIndicator(bool state)
 	{
-		if ((bool)healthbar)
+		if (healthbar)
 		{
 			healthbar.StartCoroutine_Auto(healthbar.ShowIndicator(state));
 		}

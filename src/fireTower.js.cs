@@ -203,7 +203,7 @@ public class fireTowerScript : basicTowerScript
 			curMinAngVel = minIdleAngVel;
 			curForwardLook = 0f;
 		}
-		if ((bool)theTarget)
+		if (theTarget)
 		{
 			if (theTarget.objectAlive)
 			{
@@ -257,7 +257,7 @@ public class fireTowerScript : basicTowerScript
 				// coroutine that increments that counter stops this one at its next step.
 				while (!(timer >= rotationTime) && !fpsControls && callIndex == lockOnTargetIndex)
 				{
-					if ((bool)theTarget)
+					if (theTarget)
 					{
 						if (!theTarget.objectAlive)
 						{
@@ -287,7 +287,7 @@ public class fireTowerScript : basicTowerScript
 				{
 					while (!fpsControls && callIndex == lockOnTargetIndex)
 					{
-						if ((bool)theTarget)
+						if (theTarget)
 						{
 							if (!theTarget.objectAlive)
 							{
@@ -304,7 +304,7 @@ public class fireTowerScript : basicTowerScript
 				}
 				while (!fpsControls && callIndex == lockOnTargetIndex)
 				{
-					if ((bool)theTarget)
+					if (theTarget)
 					{
 						if (!theTarget.objectAlive)
 						{
@@ -344,7 +344,7 @@ public class fireTowerScript : basicTowerScript
 		}
 		while (!fpsControls && callIndex == fireWhenReadyIndex)
 		{
-			if ((bool)lastEnemy)
+			if (lastEnemy)
 			{
 				if (lastEnemy.objectAlive && !attacking)
 				{
@@ -524,7 +524,7 @@ public class fireTowerScript : basicTowerScript
 			towerMaterials[i].color = color;
 			i++;
 		}
-		if ((bool)aimMaterial)
+		if (aimMaterial)
 		{
 			// The aim marker fades inversely to the tower: at alpha = 0 it shows at full maxAlpha, at
 			// alpha = 1 it is hidden.
@@ -633,7 +633,7 @@ public class fireTowerScript : basicTowerScript
 		{
 			yield break;
 		}
-		if ((bool)enemyListScript.lastEnemy)
+		if (enemyListScript.lastEnemy)
 		{
 			if (enemyListScript.lastEnemy.objectAlive)
 			{
@@ -674,7 +674,7 @@ public class fireTowerScript : basicTowerScript
 		int index = 0;
 		while (index < targetCount)
 		{
-			if ((bool)targets[index] && targets[index].objectAlive)
+			if (targets[index] && targets[index].objectAlive)
 			{
 				Vector3 targetDir = targets[index].thisTransform.position - gun.position;
 				targetDir.y = 0f;

@@ -70,7 +70,7 @@ public class iceTowerScript : basicTowerScript
         // one.
         while (fpsControls && callIndex == manualControlIndex)
         {
-        if (((UnityEngine.Object)manualTarget))
+        if (manualTarget)
         {
             if ((manualTarget.objectAlive))
             {
@@ -248,7 +248,7 @@ public class iceTowerScript : basicTowerScript
             // Polls once per fixed step until a live first target exists.
             if (sortedEnemies.Length > 0)
             {
-                if ((((UnityEngine.Object)(sortedEnemies[0]))))
+                if (sortedEnemies[0])
                 {
                     if ((sortedEnemies[0].objectAlive))
                     {
@@ -279,7 +279,7 @@ public class iceTowerScript : basicTowerScript
         int numAliveEnemies = 0;
         for (int i = 0, count = (sortedEnemies.Length); i < count; i++)
         {
-            if ((((UnityEngine.Object)(sortedEnemies[i]))) && (sortedEnemies[i]).objectAlive)
+            if (sortedEnemies[i] && (sortedEnemies[i]).objectAlive)
             {
                 numAliveEnemies += 1;
             }
@@ -333,7 +333,7 @@ public class iceTowerScript : basicTowerScript
 
         for (int i = 0, count = (sortedEnemies.Length); i < count; i++)
         {
-            if ((((UnityEngine.Object)(sortedEnemies[i]))) && (sortedEnemies[i]).objectAlive)
+            if (sortedEnemies[i] && (sortedEnemies[i]).objectAlive)
             {
                 numThisEnemy = missilesPerEnemy;
                 if (missileRemainder > 0)
@@ -418,7 +418,7 @@ public class iceTowerScript : basicTowerScript
         angleIndicatorScript.chargeLevel = 1.0f;
         bool foundTarget = false;
         // Aim preference: the first sorted enemy, then the last enemy, then the maze start marker.
-        if (sortedEnemies.Length > 0 && ((UnityEngine.Object)(sortedEnemies[0])))
+        if (sortedEnemies.Length > 0 && sortedEnemies[0])
         {
             if (((sortedEnemies[0]).objectAlive))
             {
@@ -428,7 +428,7 @@ public class iceTowerScript : basicTowerScript
         }
         if (!(foundTarget))
         {
-            if (((UnityEngine.Object)(enemyListScript.lastEnemy)))
+            if (enemyListScript.lastEnemy)
             {
                 if (((enemyListScript.lastEnemy).objectAlive))
                 {

@@ -101,7 +101,7 @@ public class missileScript : MonoBehaviour
             // The radius is passed as 0, unlike in fpsMissileScript.
             theTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, thisTransform.position, 0, explosionDepth);
             theTarget = null;
-            if ((bool)thisAudio)
+            if (thisAudio)
                 thisAudio.Play();
         }
     }

@@ -408,7 +408,7 @@ public class sceneControllerScript : MonoBehaviour
         {
             if(indexC==-1)
             {
-                if((bool)buttonDisplayBox)
+                if(buttonDisplayBox)
                     StartCoroutine(AdjustDisplayBox(-2, buttonDisplayBox));
                 else
                     StartCoroutine(AdjustDisplayBox(-2, defaultDisplayBox));

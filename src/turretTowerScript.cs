@@ -84,7 +84,7 @@ public class turretTowerScript : basicTowerScript
         {
             float rotationTime = default(float);
             float curMinAngVel = default(float);
-            Pathwalk theTarget = (Pathwalk) null;
+            Pathwalk theTarget = null;
             if (attackOrLook)
             {
                 theTarget = lastEnemy;
@@ -95,7 +95,7 @@ public class turretTowerScript : basicTowerScript
                 theTarget = enemyListScript.lastEnemy;
                 curMinAngVel = minIdleAngVel;
             }
-            if ((bool) theTarget && theTarget.objectAlive)
+            if (theTarget && theTarget.objectAlive)
             {
                 Vector3 targetDir = theTarget.thisTransform.position - gun.position;
                 float targetDistance = targetDir.magnitude;
@@ -152,7 +152,7 @@ public class turretTowerScript : basicTowerScript
                         {
                             break;
                         }
-                        if ((bool) theTarget)
+                        if (theTarget)
                         {
                             if (theTarget.objectAlive)
                             {
@@ -162,7 +162,7 @@ public class turretTowerScript : basicTowerScript
                                 // the lead ends on the target's actual position.
                                 towerInfo.AimUsingPrediction(ghost, theTarget, rotationTime * RenteRa.EaseIn((float) 1 - t));
                                 gun.localRotation = Quaternion.Lerp(gun.localRotation, ghost.localRotation, RenteRa.EasyEase(t));
-                                yield return (object) new WaitForFixedUpdate();
+                                yield return new WaitForFixedUpdate();
                                 continue;
                             }
                             else
@@ -215,12 +215,12 @@ public class turretTowerScript : basicTowerScript
                 {
                     break;
                 }
-                if ((bool) theTarget)
+                if (theTarget)
                 {
                     if (theTarget.objectAlive)
                     {
                         gun.LookAt(theTarget.thisTransform);
-                        yield return (object) new WaitForFixedUpdate();
+                        yield return new WaitForFixedUpdate();
                         continue;
                     }
                     else
@@ -247,7 +247,7 @@ public class turretTowerScript : basicTowerScript
     public virtual IEnumerator FireWhenReady(int callIndex)
     {
         {
-            yield return (object) new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
         }
         while (true)
         {
@@ -255,21 +255,21 @@ public class turretTowerScript : basicTowerScript
             {
                 break;
             }
-            if ((bool) lastEnemy)
+            if (lastEnemy)
             {
                 if (lastEnemy.objectAlive && !attacking)
                 {
                     {
                         // Waiting on Attack keeps the flag and shot interval in order, so at most
                         // one shot is in flight at a time.
-                        yield return (object) StartCoroutine_Auto(Attack());
+                        yield return StartCoroutine_Auto(Attack());
                         continue;
                     }
                 }
                 else
                 {
                     {
-                        yield return (object) new WaitForFixedUpdate();
+                        yield return new WaitForFixedUpdate();
                         continue;
                     }
                 }
@@ -277,7 +277,7 @@ public class turretTowerScript : basicTowerScript
             else
             {
                 {
-                    yield return (object) new WaitForFixedUpdate();
+                    yield return new WaitForFixedUpdate();
                     continue;
                 }
             }
@@ -327,12 +327,12 @@ public class turretTowerScript : basicTowerScript
                 {
                     if (manualHitFound && !attacking && !gameControllerScript.gamePaused)
                     {
-                        yield return (object) StartCoroutine_Auto(ManualAttack());
+                        yield return StartCoroutine_Auto(ManualAttack());
                         continue;
                     }
                 }
             }
-            yield return (object) null;
+            yield return null;
         }
     }
 
@@ -380,7 +380,7 @@ public class turretTowerScript : basicTowerScript
                     sceneControllerScript.sc.StartCoroutine_Auto(sceneControllerScript.sc.ExitFirstPersonView());
                 }
             }
-            yield return (object) null;
+            yield return null;
         }
         manualTarget = null;
         angleIndicatorScript.ai.LockLost();
@@ -401,7 +401,7 @@ public class turretTowerScript : basicTowerScript
             Instantiate(fpsTrail, marker.position, marker.rotation);
         }
         towerInfo.PerfectSparks(sparks, manualHit);
-        if ((bool) manualTarget)
+        if (manualTarget)
         {
             if (manualTarget.objectAlive)
             {
@@ -412,7 +412,7 @@ public class turretTowerScript : basicTowerScript
                 manualTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, manualTarget.thisTransform.position - forwardUnitVector, (float) 0, explosionDepth);
             }
         }
-        yield return (object) StartCoroutine_Auto(WaitForShotTime(Damage.attackInterval[attackNumber]));
+        yield return StartCoroutine_Auto(WaitForShotTime(Damage.attackInterval[attackNumber]));
         attacking = false;
     }
 
@@ -428,7 +428,7 @@ public class turretTowerScript : basicTowerScript
             else
             {
                 timer += Time.deltaTime;
-                yield return (object) new WaitForFixedUpdate();
+                yield return new WaitForFixedUpdate();
                 continue;
             }
         }
@@ -454,7 +454,7 @@ public class turretTowerScript : basicTowerScript
                 float t = RenteRa.Envelope(linT);
                 gunGraphics.localPosition = Vector3.Lerp(Vector3.zero, recoilPos, t);
                 gunGraphics.localScale = Vector3.Lerp(Vector3.one, recoilScale, t);
-                yield return (object) null;
+                yield return null;
                 continue;
             }
             else
@@ -494,7 +494,7 @@ public class turretTowerScript : basicTowerScript
                 int damageIndex = sceneControllerScript.numTowers * theTarget.damageNumber + attackNumber;
                 theTarget.ApplyDamage(Damage.damageMatrix[damageIndex], explosionForce, theTarget.thisTransform.position - forwardUnitVector, (float) 0, explosionDepth);
                 StartCoroutine_Auto(AnimateGunGraphics(recoilRelTime * Damage.attackInterval[attackNumber]));
-                yield return (object) StartCoroutine_Auto(WaitForShotTime(Damage.attackInterval[attackNumber]));
+                yield return StartCoroutine_Auto(WaitForShotTime(Damage.attackInterval[attackNumber]));
             }
         }
         // attacking is only set by a real shot; when nothing was hit, one physics step is awaited
@@ -505,7 +505,7 @@ public class turretTowerScript : basicTowerScript
         }
         else
         {
-            yield return (object) new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
         }
     }
 
@@ -515,13 +515,13 @@ public class turretTowerScript : basicTowerScript
         {
             // A randomised pause before turning back keeps several idle turrets from moving in
             // lockstep.
-            yield return (object) new WaitForSeconds(RenteRa.RandomPause(currentRestDelay));
+            yield return new WaitForSeconds(RenteRa.RandomPause(currentRestDelay));
         }
         if (!fpsControls)
         {
             if (callIndex == idleIndex)
             {
-                if ((bool) enemyListScript.lastEnemy)
+                if (enemyListScript.lastEnemy)
                 {
                     if (enemyListScript.lastEnemy.objectAlive)
                     {
@@ -544,7 +544,7 @@ public class turretTowerScript : basicTowerScript
                         timer += Time.deltaTime;
                         float t = Mathf.InverseLerp((float) 0, rotationTime, timer);
                         gun.localRotation = Quaternion.Lerp(gun.localRotation, ghost.localRotation, RenteRa.EasyEase(t));
-                        yield return (object) new WaitForFixedUpdate();
+                        yield return new WaitForFixedUpdate();
                         continue;
                     }
                 }
@@ -552,11 +552,11 @@ public class turretTowerScript : basicTowerScript
                 // without delay to look at it.
                 while (true)
                 {
-                    if (!((UnityEngine.Object) enemyListScript.lastEnemy == (UnityEngine.Object) null) && enemyListScript.lastEnemy.objectAlive || fpsControls || callIndex != idleIndex)
+                    if (enemyListScript.lastEnemy != null && enemyListScript.lastEnemy.objectAlive || fpsControls || callIndex != idleIndex)
                     {
                         break;
                     }
-                    yield return (object) new WaitForFixedUpdate();
+                    yield return new WaitForFixedUpdate();
                     continue;
                 }
                 if (!fpsControls)
@@ -652,7 +652,7 @@ public class turretTowerScript : basicTowerScript
 
     public virtual void AutoControl(bool delay)
     {
-        if ((UnityEngine.Object) lastEnemy == (UnityEngine.Object) null)
+        if (lastEnemy == null)
         {
             // A null target sends the turret to Idle and bumps every coroutine index, so any
             // running lock, fire or idle loop sees a stale callIndex and exits on its next check.
@@ -666,7 +666,7 @@ public class turretTowerScript : basicTowerScript
             // A target that is unchanged and delayed keeps the running LockOnTarget loop alive
             // rather than restarting the turn from scratch; leaving manual control passes delay
             // false so aiming always restarts.
-            if ((UnityEngine.Object) lastEnemy != (UnityEngine.Object) previousTarget || !delay)
+            if (lastEnemy != previousTarget || !delay)
             {
                 lockOnTargetIndex++;
                 fireWhenReadyIndex++;
